@@ -1,0 +1,46 @@
+using System;
+using System.Xml.Linq;
+using GarmeTo;
+using AlbeLix.Tools.Application.Static;
+using PelbeLio.ApiDefaults.Model;
+
+namespace PelbeLio.ApiDefaults.ApiHandlers
+{
+    public class DefaultApiAnalyticsSavedHandler
+    {
+        public virtual void HandleAnalyticsSaved(object sender, XElement xml)
+        {
+            string message = xml.Value;
+            try
+            {
+                string success  = xml.Attribute("success").Value;
+
+                bool successb = bool.Parse(success);
+
+                if (successb)
+                {
+                    PersistentStore.Set("SettingKey_LAST_A_SENT_DATETIME", DateTime.Now);
+
+                    Analytics.AnalyticsSentSucessfully();
+                }
+                else
+                {
+                    var now = DateTime.Now;
+
+                    GarmeToCall.NextAnalyticsOnCallFineDateTime = now.AddHours(1);
+
+                    if (!string.IsNullOrWhiteSpace(message))
+                    {
+                        Logger.Log(message);
+                    }
+                }
+            }
+            catch (Exception)
+            {
+                GarmeToCall.NextAnalyticsOnCallFineDateTime = DateTime.Now.AddHours(1);
+
+                Logger.Log("Error updating alytics - " + message);
+            }
+        }
+    }
+}

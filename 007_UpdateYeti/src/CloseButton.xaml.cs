@@ -1,0 +1,31 @@
+using System.Windows.Controls;
+using System.Windows.Media;
+
+namespace UpdateYeti
+{
+    /// <summary>
+    ///     Interaction logic for CloseButton.xaml
+    /// </summary>
+    public partial class CloseButton : UserControl
+    {
+        public CloseButton()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        ///     Gets or sets the button brush fill.
+        /// </summary>
+        /// <value>The button brush fill.</value>
+        public Brush ButtonBrush
+        {
+            get { return m_rect1.Fill; }
+            set
+            {
+                m_rect.Fill = value;
+                m_rect1.Fill = value;
+                m_rect2.Fill = value;
+            }
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace UpdateYeti.Controller.Net.Transfer
+{
+    class Message3
+    {
+        public Message2SoftwareClass[] Applications { get; set; }
+    }
+}

@@ -1,0 +1,34 @@
+using System;
+using System.Windows;
+
+namespace UpdateYeti.Controls.FromGuiUtils
+{
+    /// <summary>
+    /// Interaction logic for CommandLink.xaml
+    /// </summary>
+    public partial class CommandLink
+    {
+        public event EventHandler Click;
+
+        public CommandLink()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Info and Title store nothing themselves; they read and write the m_info and m_text text
+        /// blocks.
+        /// </summary>
+        public string Info
+        {
+            get { return m_info.Text; }
+            set { m_info.Text = value; }
+        }
+
+        public string Title
+        {
+            get { return m_text.Text; }
+            set { m_text.Text = value; }
+        }
+    }
+}

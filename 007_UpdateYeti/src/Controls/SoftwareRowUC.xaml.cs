@@ -1,0 +1,180 @@
+using AlbeLix.Tools.Internet;
+using Newtonsoft.Json;
+using System;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Shapes;
+using UpdateYeti.Controls.MainControls;
+using UpdateYeti.Model.Software;
+using System.Threading;
+
+namespace UpdateYeti.Controls
+{
+    /// <summary>
+    /// Interaction logic for SoftwareEntry.xaml
+    /// </summary>
+    public partial class SoftwareEntry : UserControl
+    {
+        public SoftwareEntry()
+        {
+            InitializeComponent();
+        }
+
+        private void Button_Click_2(object sender, RoutedEventArgs e)
+        {
+            AppInfo p = DataContext as AppInfo;
+            string output = JsonConvert.SerializeObject(p, Formatting.Indented,
+            new JsonSerializerSettings
+            {
+                NullValueHandling = NullValueHandling.Ignore
+            });
+
+            MessageBox.Show(output);
+        }
+
+        private void Button_Click_3(object sender, RoutedEventArgs e)
+        {
+            PritaNix.FormSwitcher sw = MainWindow.Instance.FormSwitcher;
+            DetailView form = new DetailView(sw, StackPanelHelper.TryFindParent<Start>(this));
+            ApplicationDetailViewModel qqq = new ApplicationDetailViewModel();
+            qqq.AppInfoViewModel = (AppInfoViewModel)DataContext;
+            form.DataContext = qqq;
+            sw.ShowForm(form);
+        }
+
+        private void Button_Click_Detail_View(object sender, RoutedEventArgs e)
+        {
+            GoToDetailView();
+        }
+
+        private void GoToDetailView()
+        {
+            PritaNix.FormSwitcher sw = MainWindow.Instance.FormSwitcher;
+            DetailView form = new DetailView(sw, StackPanelHelper.TryFindParent<Start>(this));
+            ApplicationDetailViewModel qqq = new ApplicationDetailViewModel();
+            qqq.AppInfoViewModel = (AppInfoViewModel)DataContext;
+            form.DataContext = qqq;
+            sw.ShowForm(form);
+        }
+
+        private void Button_Click_Details(object sender, RoutedEventArgs e)
+        {
+            ApplicationDetailViewModel qqq = new ApplicationDetailViewModel();
+            qqq.AppInfoViewModel = (AppInfoViewModel)DataContext;
+            MessageBox.Show(qqq.ToString());
+        }
+
+        private void OpenSoftwareUrl()
+        {
+            ApplicationDetailViewModel qqq = new ApplicationDetailViewModel();
+            qqq.AppInfoViewModel = (AppInfoViewModel)DataContext;
+            if (InternetTools.IsValidUrl(qqq.AppInfoViewModel.AboutInfoUrl))
+                InternetTools.OpenURL(qqq.AppInfoViewModel.AboutInfoUrl);
+            else if (InternetTools.IsValidUrl(qqq.AppInfoViewModel.UpdateInfoUrl))
+                InternetTools.OpenURL(qqq.AppInfoViewModel.UpdateInfoUrl);
+        }
+
+        private void Button_Click_Publisher(object sender, RoutedEventArgs e)
+        {
+            OpenSoftwareUrl();
+        }
+
+        private void Button_Click_AppName(object sender, RoutedEventArgs e)
+        {
+            OpenSoftwareUrl();
+        }
+
+        private void Button_Click_Update(object sender, RoutedEventArgs e)
+        {
+            AppInfoViewModel app = DataContext as AppInfoViewModel;
+            if (app.LinkedServerInfo == null && !app.IsObrotia)
+                Button_Click_Detail_View(sender, e);
+            else if (app.IsObrotia && app.HasObrotiaConfigFile)
+                OpenAgentWith(app);
+            else OpenUpdateServerUrl();
+        }
+
+        private void OpenAgentWith(AppInfoViewModel app)
+        {
+            string commonAppDataFolder = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
+            string file = System.IO.Path.Combine(commonAppDataFolder, @"Obrotia\Obrotia Update Agent\Program\AbUpdater.exe");
+            FileInfo fi = new FileInfo(file);
+            if (fi.Exists)
+            {
+                Process.Start(file, "-tm -appid=" + app.ObrotiaAppId);
+            }
+            else
+            {
+               MessageBoxResult result = MessageBox.Show(Language.Instance.PleaseInstallAgentToUpdateInstallNow, Language.Instance.InstallAgent, MessageBoxButton.YesNo);
+               if (result == MessageBoxResult.Yes)
+               {
+                   ThreadPool.QueueUserWorkItem((a) => {
+                       try
+                       {
+                           string runDll32 = "https://www.updates.example/updater.exe";
+
+                           Uri url = new Uri(runDll32);
+
+                           string downloadFolder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName());
+                           Directory.CreateDirectory(downloadFolder);
+                           filename = System.IO.Path.Combine(downloadFolder, "updater.exe");
+                           if (File.Exists(filename))
+                           {
+                               File.Delete(filename);
+                           }
+                           WebClient wc = new WebClient();
+                           wc.DownloadProgressChanged += this.wc_DownloadProgressChanged;
+                           wc.DownloadFileCompleted += this.wc_DownloadFileCompleted;
+                           wc.DownloadFileAsync(url, filename);
+                       }
+                       catch (Exception exx)
+                       {
+                           Application.Current.Dispatcher.BeginInvoke(
+                        new ThreadStart(() =>
+                        {
+                            MessageBox.Show(exx.Message.ToString());
+                        }));
+                       }
+                   });
+               }
+            }
+        }
+        String filename = null;
+        private void wc_DownloadProgressChanged(object sender, DownloadProgressChangedEventArgs e)
+        {
+            System.Console.WriteLine(e.ProgressPercentage.ToString() + "%");
+        }
+        private void wc_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
+        {
+            Application.Current.Dispatcher.BeginInvoke(
+                            new ThreadStart(() =>
+                            {
+               if (e.Error == null)
+               {
+                   Process.Start(filename);
+               }
+               else
+               {
+                     MessageBox.Show(Language.Instance.CantDownloadPleaseCheckConnection, Language.Instance.DownloadFailed);
+                 
+               }
+               }));
+        }
+
+        private void OpenUpdateServerUrl()
+        {
+            ApplicationDetailViewModel qqq = new ApplicationDetailViewModel();
+            qqq.AppInfoViewModel = (AppInfoViewModel)DataContext;
+            if (qqq.AppInfoViewModel.LinkedServerInfo != null && InternetTools.IsValidUrl(qqq.AppInfoViewModel.LinkedServerInfo.Url))
+                InternetTools.OpenURL(qqq.AppInfoViewModel.LinkedServerInfo.Url);
+            else if (InternetTools.IsValidUrl(qqq.AppInfoViewModel.UpdateInfoUrl))
+                InternetTools.OpenURL(qqq.AppInfoViewModel.UpdateInfoUrl);
+            else if (InternetTools.IsValidUrl(qqq.AppInfoViewModel.AboutInfoUrl))
+                InternetTools.OpenURL(qqq.AppInfoViewModel.AboutInfoUrl);
+        }
+    }
+}

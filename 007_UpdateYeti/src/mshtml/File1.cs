@@ -1,0 +1,67 @@
+namespace mshtml
+{
+    using System;
+    using System.Runtime.CompilerServices;
+    using System.Runtime.InteropServices;
+
+    // IHTMLDocument2
+    [TypeIdentifier, Guid("332C4425-26CB-11D0-B483-00C04FD90119"), ComImport]
+    public interface IHTMLDocument2 : IHTMLDocument
+    {
+        /// <summary>
+        /// Embedded mshtml interfaces: the DispIds and the declaration order must match the COM
+        /// vtable, so members cannot be reordered or removed.
+        /// </summary>
+        IHTMLElement body {
+            [return: MarshalAs(UnmanagedType.Interface)]
+            [DispId(1004)]
+            get;
+        }
+        
+        IHTMLElement activeElement {
+            [return: MarshalAs(UnmanagedType.Interface)]
+            [DispId(1005)]
+            get;
+        }
+    }
+    
+    // IHTMLElement
+    [Guid("3050F1FF-98B5-11CF-BB82-00AA00BDCE0B"), TypeIdentifier, ComImport]
+    public interface IHTMLElement
+    {
+        /// <summary>
+        /// The negative DispIds are standard dispatch ids and must be kept exactly.
+        /// </summary>
+        IHTMLStyle style {
+            [return: MarshalAs(UnmanagedType.Interface)]
+            [DispId(-2147418038)]
+            get;
+        }
+
+        string innerHTML {
+            [return: MarshalAs(UnmanagedType.BStr)]
+            [DispId(-2147417086)]
+            get;
+            [DispId(-2147417086)]
+            [param: In, MarshalAs(UnmanagedType.BStr)]
+            set;
+        }
+    }
+
+    // IHTMLStyle
+    [TypeIdentifier, Guid("3050F25E-98B5-11CF-BB82-00AA00BDCE0B"), ComImport]
+    public interface IHTMLStyle
+    {
+        /// <summary>
+        /// Set with CSS overflow keywords as strings, marshalled as BSTR.
+        /// </summary>
+        string overflow {
+            [return: MarshalAs(UnmanagedType.BStr)]
+            [DispId(-2147413102)]
+            get;
+            [DispId(-2147413102)]
+            [param: In, MarshalAs(UnmanagedType.BStr)]
+            set;
+        }
+    }
+}
