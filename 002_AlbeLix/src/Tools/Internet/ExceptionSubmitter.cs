@@ -1,6 +1,5 @@
 using System;
 using System.Net.Sockets;
-using System.Windows.Forms;
 
 namespace AlbeLix.Tools.Internet
 {

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Net.Sockets;
 using System.Security.Principal;
 using System.ServiceProcess;
-using System.Windows.Forms;
 using Microsoft.Win32;
 
 namespace AlbeLix.Tools.Windows

@@ -13,7 +13,7 @@ namespace ZenviRio.Managers.Impl {
     /// directory-based Init is supported, the others throw.
     /// </summary>
     internal class IniManager : IManager {
-        static readonly ILog logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+        static readonly log4net.ILog logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
         private List<SettingEntry> entries = new List<SettingEntry>();
         private string applicationName;

@@ -13,7 +13,7 @@ namespace ZenviRio.Managers.Impl {
     /// suffix for value, date and category.
     /// </summary>
     internal class RegistryManager : IManager {
-        static readonly ILog logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+        static readonly log4net.ILog logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
         private const string DATE_VALUE_EXTENSION = ".ext.dateValue";
         private const string TEXT_VALUE_EXTENSION = ".ext.value";
         private const string CATEGORY_EXTENSION = ".ext.category";

@@ -363,6 +363,6 @@ namespace ZenviRio.Managers.Impl
             return true;
         }
 
-        private static readonly ILog logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+        private static readonly log4net.ILog logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
     }
 }
