@@ -21,5 +21,15 @@ namespace AlbeLix.Properties
         public string BuildNumber { get; set; }
         public string BuildId { get; set; }
         public string Affiliate { get; set; }
+
+        /// <summary>
+        /// Base address of the vendor's API server; GarmeTo's own constant when the program sets none.
+        /// </summary>
+        public string GarmeToUrl { get; set; }
+
+        /// <summary>
+        /// Where bug reports are posted; the bug reporter's own address when the program sets none.
+        /// </summary>
+        public string BugReportUrl { get; set; }
     }
 }
