@@ -38,7 +38,7 @@ namespace PritaNix
         /// <summary>
         /// Passed to LanguageFactory.FillInstance on every fill of this class.
         /// </summary>
-        public const string Prefix = "TorteTro.PritaNix.";
+        public const string Prefix = "AbCore.PritaNix.";
 
         private static LanguageStrings _instance;
 
@@ -61,7 +61,7 @@ namespace PritaNix
             // be filled.
             if (ProcessHelper.IsInDesignMode && Static.LanguageManager == null)
             {
-                Static.LanguageManager = new CalviRa(ApplicationTools.GetLocalAppDataLangPath());
+                Static.LanguageManager = new AbFlexTrans(ApplicationTools.GetLocalAppDataLangPath());
             }
             LanguageFactory.FillInstance(typeof(LanguageStrings), _instance, Prefix);
         }

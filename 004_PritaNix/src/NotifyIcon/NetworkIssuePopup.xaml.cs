@@ -18,7 +18,7 @@ namespace PritaNix.NotifyIcon
 			// The default model shows the localized network message.
 			DataContext = new BalloonModel()
 			{
-				Text = AlbeLix.Tools.Application.Static.LanguageManager.CurrentLanguage.GetEntry("Abcore.PritaNix.NetworkIssueText"),
+				Text = AlbeLix.Tools.Application.Static.LanguageManager.CurrentLanguage.GetEntry("AbCore.PritaNix.NetworkIssueText"),
 			};
 		}
 
@@ -36,7 +36,7 @@ namespace PritaNix.NotifyIcon
 			// message, and that value is written into the passed model.
 			if(string.IsNullOrEmpty(balloonModel.Text))
 			{
-				balloonModel.Text = AlbeLix.Tools.Application.Static.LanguageManager.CurrentLanguage.GetEntry("Abcore.PritaNix.NetworkIssueText");
+				balloonModel.Text = AlbeLix.Tools.Application.Static.LanguageManager.CurrentLanguage.GetEntry("AbCore.PritaNix.NetworkIssueText");
 			}
 
 			DataContext = balloonModel;

@@ -1,0 +1,44 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using AlbeLix.Interfaces;
+using AlbeLix.Tools.Language;
+using Xunit;
+
+namespace UpdateYeti.Tests
+{
+    public class LanguageTests
+    {
+        [Fact]
+        public void ManagerReadsTheLanguageFilesOfItsFolderAndSwitchesBetweenThem()
+        {
+            var folder = TestEnvironment.NewFolder();
+            var german = new LanguageInfo { Name = "Deutsch", Version = 2, LanguageCultureName = "de-DE", LanguageCultureString = "Deutsch (Deutschland)" };
+            german.Entries["AbCore.PritaNix.Yes"] = "Ja";
+            var english = new LanguageInfo { Name = "English", Version = 3, LanguageCultureName = "en-GB", LanguageCultureString = "English (United Kingdom)" };
+            english.Entries["AbCore.PritaNix.Yes"] = "Yes";
+            AbFlexTrans.WriteToFile(german, Path.Combine(folder, "de.lang"));
+            AbFlexTrans.WriteToFile(english, Path.Combine(folder, "en.uk.lang"));
+            File.WriteAllText(Path.Combine(folder, "info.plist.zip"), "not a language");
+
+            var manager = new AbFlexTrans(folder);
+
+            Assert.Equal(new[] { "Deutsch", "English" }, manager.AllLanguages.Select(l => l.Name));
+            var readBack = (LanguageInfo)manager.GetLanguage("Deutsch");
+            Assert.Equal(new object[] { 2, "de-DE", "Deutsch (Deutschland)", "de.lang", "Ja" },
+                new object[] { readBack.Version, readBack.LanguageCultureName, readBack.LanguageCultureString, readBack.FileName, readBack.GetEntry("AbCore.PritaNix.Yes") });
+            Assert.Null(readBack.GetEntry("AbCore.PritaNix.No"));
+
+            var changedTo = new List<object>();
+            manager.CurrentLanguageChanged += (sender, e) => changedTo.Add(sender);
+            manager.CurrentLanguage = manager.GetLanguage("English");
+            manager.CurrentLanguage = readBack;
+            Assert.Equal(new object[] { manager.GetLanguage("English"), readBack }, changedTo);
+            Assert.Equal("Ja", manager.CurrentLanguage.GetEntry("AbCore.PritaNix.Yes"));
+
+            manager.DeleteDownloadedLangFiles();
+            Assert.Equal(new[] { "info.plist.zip" }, Directory.GetFiles(folder).Select(Path.GetFileName));
+        }
+    }
+}
