@@ -4,8 +4,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.ServiceProcess;
-using CalvoVan;
-using CalvoVan.Service;
+using AbStartManager;
+using AbStartManager.Service;
 
 namespace RemoveService
 {
@@ -110,7 +110,7 @@ namespace RemoveService
               // Without the rights to delete the task, this tool restarts itself elevated with no
               // arguments, which takes the removal path again.
               String app = Path.Combine(GetAppDirectory(), "RemoveService.exe");
-              Process.Start(new ProcessStartInfo(app) { Verb = "runas" });
+              Process.Start(new ProcessStartInfo(app) { Verb = "runas", UseShellExecute = true });
             }
           }
         }
@@ -152,7 +152,7 @@ namespace RemoveService
       {
         StaticTaskService.UninstallTasks(Taskname);
       }
-      Task task = new Task(Taskname, Assembly.GetEntryAssembly().Location, "-m", "Updater scans if there are new updates available");
+      Task task = new Task(Taskname, Path.Combine(GetAppDirectory(), "UpdateYeti.exe"), "-m", "Updater scans if there are new updates available");
       Int32 scanTime = ScanTime;
 
       // The first run is tomorrow at the chosen hour, minutes zero. For example, run on the 14th
