@@ -5,7 +5,7 @@ using System.Reflection;
 using System.Windows;
 using AlbeLix.Models;
 using AlbeLix.Models.Attributes;
-using AlbeLix.Tools.Application.Static;
+using static AlbeLix.Tools.Application.Static;
 using AlbeLix.Tools.Language;
 using AlbeLix.Tools.ProcessTools;
 using PritaNix.Converters;
@@ -13,7 +13,7 @@ using UpdateYeti.Properties;
 
 namespace UpdateYeti
 {
-    public class Language : INotifyPropertyChanged
+    public partial class Language : INotifyPropertyChanged
     {
         private static Language _instance;
         public static object LanguageLock;

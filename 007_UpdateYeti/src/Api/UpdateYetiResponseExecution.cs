@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Xml.Linq;
-using Ab.Static;
 using GarmeTo;
 using AlbeLix.Tools.Application;
 using PritaNix;
@@ -17,12 +16,16 @@ using Newtonsoft.Json;
 using UpdateYeti.Model;
 using UpdateYeti.Model.Recommender;
 using UpdateYeti.Model.Software;
-using Logger = AlbeLix.Tools.Application.Static.Logger;
+using static AlbeLix.Tools.Application.Static;
 
 namespace UpdateYeti.Api
 {
     public class UpdateYetiResponseExecution : GarmeToResponseExecution
     {
+        public UpdateYetiResponseExecution(GarmeToRequestSettings settings) : base(settings)
+        {
+        }
+
         #region Ab223
 
         public ICommand ClosePopupAndRefreshCommand;

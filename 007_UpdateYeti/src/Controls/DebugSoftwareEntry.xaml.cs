@@ -52,7 +52,7 @@ namespace UpdateYeti.Controls
             var m = (AppInfoViewModel)this.DataContext;
             // Null when this entry is not inside an AllSoftwareView. Both handlers then only show
             // "Failed !".
-            AllSoftwareView view = this.TryFindParent<AllSoftwareView>();
+            AllSoftwareView view = C.TryFindParent<AllSoftwareView>(this);
 
 
             List<AppInfo> h = new List<AppInfo>();
@@ -81,7 +81,7 @@ namespace UpdateYeti.Controls
         {
             var model = ((AppInfoViewModel)this.DataContext);
             var api = new UpdateYetiApiCall();
-            AllSoftwareView view = this.TryFindParent<AllSoftwareView>();
+            AllSoftwareView view = C.TryFindParent<AllSoftwareView>(this);
 
             if (view != null)
             {
@@ -129,7 +129,7 @@ namespace UpdateYeti.Controls
         private void Button_Click_3(object sender, RoutedEventArgs e)
         {
             FormSwitcher formSwitcher = MainWindow.Instance.FormSwitcher;
-            ApplicationDetailView v = new ApplicationDetailView(formSwitcher, this.TryFindParent<AllSoftwareView>());
+            DetailView v = new DetailView(formSwitcher, C.TryFindParent<AllSoftwareView>(this));
             ApplicationDetailViewModel vm = new ApplicationDetailViewModel();
             vm.AppInfoViewModel = (AppInfoViewModel)this.DataContext;
             v.DataContext = vm;

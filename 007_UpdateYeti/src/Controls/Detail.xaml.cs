@@ -32,7 +32,7 @@ namespace UpdateYeti.Controls
         /// Only this constructor sets m_updatesView, so Button_Click and ClickUninstallCommand
         /// throw when the view was built through the parameterless one.
         /// </summary>
-        public DetailView(FormSwitcher formSwitcher, Start uv)
+        public DetailView(FormSwitcher formSwitcher, UIElement uv)
         {
             m_updatesView = uv;
             m_formSwitcher = formSwitcher;

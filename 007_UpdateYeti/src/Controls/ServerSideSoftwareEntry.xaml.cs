@@ -100,9 +100,8 @@ namespace UpdateYeti.Controls
 
             // The vote carries the whole linked AppInfo under the command "Vote-Connection"; the
             // finish is handled in api_ApiCallFinished.
-            var settings = new GarmeToRequestSettings(C.AppInfo.AppName);
-            settings.Command = "Vote-Connection";
-            var call = new UpdateYetiApiCall(settings);
+            var call = new UpdateYetiApiCall();
+            call.Settings.Command = "Vote-Connection";
             call.AttachSoftwareDataToCall(new List<AppInfo> { od.AppInfoViewModel });
             call.ApiCallFinished += api_ApiCallFinished;
             call.Call();

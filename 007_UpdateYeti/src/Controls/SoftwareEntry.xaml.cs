@@ -6,7 +6,7 @@ using Newtonsoft.Json;
 using UpdateYeti.Api;
 using UpdateYeti.Forms;
 using UpdateYeti.Model.Software;
-using Logger = AlbeLix.Tools.Application.Static.Logger;
+using static AlbeLix.Tools.Application.Static;
 
 namespace UpdateYeti.Controls
 {
@@ -25,14 +25,14 @@ namespace UpdateYeti.Controls
             var model = (AppInfoViewModel)DataContext;
 
             // Inside an UpdatesView this handler does nothing.
-            UpdatesView updatesView = this.TryFindParent<UpdatesView>();
+            UpdatesView updatesView = C.TryFindParent<UpdatesView>(this);
             if (updatesView != null)
             {
                 return;
             }
 
             var api = new UpdateYetiApiCall();
-            var allSoftwareView = this.TryFindParent<AllSoftwareView>();
+            var allSoftwareView = C.TryFindParent<AllSoftwareView>(this);
             if (allSoftwareView != null)
             {
                 // Read the command box here, on the UI thread; the worker below cannot touch WPF
@@ -70,17 +70,6 @@ namespace UpdateYeti.Controls
             string aoString = JsonConvert.SerializeObject(CompleteAppInfo, Formatting.Indented,
                 new JsonSerializerSettings {NullValueHandling = NullValueHandling.Ignore});
             MessageBox.Show(aoString);
-        }
-
-        private void Button_Click_3(object sender, RoutedEventArgs e)
-        {
-           var formSwitcher = MainWindow.Instance.FormSwitcher;
-            // The parent UpdatesView is null when this entry is not inside one.
-            var view =new  ApplicationDetailView(formSwitcher, this.TryFindParent<UpdatesView>());
-            var model = new UpdateYeti.Model.Software.ApplicationDetailViewModel();
-            model.AppInfoViewModel = (AppInfoViewModel) this.DataContext;
-            view.DataContext = model;
-            formSwitcher.ShowForm(view);
         }
     }
 }

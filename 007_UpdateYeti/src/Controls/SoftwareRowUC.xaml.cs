@@ -19,27 +19,10 @@ namespace UpdateYeti.Controls
     /// </summary>
     public partial class SoftwareEntry : UserControl
     {
-        public SoftwareEntry()
-        {
-            InitializeComponent();
-        }
-
-        private void Button_Click_2(object sender, RoutedEventArgs e)
-        {
-            AppInfo p = DataContext as AppInfo;
-            string output = JsonConvert.SerializeObject(p, Formatting.Indented,
-            new JsonSerializerSettings
-            {
-                NullValueHandling = NullValueHandling.Ignore
-            });
-
-            MessageBox.Show(output);
-        }
-
         private void Button_Click_3(object sender, RoutedEventArgs e)
         {
             PritaNix.FormSwitcher sw = MainWindow.Instance.FormSwitcher;
-            DetailView form = new DetailView(sw, StackPanelHelper.TryFindParent<Start>(this));
+            DetailView form = new DetailView(sw, C.TryFindParent<Start>(this));
             ApplicationDetailViewModel qqq = new ApplicationDetailViewModel();
             qqq.AppInfoViewModel = (AppInfoViewModel)DataContext;
             form.DataContext = qqq;
@@ -54,7 +37,7 @@ namespace UpdateYeti.Controls
         private void GoToDetailView()
         {
             PritaNix.FormSwitcher sw = MainWindow.Instance.FormSwitcher;
-            DetailView form = new DetailView(sw, StackPanelHelper.TryFindParent<Start>(this));
+            DetailView form = new DetailView(sw, C.TryFindParent<Start>(this));
             ApplicationDetailViewModel qqq = new ApplicationDetailViewModel();
             qqq.AppInfoViewModel = (AppInfoViewModel)DataContext;
             form.DataContext = qqq;
@@ -109,7 +92,7 @@ namespace UpdateYeti.Controls
             }
             else
             {
-               MessageBoxResult result = MessageBox.Show(Language.Instance.PleaseInstallAgentToUpdateInstallNow, Language.Instance.InstallAgent, MessageBoxButton.YesNo);
+               MessageBoxResult result = MessageBox.Show(UpdateYeti.Language.Instance.PleaseInstallAgentToUpdateInstallNow, UpdateYeti.Language.Instance.InstallAgent, MessageBoxButton.YesNo);
                if (result == MessageBoxResult.Yes)
                {
                    ThreadPool.QueueUserWorkItem((a) => {
@@ -159,7 +142,7 @@ namespace UpdateYeti.Controls
                }
                else
                {
-                     MessageBox.Show(Language.Instance.CantDownloadPleaseCheckConnection, Language.Instance.DownloadFailed);
+                     MessageBox.Show(UpdateYeti.Language.Instance.CantDownloadPleaseCheckConnection, UpdateYeti.Language.Instance.DownloadFailed);
                  
                }
                }));

@@ -75,7 +75,7 @@ namespace UpdateYeti.Forms
         {
             // The click is counted before the link is opened, so it is recorded even if starting
             // the browser fails.
-            ApiDefaults.Model.Analytics.IncrementOnce("UpgradeClick");
+            PelbeLio.ApiDefaults.Model.Analytics.IncrementOnce("UpgradeClick");
 
             // Any failure to start the purchase page is swallowed so the dialog still closes.
             try
@@ -101,7 +101,7 @@ namespace UpdateYeti.Forms
         {
             // IsVisibleChanged fires when the window is hidden as well as when it is shown, so
             // this runs on both transitions.
-            ApiDefaults.Model.Analytics.IncrementOnce("UpgradeScreenShown");
+            PelbeLio.ApiDefaults.Model.Analytics.IncrementOnce("UpgradeScreenShown");
         }
 
         #endregion Events

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
-using AlbeLix.Tools.Application.Static;
+using static AlbeLix.Tools.Application.Static;
 using ZenviRio.Model;
 using Microsoft.Win32;
 using UpdateYeti.Controller.Net.Transfer;

@@ -602,14 +602,14 @@ namespace UpdateYeti.Model
                 if (_locallyLinked == null)
                 {
                     _locallyLinked = new Dictionary<string, string>();
-                    // Built once from store entries prefixed "LINKED_LOCALLY_". Example:
-                    // "LINKED_LOCALLY_Foo" = "42" gives LocallyLinked["Foo"] = "42"; a value of
-                    // "UNLINKED" goes to LocallyUnLinked instead.
-                    var r = PersistentStore.GetEntriesThatStartWith("LINKED_LOCALLY_");
+                    // Built once from store entries prefixed "LINK_LOC__". Example:
+                    // "LINK_LOC__Foo" = "42___<url>" gives LocallyLinked["Foo"] = "42___<url>"; a
+                    // value of "UNLINKED" goes to LocallyUnLinked instead.
+                    var r = PersistentStore.GetEntriesThatStartWith(C.PrefixLinked);
                     foreach (ISettingEntry setting in r)
                     {
                         if (setting.Value != "UNLINKED")
-                            _locallyLinked.Add(setting.Key.Replace("LINKED_LOCALLY_", string.Empty), setting.Value);
+                            _locallyLinked.Add(setting.Key.Replace(C.PrefixLinked, string.Empty), setting.Value);
                     }
                 }
                 return _locallyLinked;
@@ -636,11 +636,11 @@ namespace UpdateYeti.Model
                     // Reads the same store entries as LocallyLinked; a name whose value is
                     // "UNLINKED" can no longer be linked by name to a server ID.
                     _locallyUnLinked = new List<string>();
-                    var r = PersistentStore.GetEntriesThatStartWith("LINKED_LOCALLY_");
+                    var r = PersistentStore.GetEntriesThatStartWith(C.PrefixLinked);
                     foreach (ISettingEntry setting in r)
                     {
                         if (setting.Value == "UNLINKED")
-                            _locallyUnLinked.Add(setting.Key.Replace("LINKED_LOCALLY_", string.Empty));
+                            _locallyUnLinked.Add(setting.Key.Replace(C.PrefixLinked, string.Empty));
                     }
                 }
                 return _locallyUnLinked;
@@ -1020,7 +1020,7 @@ namespace UpdateYeti.Model
                             // ends with the server's key, or when the names are equal. Every
                             // matching server record is assigned in turn, so the last one in list2
                             // wins.
-                            if ((!String.IsNullOrWhiteSpace(current.ApplicationName) && !LocallyUnLinked.Contains(current.ApplicationName) && !String.IsNullOrWhiteSpace(current.ApplicationName) && LocallyLinked.ContainsKey(current.ApplicationName) && LocallyLinked[current.ApplicationName] == current2.ServersideID)
+                            if ((!String.IsNullOrWhiteSpace(current.ApplicationName) && !LocallyUnLinked.Contains(current.ApplicationName) && !String.IsNullOrWhiteSpace(current.ApplicationName) && LocallyLinked.ContainsKey(current.ApplicationName) && LocallyLinked[current.ApplicationName].StartsWith(current2.ServersideID + "___"))
                                 || (current.UninstallKey != null && !string.IsNullOrWhiteSpace(current2.UninstallKey) && current.UninstallKey.EndsWith(current2.UninstallKey))
                                 || (current.ApplicationName == current2.Name))
                             {

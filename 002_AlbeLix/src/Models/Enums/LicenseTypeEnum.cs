@@ -29,6 +29,10 @@ namespace AlbeLix.Models.Enums {
         /// </summary>
         LITEPLUS = 320,
         /// <summary>
+        /// 330
+        /// </summary>
+        WindowsLoadSuite = 330,
+        /// <summary>
         /// 400
         /// </summary>
         FULL = 400,

@@ -1,5 +1,5 @@
 using System;
-using AlbeLix.Tools.Application.Static;
+using static AlbeLix.Tools.Application.Static;
 
 namespace UpdateYeti.Model.CachedUpdates
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using AlbeLix.Tools.Application.Static;
+using static AlbeLix.Tools.Application.Static;
 
 namespace UpdateYeti.Model.CachedUpdates
 {

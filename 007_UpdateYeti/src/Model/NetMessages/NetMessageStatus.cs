@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using AlbeLix.Tools.Application.Static;
+using static AlbeLix.Tools.Application.Static;
 using UpdateYeti.Model.Delegates;
 
 namespace UpdateYeti.Model.NetMessages

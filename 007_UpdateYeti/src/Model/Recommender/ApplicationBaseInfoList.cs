@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AlbeLix.Tools.Application;
-using AlbeLix.Tools.Application.Static;
+using static AlbeLix.Tools.Application.Static;
 using AlbeLix.Tools.Debug;
 using Newtonsoft.Json;
 using UpdateYeti.Model.Software;

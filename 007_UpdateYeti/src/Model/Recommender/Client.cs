@@ -6,7 +6,7 @@ using System.Windows;
 using System.Windows.Controls.Primitives;
 using GarmeTo;
 using AlbeLix.Tools.Application;
-using AlbeLix.Tools.Application.Static;
+using static AlbeLix.Tools.Application.Static;
 using PritaNix.NotifyIcon;
 using Hardcodet.Wpf.TaskbarNotification;
 using Newtonsoft.Json;

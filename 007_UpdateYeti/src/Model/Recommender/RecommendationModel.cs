@@ -7,10 +7,11 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
 using AlbeLix.Models.Bases;
-using AlbeLix.Tools.Application.Static;
+using static AlbeLix.Tools.Application.Static;
 using Newtonsoft.Json;
 using UpdateYeti.Controls.Recommender;
 using UpdateYeti.Model.Recommender.JsonObjects;
+using PritaNix.Commands;
 using UpdateYeti.Utils;
 
 namespace UpdateYeti.Model.Recommender
@@ -33,9 +34,9 @@ namespace UpdateYeti.Model.Recommender
 
         public RecommendationModel()
         {
-            UpdateRecommendationsList = new RelayCommand(DownloadRecommendationsMethod);
-            UpdateProgramsList = new RelayCommand(DownloadTopPrograms);
-            UploadRecommendationsList = new RelayCommand(UploadRecommendations);
+            UpdateRecommendationsList = new DelegateCommand(DownloadRecommendationsMethod);
+            UpdateProgramsList = new DelegateCommand(DownloadTopPrograms);
+            UploadRecommendationsList = new DelegateCommand(UploadRecommendations);
         }
 
         public static ObservableCollection<Recommendation> RecommendationSearchCollection

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Xml.Linq;
 using GarmeTo;
-using AlbeLix.Tools.Application.Static;
+using static AlbeLix.Tools.Application.Static;
 using PelbeLio.ApiDefaults;
 using Newtonsoft.Json;
 using UpdateYeti.Api;

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Input;
 using AlbeLix.Models.Bases;
 using Hardcodet.Wpf.TaskbarNotification;
+using PritaNix.Commands;
 using UpdateYeti.Utils;
 
 namespace UpdateYeti.Model.Recommender
@@ -80,10 +81,10 @@ namespace UpdateYeti.Model.Recommender
 
         private void InitCommands()
         {
-            CloseMainWindowCommand = new RelayCommand(CloseApplication);
-            SettingsCommand = new RelayCommand(ShowSettings);
-            MinimizeMainWindowCommand = new RelayCommand(MinimizeMainWindow);
-            RefreshCommand = new RelayCommand(UpdateMainModel);
+            CloseMainWindowCommand = new DelegateCommand(CloseApplication);
+            SettingsCommand = new DelegateCommand(ShowSettings);
+            MinimizeMainWindowCommand = new DelegateCommand(MinimizeMainWindow);
+            RefreshCommand = new DelegateCommand(UpdateMainModel);
         }
 
         /// <summary>

@@ -1,7 +1,7 @@
 namespace UpdateYeti.Model.Software
 {
     using GarmeTo.Interfaces;
-    using AlbeLix.Tools.Application.Static;
+    using static AlbeLix.Tools.Application.Static;
     using System;
     using System.IO;
 

@@ -24,7 +24,7 @@ using AlbeLix.Tools.Application;
 
 namespace UpdateYeti.Model.Software
 {
-    public class AppInfoViewModel : AppInfo, INotifyPropertyChanged
+    public partial class AppInfoViewModel : AppInfo, INotifyPropertyChanged
     {
 
         #region PropertyChanged
@@ -448,7 +448,7 @@ namespace UpdateYeti.Model.Software
                         Uri uri = new Uri(LinkedServerInfo.Url);
 
                         InternetTools.OpenURL(LinkedServerInfo.Url + Properties.Settings.Default.TrackingLink + C.FirstInstallDateTimeFormatted);
-                        ApiDefaults.Model.Analytics.Increment("DownloadButtonClick", 1);
+                        PelbeLio.ApiDefaults.Model.Analytics.Increment("DownloadButtonClick", 1);
                     }
                     catch (Exception ex)
                     {

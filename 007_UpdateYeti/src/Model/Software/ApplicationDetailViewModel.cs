@@ -17,7 +17,7 @@ namespace UpdateYeti.Model.Software
     /// from AppInfoViewModel or the persistent store, so setters also raise change notifications
     /// for the properties that depend on them.
     /// </summary>
-    public class ApplicationDetailViewModel : ViewModelBase
+    public partial class ApplicationDetailViewModel : ViewModelBase
     {
         private bool _voted;
         /// <summary>

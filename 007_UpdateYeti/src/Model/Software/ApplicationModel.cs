@@ -128,7 +128,7 @@ namespace UpdateYeti.Model.Software
                 {
                     if (!string.IsNullOrWhiteSpace(DisplayIconPath))
                     {
-                        ImageSource temp = MethodLib.PathOfExeToImageSource(DisplayIconPath);
+                        ImageSource temp = C.PathOfExeToImageSource(DisplayIconPath);
                         if (temp != null) _icon = temp;
                     }
                 }
@@ -184,7 +184,7 @@ namespace UpdateYeti.Model.Software
                 // checks are enabled. It is worked out at assignment, so a later change of level
                 // does not clear it.
                 bool newValue = (_applicationSecurityLevel == ApplicationSecurityLevel.SendAndUpdate) && value &&
-                                MethodLib.CheckForMinorUpdates;
+                                C.CheckForMinorUpdates;
                 // EntryChanged is raised only when the stored flag actually changes.
                 if (newValue != _minorUpdateAvailable)
                 {
@@ -202,7 +202,7 @@ namespace UpdateYeti.Model.Software
             {
                 // Same rule as MinorUpdateAvailable, gated by the major-update setting.
                 bool newValue = (_applicationSecurityLevel == ApplicationSecurityLevel.SendAndUpdate) && value &&
-                                MethodLib.CheckForMajorUpdates;
+                                C.CheckForMajorUpdates;
                 if (newValue != _majorUpdateAvailable)
                 {
                     _majorUpdateAvailable = newValue;

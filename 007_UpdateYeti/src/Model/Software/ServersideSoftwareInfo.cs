@@ -5,32 +5,6 @@ using Newtonsoft.Json;
 
 namespace UpdateYeti.Model.Software
 {
-    /// <summary>
-    /// Holds the "$id" member of the nested server id object.
-    /// </summary>
-    public class MongoId
-	{
-		[JsonProperty("$id")]
-		public string Id { get; set; }
-	}
-
-	public class Author
-	{
-		[JsonProperty("name")]
-		public string Name { get; set; }
-		[JsonProperty("url")]
-		public string Url { get; set; }
-	}
-
-	public class Icon
-	{
-		[JsonProperty("url")]
-		public string Url { get; set; }
-		[JsonProperty("type")]
-		public string Type { get; set; }//e.g. favicon, icon, vector
-	}
-
-
     public class ServersideSoftwareInfo
     {
         /// <summary>

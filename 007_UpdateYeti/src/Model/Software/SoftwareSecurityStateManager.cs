@@ -1,4 +1,4 @@
-using AlbeLix.Tools.Application.Static;
+using static AlbeLix.Tools.Application.Static;
 using System;
 using System.Text;
 using UpdateYeti.Model.Delegates;

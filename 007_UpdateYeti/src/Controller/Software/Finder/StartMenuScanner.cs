@@ -4,7 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Text.RegularExpressions;
 using IWshRuntimeLibrary;
-using Logger = AlbeLix.Tools.Application.Static.Logger;
+using static AlbeLix.Tools.Application.Static;
 using UpdateYeti.Controller.Software.Finder.lnk;
 using UpdateYeti.Model;
 using UpdateYeti.Model.Software;
