@@ -164,7 +164,7 @@ namespace GarmeTo
         public bool BreakOtherActionsOnHardUpdate { get; set; }
 
         /// <summary>
-        /// The application url to call the api.php script. Default is GarmeToConstants.GarmeToUrl + ApplicationName (lower case) + "/api.php"
+        /// The application url to call the api.php script. Default is the GarmeToUrl setting (else GarmeToConstants.GarmeToUrl) + ApplicationName (lower case) + "/api.php"
         /// Don't forget to add a secure port like 11443 or make it https!!!
         /// If you want to use a test-server please add your port in ApiUrl.
         /// </summary>
@@ -176,7 +176,7 @@ namespace GarmeTo
                 // default back on the next read.
                 if (_apiUrl == null)
                 {
-                    _apiUrl = GarmeToConstants.GarmeToUrl + ApplicationName.ToLower() + "/api.php";
+                    _apiUrl = (AlbeLix.Properties.Settings.Default.GarmeToUrl ?? GarmeToConstants.GarmeToUrl) + ApplicationName.ToLower() + "/api.php";
                 }
                 return _apiUrl;
             }
