@@ -24,6 +24,9 @@ namespace UpdateYeti.Tests
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Root, "roaming"));
             Settings.Default.AppName = "UpdateYetiTest";
             Settings.Default.Version = "1.0.0";
+            // Nothing listens on the discard port: no test reaches an outside server by accident.
+            Settings.Default.GarmeToUrl = "http://127.0.0.1:9/api/";
+            Settings.Default.BugReportUrl = "http://127.0.0.1:9/bugreporter/reportJson";
             Static.Logger = new ConsoleLog();
         }
 
