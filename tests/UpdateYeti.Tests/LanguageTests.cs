@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using AlbeLix.Interfaces;
+using AlbeLix.Tools.Application;
 using AlbeLix.Tools.Language;
+using PritaNix;
 using Xunit;
 
 namespace UpdateYeti.Tests
@@ -39,6 +41,28 @@ namespace UpdateYeti.Tests
 
             manager.DeleteDownloadedLangFiles();
             Assert.Equal(new[] { "info.plist.zip" }, Directory.GetFiles(folder).Select(Path.GetFileName));
+        }
+
+        [Fact]
+        public void PritaNixTextsComeFromTheCurrentLanguageElseFromTheGermanOrDefaultText()
+        {
+            var folder = TestEnvironment.NewFolder();
+            var german = new LanguageInfo { Name = "Deutsch", Version = 1, LanguageCultureName = "de-DE" };
+            german.Entries["AbCore.PritaNix.Yes"] = "Jawohl";
+            var english = new LanguageInfo { Name = "English", Version = 1, LanguageCultureName = "en-GB" };
+            english.Entries["AbCore.PritaNix.Yes"] = "Yep";
+            AbFlexTrans.WriteToFile(german, Path.Combine(folder, "de.lang"));
+            AbFlexTrans.WriteToFile(english, Path.Combine(folder, "en.uk.lang"));
+            var manager = new AbFlexTrans(folder);
+            Static.LanguageManager = manager;
+            manager.CurrentLanguage = manager.GetLanguage("Deutsch");
+            LanguageStrings.Instance = null;
+
+            Assert.Equal(new[] { "Jawohl", "Nein" }, new[] { LanguageStrings.Instance.Yes, LanguageStrings.Instance.No });
+
+            // The texts are rebuilt when the language changes.
+            manager.CurrentLanguage = manager.GetLanguage("English");
+            Assert.Equal(new[] { "Yep", "No" }, new[] { LanguageStrings.Instance.Yes, LanguageStrings.Instance.No });
         }
     }
 }

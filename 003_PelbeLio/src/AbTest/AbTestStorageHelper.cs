@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using AlbeLix.Tools.Application.Static;
+using static AlbeLix.Tools.Application.Static;
 using PelbeLio.AbTest.Model;
 using Newtonsoft.Json;
 

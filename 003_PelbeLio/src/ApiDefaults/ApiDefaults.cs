@@ -3,7 +3,7 @@ using System.Collections.Specialized;
 using GarmeTo;
 using AlbeLix.Tools;
 using AlbeLix.Tools.Application;
-using AlbeLix.Tools.Application.Static;
+using static AlbeLix.Tools.Application.Static;
 using PelbeLio.ApiDefaults.ApiHandlers;
 using PelbeLio.ApiDefaults.Model;
 using Newtonsoft.Json;

@@ -1,7 +1,7 @@
 using System;
 using System.Xml.Linq;
 using GarmeTo;
-using AlbeLix.Tools.Application.Static;
+using static AlbeLix.Tools.Application.Static;
 using PelbeLio.ApiDefaults.Model;
 
 namespace PelbeLio.ApiDefaults.ApiHandlers

@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.IO;
 using System.Xml.Linq;
 using AlbeLix.Tools.Application;
-using AlbeLix.Tools.Application.Static;
+using static AlbeLix.Tools.Application.Static;
 using AlbeLix.Tools.Internet;
 
 namespace PelbeLio.ApiDefaults.ApiHandlers

@@ -5,7 +5,7 @@ using System.Text;
 using System.Xml.Linq;
 using AlbeLix.Models;
 using AlbeLix.Tools.Application;
-using AlbeLix.Tools.Application.Static;
+using static AlbeLix.Tools.Application.Static;
 using AlbeLix.Tools.Internet;
 using AlbeLix.Tools.Language;
 using PritaNix;

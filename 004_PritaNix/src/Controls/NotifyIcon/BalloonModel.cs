@@ -4,7 +4,7 @@ using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using AlbeLix.Models.Bases;
 using AlbeLix.Properties;
-using AlbeLix.Tools.Application.Static;
+using static AlbeLix.Tools.Application.Static;
 using PritaNix.Commands;
 
 namespace PritaNix.Controls.NotifyIcon

@@ -149,7 +149,7 @@ namespace PritaNix.Controls.NotifyIcon
 					// Stored on the report object itself, so a retry sends the same comment again.
 					report.ExceptionInfo.UserComment = CommentText;
 				}
-				if(AlbeLix.Tools.Application.Static.BugReporter.SubmitReport(report, ref serverError))
+				if(AlbeLix.Tools.Application.Static.BugReporter.SubmitReport(report, out serverError))
 				{
 					var popup = new BugPopup();
 					// Thank-you balloon with its own model for the same report. Its exception

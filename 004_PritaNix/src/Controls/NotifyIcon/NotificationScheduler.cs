@@ -9,7 +9,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using XDMessaging;
-using XDMessaging.Entities.Listeners;
 using System.Threading;
 using System.Windows.Media.Effects;
 
@@ -408,10 +407,9 @@ namespace PritaNix.Controls.NotifyIcon
 
         #endregion
 
-        public void CloseBalloon() {			
+        public override void CloseBalloon() {			
             // Clearing the current tuple lets a later balloon with the same key be queued again.
-            // This method hides the base method rather than overriding it, so only calls made
-            // through a NotificationScheduler reference reach it.
+            // An override, so popups closing through TaskbarIcon.GetParentTaskbarIcon reach it too.
             this.actualTupleShown = null;
             base.CloseBalloon();
         }

@@ -1,0 +1,38 @@
+// Stand-in for Hardcodet.Wpf.TaskbarNotification (not served by the package registry): a thin
+// TaskbarIcon under the Hardcodet name that hands on to H.NotifyIcon.Wpf's TaskbarIcon.
+using System.Windows;
+
+namespace Hardcodet.Wpf.TaskbarNotification
+{
+    /// <summary>
+    /// H.NotifyIcon's TaskbarIcon with the Hardcodet members it lacks or keeps private.
+    /// </summary>
+    public class TaskbarIcon : H.NotifyIcon.TaskbarIcon
+    {
+        /// <summary>
+        /// True while the tray popup, the context menu or a custom balloon is open.
+        /// </summary>
+        public bool IsPopupOpen
+        {
+            get
+            {
+                return (TrayPopupResolved != null && TrayPopupResolved.IsOpen)
+                       || (ContextMenu != null && ContextMenu.IsOpen)
+                       || (CustomBalloon != null && CustomBalloon.IsOpen);
+            }
+        }
+
+        /// <summary>
+        /// Virtual, so that a balloon closing itself through its parent icon reaches a subclass.
+        /// </summary>
+        public new virtual void CloseBalloon()
+        {
+            base.CloseBalloon();
+        }
+
+        public static new TaskbarIcon GetParentTaskbarIcon(DependencyObject element)
+        {
+            return H.NotifyIcon.TaskbarIcon.GetParentTaskbarIcon(element) as TaskbarIcon;
+        }
+    }
+}
