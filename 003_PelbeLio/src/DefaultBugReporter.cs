@@ -142,7 +142,7 @@ namespace PelbeLio
             {
                 // Posted as form fields "message" (the JSON) and "ReportVersion" = "2". The reply
                 // is decoded as ASCII.
-                var bug_url = @"https://api.vendor.example/bugreporter/reportJson";
+                var bug_url = AlbeLix.Properties.Settings.Default.BugReportUrl ?? @"https://api.vendor.example/bugreporter/reportJson";
 
                 var p = new NameValueCollection();
                 p.Add("message", bugReport);

@@ -48,6 +48,7 @@ namespace ApiServer
                 (new Regex(@"^/api/[^/]+/api\.php$"), (m, fields) => Xml(GarmeToCommands(fields))),
                 (new Regex(@"^/files/info\.plist\.zip$"), (m, fields) => Zipped("info.plist", Path.Combine(DataFolder, "info.plist"))),
                 (new Regex(@"^/files/lang/([\w.-]+)$"), (m, fields) => LangFile(m.Groups[1].Value)),
+                (new Regex(@"^/bugreporter/reportJson$"), (m, fields) => Text(BugReport(fields) ? "true" : "false")),
             };
         }
 
@@ -61,6 +62,11 @@ namespace ApiServer
         public string BaseUrl { get; private set; }
 
         public List<Received> Requests { get; } = new List<Received>();
+
+        /// <summary>
+        /// The well-formed bug reports received, as their JSON text.
+        /// </summary>
+        public List<string> BugReports { get; } = new List<string>();
 
         public void Start(int port, string dataFolder = null)
         {
@@ -213,6 +219,36 @@ namespace ApiServer
             if (!File.Exists(path))
                 return Enumerable.Empty<XElement>();
             return XElement.Parse(File.ReadAllText(path).Replace("{server}", BaseUrl)).Elements();
+        }
+
+        /// <summary>
+        /// Keeps a report whose "message" is a bug report in version 2 with an exception part.
+        /// </summary>
+        private bool BugReport(NameValueCollection fields)
+        {
+            try
+            {
+                using (var report = JsonDocument.Parse(fields["message"] ?? string.Empty))
+                {
+                    var root = report.RootElement;
+                    JsonElement exception, version;
+                    if (fields["ReportVersion"] != "2" || !root.TryGetProperty("ReportVersion", out version) || version.GetInt32() != 2 ||
+                        !root.TryGetProperty("ExceptionInfo", out exception) || exception.ValueKind != JsonValueKind.Object)
+                        return false;
+                }
+            }
+            catch (JsonException)
+            {
+                return false;
+            }
+            lock (BugReports)
+                BugReports.Add(fields["message"]);
+            return true;
+        }
+
+        private static Reply Text(string text)
+        {
+            return new Reply { ContentType = "text/plain; charset=us-ascii", Body = Encoding.ASCII.GetBytes(text) };
         }
 
         private Reply LangFile(string name)

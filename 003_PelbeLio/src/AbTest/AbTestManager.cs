@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using PelbeLio.AbTest.Model;
-using AlbeLix.Serialization;
 using AlbeLix.Tools.Application;
-using AlbeLix.Tools.Web;
 
 namespace PelbeLio.AbTest
 {
@@ -154,8 +152,7 @@ namespace PelbeLio.AbTest
 		/// <param name="overwrite"></param>
 		public void AddTest(AbTest.Model.AbTest abTest, bool overwrite = false)
 		{
-			// The overwrite argument is not passed on; the store call always uses false.
-			AbTestStorageHelper.StoreTest(abTest, false);
+			AbTestStorageHelper.StoreTest(abTest, overwrite);
 		}
 
 		public bool LoadTest(string abTestKey)

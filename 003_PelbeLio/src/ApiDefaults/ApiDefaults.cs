@@ -155,6 +155,9 @@ namespace PelbeLio.ApiDefaults
              resp.DownloadInfoFileFromCommandReceived +=
                  new GarmeToResponseExecution.CommandReceivedEventHandler(
                      new DefaultApiInfoFileUpdater().HandleDownloadInfoFileFrom);
+             resp.LangDownloadFromCommandReceived +=
+                 new GarmeToResponseExecution.CommandReceivedEventHandler(
+                     new DefaultApiLangDownloadHandler().HandleLangDownloadFrom);
              resp.UnknownCommandReceived +=
                  new GarmeToResponseExecution.CommandReceivedEventHandler(
                      new DefaultApiUnhandledElementHandler().UnhandledElement);

@@ -13,16 +13,16 @@ namespace PelbeLio.Factories
     public class Defaults
     {
         /// <summary>
-        /// Both variants use the registry manager under the app name. Only portable builds pass the
-        /// application directory.
+        /// The registry manager under the app name; a portable copy keeps its settings file in the
+        /// application directory instead.
         /// </summary>
         public static IKeyValueStore DefaultKeyValueStore() 
         {
             if(ApplicationTools.IsPortable) 
             {
-                return new SettingsKeeper(ManagerType.Registry, Settings.Default.AppName, ApplicationTools.GetAppDirectory());
+                return new SettingsKeeper(ManagerType.MANAGER_TYPE_INI, Settings.Default.AppName, ApplicationTools.GetAppDirectory());
             }
-            return new SettingsKeeper(ManagerType.Registry, Settings.Default.AppName, true);
+            return new SettingsKeeper(ManagerType.MANAGER_TYPE_REGISTRY, Settings.Default.AppName, true);
         }
 
         public static ILanguageManager DefaultLanguageManager()

@@ -57,7 +57,7 @@ namespace PelbeLio.AbTest.Model
             {
                 mActiveScenario = value;
                 IsActive = mActiveScenario != null;
-                AbTestManager.Instance.IncrementScenarioEntered();
+                if (IsActive) AbTestManager.Instance.IncrementScenarioEntered();
             }
         }
 
@@ -190,6 +190,7 @@ namespace PelbeLio.AbTest.Model
         /// <param name="key">Key of the Scenario to leave.</param>
         public void LeaveScenario(string key)
         {
+            AbTestManager.Instance.IncrementScenarioExited();
             ActiveScenario = null;
         }
 

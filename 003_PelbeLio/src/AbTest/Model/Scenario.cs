@@ -101,7 +101,7 @@ namespace PelbeLio.AbTest.Model
                 return -1;
             }
 
-            var other = (AbTest) obj;
+            var other = (Scenario) obj;
 
             if (Key == other.Key)
             {

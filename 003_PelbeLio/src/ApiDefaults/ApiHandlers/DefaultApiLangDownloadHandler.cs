@@ -57,7 +57,7 @@ namespace PelbeLio.ApiDefaults.ApiHandlers
                   AbFlexTrans.WriteToFile(lang, lang.FilePath);
                   NewFilesWereLoadedToTheFollowingPaths.Add(lang.FilePath);
                   Static.LanguageManager = 
-                      new AbFlexTrans(ApplicationTools.GetLocalAppDataPath());
+                      new AbFlexTrans(ApplicationTools.GetLocalAppDataLangPath());
 
                   CheckIfLanguageFilesWereUpdated();
                 }

@@ -6,8 +6,6 @@ using AlbeLix.Interfaces;
 using AlbeLix.Models.BugReports;
 using AlbeLix.Tools;
 using AlbeLix.Tools.Application;
-using AlbeLix.Tools.Io;
-using AlbeLix.Tools.Web;
 using AlbeLix.Tools.Windows;
 
 using Newtonsoft.Json;
