@@ -11,6 +11,7 @@ namespace UpdateYeti.Tests
     /// The balloon rules that run without WPF. NotificationScheduler is a WPF element, so its
     /// dropping of balloons with an ignored key (Balloon) cannot run here.
     /// </summary>
+    [Collection("AlbeLix settings")]
     public class BalloonRulesTests
     {
         public BalloonRulesTests()

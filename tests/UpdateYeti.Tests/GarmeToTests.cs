@@ -25,7 +25,7 @@ namespace UpdateYeti.Tests
                 Static.PersistentStore = new SettingsKeeper(ManagerType.MANAGER_TYPE_XML, "GarmeToTests");
         }
 
-        private static int FreePort()
+        internal static int FreePort()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();

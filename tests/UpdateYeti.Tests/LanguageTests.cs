@@ -10,6 +10,7 @@ using Xunit;
 
 namespace UpdateYeti.Tests
 {
+    [Collection("AlbeLix settings")]
     public class LanguageTests
     {
         [Fact]

@@ -1,15 +1,17 @@
 using System;
 using System.IO;
-using System.Collections.Generic;
-using AlbeLix.Interfaces;
 using AlbeLix.Properties;
 using AlbeLix.Tools.Application;
+using PelbeLio.Factories;
+using ZenviRio;
+using ZenviRio.Managers;
 
 namespace UpdateYeti.Tests
 {
     /// <summary>
     /// Gives each test run its own home folder, so the stores and files the code writes under the
-    /// user's (local) app data land in a temporary folder.
+    /// user's (local) app data land in a temporary folder, and starts the Static services as the
+    /// program does.
     /// </summary>
     public static class TestEnvironment
     {
@@ -27,7 +29,9 @@ namespace UpdateYeti.Tests
             // Nothing listens on the discard port: no test reaches an outside server by accident.
             Settings.Default.GarmeToUrl = "http://127.0.0.1:9/api/";
             Settings.Default.BugReportUrl = "http://127.0.0.1:9/bugreporter/reportJson";
-            Static.Logger = new ConsoleLog();
+            // The registry store needs Windows: an XML store is set first, which Defaults keeps.
+            Static.PersistentStore = new SettingsKeeper(ManagerType.MANAGER_TYPE_XML, "UpdateYetiTests");
+            Defaults.DefaultStaticInitialization();
         }
 
         public static string NewFolder()
@@ -36,16 +40,5 @@ namespace UpdateYeti.Tests
             Directory.CreateDirectory(folder);
             return folder;
         }
-    }
-
-    /// <summary>
-    /// Until PelbeLio's DefaultLogger is in the build, the store's error paths log here.
-    /// </summary>
-    internal class ConsoleLog : ILog
-    {
-        public Queue<string> LogHistory { get; set; } = new Queue<string>();
-        public void Log(string str) { LogHistory.Enqueue(str); }
-        public void LogFormat(string format, params string[] parameters) { Log(string.Format(format, parameters)); }
-        public void Log(Exception ex) { Log(ex.ToString()); }
     }
 }
