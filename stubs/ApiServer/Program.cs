@@ -5,7 +5,7 @@ using System.Threading;
 namespace ApiServer
 {
     /// <summary>
-    /// Runs the stand-in: dotnet run --project stubs/ApiServer -- --port 8080 [--data folder]
+    /// Runs the stand-in: dotnet run --project stubs/ApiServer -- --port 8080 [--data folder] [--maintenance]
     /// </summary>
     public static class Program
     {
@@ -13,17 +13,20 @@ namespace ApiServer
         {
             var port = 8080;
             string data = null;
-            for (var i = 0; i + 1 < args.Length; i += 2)
+            var maintenance = false;
+            for (var i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--port")
-                    port = int.Parse(args[i + 1]);
+                    port = int.Parse(args[++i]);
                 else if (args[i] == "--data")
-                    data = args[i + 1];
+                    data = args[++i];
+                else if (args[i] == "--maintenance")
+                    maintenance = true;
             }
 
             var stopped = new ManualResetEvent(false);
             Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stopped.Set(); };
-            using (var standIn = new StandIn())
+            using (var standIn = new StandIn { MaintenanceMode = maintenance })
             {
                 standIn.Start(port, data);
                 Console.WriteLine("API server stand-in on " + standIn.BaseUrl + "/ with data from " + standIn.DataFolder + "; Ctrl+C stops it.");

@@ -19,7 +19,7 @@ namespace ApiServer
     /// Answers the GarmeTo client on http://127.0.0.1:port/ from the files in its data folder, and
     /// keeps every request it is sent.
     /// </summary>
-    public class StandIn : IDisposable
+    public partial class StandIn : IDisposable
     {
         /// <summary>
         /// One request as received: method, path and the query and form fields merged.
@@ -45,7 +45,9 @@ namespace ApiServer
             // Path pattern and handler; a handler returning null answers 404. New routes go here.
             routes = new List<(Regex, Func<Match, NameValueCollection, Reply>)>
             {
-                (new Regex(@"^/api/[^/]+/api\.php$"), (m, fields) => Xml(GarmeToCommands(fields))),
+                (new Regex(@"^/api/([^/]+)/api\.php$"), (m, fields) => Api(m.Groups[1].Value, fields)),
+                (new Regex(@"^/api/partner/index\.html$"), (m, fields) => DataText("partner.html", "text/html; charset=utf-8")),
+                (new Regex(@"^/([\w.-]+\.png)$"), (m, fields) => Image(m.Groups[1].Value)),
                 (new Regex(@"^/files/info\.plist\.zip$"), (m, fields) => Zipped("info.plist", Path.Combine(DataFolder, "info.plist"))),
                 (new Regex(@"^/files/lang/([\w.-]+)$"), (m, fields) => LangFile(m.Groups[1].Value)),
                 (new Regex(@"^/bugreporter/reportJson$"), (m, fields) => Text(BugReport(fields) ? "true" : "false")),
@@ -72,6 +74,7 @@ namespace ApiServer
         {
             DataFolder = dataFolder ?? DefaultDataFolder;
             BaseUrl = "http://127.0.0.1:" + port;
+            LoadHeldData();
             listener = new HttpListener();
             listener.Prefixes.Add(BaseUrl + "/");
             listener.Start();
@@ -255,6 +258,18 @@ namespace ApiServer
         {
             var path = Path.Combine(DataFolder, "lang", name);
             return File.Exists(path) ? new Reply { ContentType = "text/plain; charset=utf-8", Body = File.ReadAllBytes(path) } : null;
+        }
+
+        private Reply DataText(string fileName, string contentType)
+        {
+            var text = File.ReadAllText(Path.Combine(DataFolder, fileName)).Replace("{server}", BaseUrl);
+            return new Reply { ContentType = contentType, Body = new UTF8Encoding(false).GetBytes(text) };
+        }
+
+        private Reply Image(string name)
+        {
+            var path = Path.Combine(DataFolder, "images", name);
+            return File.Exists(path) ? new Reply { ContentType = "image/png", Body = File.ReadAllBytes(path) } : null;
         }
 
         private static Reply Zipped(string entryName, string path)
