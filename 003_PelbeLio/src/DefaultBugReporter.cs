@@ -237,7 +237,7 @@ namespace PelbeLio
             }
             _lastException = report.ExceptionInfo;
 
-            if (report.GetType() == typeof(WebException))
+            if (report.ExceptionInfo.ExceptionType == typeof(WebException).FullName)
             {
                 var balloon = new NetworkIssuePopup();
                 var model = new BalloonModel();

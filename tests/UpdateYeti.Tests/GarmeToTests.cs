@@ -21,8 +21,6 @@ namespace UpdateYeti.Tests
         public GarmeToTests()
         {
             TestEnvironment.NewFolder();
-            if (Static.PersistentStore == null)
-                Static.PersistentStore = new SettingsKeeper(ManagerType.MANAGER_TYPE_XML, "GarmeToTests");
         }
 
         internal static int FreePort()

@@ -93,6 +93,12 @@ namespace PelbeLio.ApiDefaults.ApiHandlers
         /// </summary>
         private void CheckIfLanguageFilesWereUpdated()
         {
+            // API answers are handled on pool threads; the balloon is built on the UI thread.
+            if (!System.Windows.Application.Current.Dispatcher.CheckAccess())
+            {
+                System.Windows.Application.Current.Dispatcher.BeginInvoke(new System.Threading.ThreadStart(CheckIfLanguageFilesWereUpdated));
+                return;
+            }
             if (NewFilesWereLoadedToTheFollowingPaths.Count > 0)
             {
                 DefaultNotificationPopup notificationPopup = new DefaultNotificationPopup();
