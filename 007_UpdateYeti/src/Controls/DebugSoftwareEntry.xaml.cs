@@ -9,7 +9,6 @@ using UpdateYeti.Forms;
 using UpdateYeti.Model;
 using UpdateYeti.Model.Software;
 using UpdateYeti.Api;
-using UpdateYeti.CustomEventArgs;
 using GarmeTo;
 using System.Threading;
 using UpdateYeti.Utils;

@@ -4,19 +4,13 @@ using UpdateYeti.Utils;
 using System.Windows;
 using PritaNix.Controls.NotifyIcon;
 using System.Windows.Controls.Primitives;
-using PritaNix.Layout;
-using UpdateYeti.Models;
 using AlbeLix.Models;
-using YetiCommons;
 using System.Threading;
-using AlbeLix.Tools.Network;
 using System.Windows.Controls;
 using AlbeLix.Models.Bases;
 using UpdateYeti.Controls.MainControls;
-using AlbeLix.Tools.Cryptographic;
 using AlbeLix.Tools.Collections;
 using AlbeLix.Tools.Application;
-using PritaNix.Controls.TabbedMessageBox;
 using System.Windows.Media;
 
 

@@ -1,4 +1,3 @@
-using PritaNix.Config;
 using Newtonsoft.Json;
 using System;
 using System.ComponentModel;
@@ -6,9 +5,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using UpdateYeti.Api;
-using UpdateYeti.CustomEventArgs;
 using UpdateYeti.Model;
-using UpdateYeti.Model.ProductSearch;
 using UpdateYeti.Model.Software;
 using Application = System.Windows.Application;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using static AlbeLix.Tools.Application.Static;
-using ZenviRio.Model;
 using Microsoft.Win32;
 using UpdateYeti.Controller.Net.Transfer;
 using UpdateYeti.Model.CachedUpdates;

@@ -2,8 +2,6 @@ using AlbeLix.Models;
 using AlbeLix.Models.Enums;
 using AlbeLix.Properties;
 using AlbeLix.Tools.Application;
-using AlbeLix.Tools.Common;
-using AlbeLix.Tools.Network;
 using PelbeLio.Factories;
 using System;
 using System.Collections.Generic;

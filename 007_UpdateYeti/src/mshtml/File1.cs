@@ -4,6 +4,17 @@ namespace mshtml
     using System.Runtime.CompilerServices;
     using System.Runtime.InteropServices;
 
+    // IHTMLDocument
+    [TypeIdentifier, Guid("626FC520-A41E-11CF-A731-00A0C9082637"), ComImport]
+    public interface IHTMLDocument
+    {
+        object Script {
+            [return: MarshalAs(UnmanagedType.IDispatch)]
+            [DispId(1001)]
+            get;
+        }
+    }
+
     // IHTMLDocument2
     [TypeIdentifier, Guid("332C4425-26CB-11D0-B483-00C04FD90119"), ComImport]
     public interface IHTMLDocument2 : IHTMLDocument

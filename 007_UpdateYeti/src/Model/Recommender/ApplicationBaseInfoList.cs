@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using AlbeLix.Tools.Application;
 using static AlbeLix.Tools.Application.Static;
-using AlbeLix.Tools.Debug;
 using Newtonsoft.Json;
 using UpdateYeti.Model.Software;
 

@@ -13,7 +13,6 @@ using Newtonsoft.Json;
 using UpdateYeti.Controls.Recommender;
 using UpdateYeti.Model.Comparing;
 using UpdateYeti.Model.Recommender.JsonObjects;
-using UpdateYeti.Model.Settings;
 using UpdateYeti.Model.Software;
 
 namespace UpdateYeti.Model.Recommender

@@ -1,6 +1,5 @@
 namespace UpdateYeti.Model.Software
 {
-    using GarmeTo.Interfaces;
     using static AlbeLix.Tools.Application.Static;
     using System;
     using System.IO;

@@ -4,8 +4,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Security.Principal;
 using UpdateYeti.Model.Comparing;
-using UpdateYeti.Update;
-using UpdateYeti.ViewModel;
 using System.IO;
 using Environment = System.Environment;
 using AlbeLix.Tools.Internet;

@@ -5,8 +5,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using AlbeLix.Tools;
 using AlbeLix.Tools.ProcessTools;
-using AlbeLix.Tools.SettingsTools;
-using AlbeLix.Win32.Messaging;
 using UpdateYeti.Model.Delegates;
 
 namespace UpdateYeti.Model.Software

@@ -6,7 +6,6 @@ using System.ComponentModel;
 using UpdateYeti.Model;
 using UpdateYeti.Forms;
 using UpdateYeti.Api;
-using UpdateYeti.CustomEventArgs;
 using PritaNix.Controls.NotifyIcon;
 
 namespace PritaNix.NotifyIcon
