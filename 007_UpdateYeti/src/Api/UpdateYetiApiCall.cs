@@ -40,7 +40,7 @@ namespace UpdateYeti.Api
         {
             Settings = PelbeLio.ApiDefaults.ApiDefaults.DefaultSettings(false);
             AdaptSettings();
-            ResponseExecution = new UpdateYetiResponseExecution(Settings);
+            ResponseExecution = PelbeLio.ApiDefaults.ApiDefaults.DefaultResponseExecution(Settings, new UpdateYetiResponseExecution(Settings));
             Console.WriteLine(ApiHelper.GetRequestStringForTesting(Settings));
         }
 
@@ -62,7 +62,7 @@ namespace UpdateYeti.Api
         public void AdaptSettings()
         {
             var apiUrl = string.Empty;
-            apiUrl = "https://api.updateservice.example/api/updateyeti/api.php";
+            apiUrl = Properties.Settings.Default.UpdateYetiApiUrl;
             Settings.ApiUrl = apiUrl;
             Settings.data.Add("CHIP", "no");
         }

@@ -8,6 +8,7 @@ using System.Linq;
 using System.Runtime.ExceptionServices;
 using System.Text;
 using UpdateYeti.Model.Comparing;
+using UpdateYeti.Model.Recommender;
 using UpdateYeti.Utils;
 
 namespace UpdateYeti.Model.Software
@@ -550,6 +551,43 @@ namespace UpdateYeti.Model.Software
                 return _adaptationRegistry;
             }
 
+        }
+
+        /// <summary>
+        /// The recommender's program list gets the renaming AdaptRegistryValue gives installed
+        /// programs, so a recommendation's uninstall key and name meet the installed program's: the
+        /// first AdaptationRegistry entry whose name and uninstall-key clauses match gives the new
+        /// key (its bitness read from the key, as AnalyzeBitness does without an exe) and name.
+        /// </summary>
+        public static void AdaptSoftwareRecommenderValue(ApplicationBaseInfo info)
+        {
+            if (info == null || info.ApplicationUninstallKey == null) return;
+            foreach (var entry in AdaptationRegistry)
+            {
+                bool? isMatch = null;
+                foreach (var clause in entry)
+                {
+                    bool? result = null;
+                    if (clause.Key == "ApplicationName" && info.ApplicationName != null) result = DoesMatch(info.ApplicationName, clause.Value);
+                    if (clause.Key == "UninstallKey") result = DoesMatch(info.ApplicationUninstallKey, clause.Value);
+                    if (result != null) isMatch = result;
+                    if (isMatch == false) break;
+                }
+                if (isMatch != true) continue;
+
+                var magicString = "Uninstall\\";
+                var index = info.ApplicationUninstallKey.IndexOf(magicString);
+                if (index >= 0 && entry.ContainsKey("NewRegistryValue"))
+                {
+                    var is64bit = Environment.Is64BitOperatingSystem && !info.ApplicationUninstallKey.ToLowerInvariant().Contains("wow6432node");
+                    info.ApplicationUninstallKey = info.ApplicationUninstallKey.Substring(0, index + magicString.Length) + entry["NewRegistryValue"] + (is64bit ? "_x64" : "_x86");
+                }
+                if (entry.ContainsKey("ChangeApplicationName") && !string.IsNullOrWhiteSpace(entry["ChangeApplicationName"]))
+                {
+                    info.ApplicationName = entry["ChangeApplicationName"];
+                }
+                return;
+            }
         }
 
         public static ServersideSoftwareInfoViewModel AdaptServerInfos(ServersideSoftwareInfoViewModel model)
