@@ -413,6 +413,19 @@ namespace UpdateYeti
         }
 
         /// <summary>
+        /// The application's unhandled exceptions come here: each is reported unless
+        /// ShouldReturnAfterHandleBug filters it. True: it is dealt with.
+        /// </summary>
+        public static bool HandleUnhandledException(Exception exception)
+        {
+            if (!ShouldReturnAfterHandleBug(exception))
+            {
+                ReportBug(exception, SilentLoggingActivated);
+            }
+            return true;
+        }
+
+        /// <summary>
         /// Returning true means the exception is already handled or should not be reported.
         /// </summary>
         private static bool ShouldReturnAfterHandleBug(Exception exception, bool killExceptionDuplicates = true)
@@ -567,7 +580,7 @@ namespace UpdateYeti
 
         public static bool SilentLoggingActivated => UpdateableInfoProvider.Instance.GetBool("SLogging");
 
-        public static Settings S => Settings.Default;
+        public static Properties.Settings S => Properties.Settings.Default;
 
         public static NotificationScheduler N => NotificationScheduler.Instance;
 

@@ -27,10 +27,64 @@ using PritaNix.Commands;
 using PritaNix.Controls.NotifyIcon;
 using PritaNix.NotifyIcon;
 using AbStartManager;
+using AlbeLix.Tools.Internet;
+using PelbeLio.ApiDefaults.Model;
+using PritaNix;
+using System.Windows.Navigation;
 using UpdateYeti.Model;
 
 namespace UpdateYeti
 {
+    /// <summary>
+    /// The program's window: title bar, header with the commands, the screens in a FormSwitcher,
+    /// the update figures, the status line and the partner ad (read from a hidden browser).
+    /// </summary>
+    public partial class MainWindow : ShadowedWindow, INotifyPropertyChanged
+    {
+        public MainWindow()
+        {
+            Instance = this;
+            InitializeComponent();
+            m_title.MainWindow = this;
+            FormSwitcher = new FormSwitcher(m_content);
+            MainModel.Browser = m_browser;
+        }
+
+        public static MainWindow Instance { get; private set; }
+
+        public FormSwitcher FormSwitcher { get; private set; }
+
+        /// <summary>
+        /// Set when a second start woke this background run: the list is then refreshed.
+        /// </summary>
+        public bool FlagRefreshFromBackground { get; set; }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public void InvokePropertyChanged(string propertyName)
+        {
+            var handler = PropertyChanged;
+            if (handler != null) handler(this, new PropertyChangedEventArgs(propertyName));
+        }
+
+        public void FadeInWindow()
+        {
+            Activate();
+            BeginAnimation(OpacityProperty, new System.Windows.Media.Animation.DoubleAnimation(0, 1, TimeSpan.FromMilliseconds(400)));
+        }
+
+        private void Browser_LoadCompleted(object sender, NavigationEventArgs e)
+        {
+            MainModel.reloadAd.Execute(null);
+        }
+
+        private void Ad_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            Analytics.Increment(Constants.AdClick);
+            InternetTools.OpenURL(MainModel.Instance.AdHyperLink);
+        }
+    }
+
     public partial class C : ViewModelBase
     {
         public const string PrefixLink = "LINKED_LOCALLY_";

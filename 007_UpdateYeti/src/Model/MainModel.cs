@@ -13,7 +13,6 @@ using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using System.Xml.Linq;
-using AlbeLix.Defaults;
 using AlbeLix.Interfaces;
 using AlbeLix.Models.Bases;
 using AlbeLix.Tools.Application;
@@ -21,14 +20,12 @@ using static AlbeLix.Tools.Application.Static;
 using AlbeLix.Tools.Collections;
 using AlbeLix.Tools.Internet;
 using AlbeLix.Tools.ProcessTools;
-using AlbeLix.Tools.Statistics;
 using PelbeLio.ApiDefaults.Model;
 using PritaNix.Commands;
 using PritaNix.Controls;
 using PritaNix.Controls.NotifyIcon;
 using PritaNix.Converters;
 using PritaNix.NotifyIcon;
-using PritaNix.Utils;
 using Hardcodet.Wpf.TaskbarNotification;
 using UpdateYeti.Api;
 using UpdateYeti.Controller.Software;
@@ -1380,9 +1377,9 @@ namespace UpdateYeti.Model
 
         public MainModel()
         {
-
-
-
+            // Set first: the scan's handlers on pool threads read Instance, which would otherwise
+            // build and scan a second model.
+            Instance = this;
 
             try
             {
@@ -1429,7 +1426,6 @@ namespace UpdateYeti.Model
                                                           {
                                                               InvokePropertyChanged("PlottingInfos");
                                                           };
-            Instance = this;
         }
 
         private string _adLink = "";
@@ -1519,7 +1515,7 @@ namespace UpdateYeti.Model
             {
                 // A new GUID on each load gives a distinct URL, so the page is fetched again
                 // rather than served from cache.
-                Browser.Navigate(new Uri("http://ads.updater.example/api/partner/index.html?refreshToken=" + Guid.NewGuid()));
+                Browser.Navigate(new Uri(Settings.Default.AdUrl + "?refreshToken=" + Guid.NewGuid()));
             }
         });
 
