@@ -17,7 +17,7 @@ namespace UpdateYeti
     /// <summary>
     /// The start: one instance, the services, the command line, the trial, the tray and the main
     /// window with its first screen. With -m it runs in the background: the window stays hidden
-    /// until the main model shows its balloon or quits.
+    /// until the main model's balloon or a second start shows it, or the model quits.
     /// </summary>
     public partial class App : Application
     {
@@ -89,20 +89,20 @@ namespace UpdateYeti
             window.FormSwitcher.ShowForm(new Start(window.FormSwitcher));
             if (C.backgrounded)
             {
-                // Shown minimized and outside the task bar, so its screens load and the scan runs.
-                window.ShowInTaskbar = false;
-                window.WindowState = WindowState.Minimized;
+                // No window: the main model scans and asks the server by itself, then shows its
+                // balloon or quits.
+                FindResource("static_model");
             }
             else
             {
                 Analytics.Increment(Constants.StartedNormally);
+                window.Show();
             }
-            window.Show();
         }
 
         /// <summary>
-        /// A second start shows this instance; a background run notes that its list is to be
-        /// refreshed when the list screen loads.
+        /// A second start shows this instance; the list of a background run is refreshed when its
+        /// screen first loads.
         /// </summary>
         private void WakeUp()
         {
