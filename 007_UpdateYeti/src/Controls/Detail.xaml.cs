@@ -97,7 +97,7 @@ namespace UpdateYeti.Controls
             {
                 // Any failure to start the uninstaller is swallowed, so the click then has no
                 // visible effect.
-                System.Diagnostics.Process.Start(Model.AppInfoViewModel.UninstallPath);
+                System.Diagnostics.Process.Start(new ProcessStartInfo(Model.AppInfoViewModel.UninstallPath) { UseShellExecute = true });
             }
             catch (Exception) { }
             // This check comes after the start, so the uninstaller is launched even when it
@@ -118,7 +118,7 @@ namespace UpdateYeti.Controls
                 // A missing executable is skipped silently, and start failures are swallowed as
                 // well.
                 if (System.IO.File.Exists(Model.AppInfoViewModel.FileSystemInfos.Exe))
-                    System.Diagnostics.Process.Start(Model.AppInfoViewModel.FileSystemInfos.Exe);
+                    System.Diagnostics.Process.Start(new ProcessStartInfo(Model.AppInfoViewModel.FileSystemInfos.Exe) { UseShellExecute = true });
             }
             catch (Exception) { }
         }
@@ -127,7 +127,7 @@ namespace UpdateYeti.Controls
         {
             // Opens the folder holding the executable, and only when that file exists.
             if (System.IO.File.Exists(Model.AppInfoViewModel.FileSystemInfos.Exe))
-                System.Diagnostics.Process.Start(System.IO.Path.GetDirectoryName(Model.AppInfoViewModel.FileSystemInfos.Exe));
+                System.Diagnostics.Process.Start(new ProcessStartInfo(System.IO.Path.GetDirectoryName(Model.AppInfoViewModel.FileSystemInfos.Exe)) { UseShellExecute = true });
         }
 
         private void VoteWrongLinkAndUnlinkCommand(object sender, RoutedEventArgs e)

@@ -88,7 +88,7 @@ namespace UpdateYeti.Controls
             FileInfo fi = new FileInfo(file);
             if (fi.Exists)
             {
-                Process.Start(file, "-tm -appid=" + app.ObrotiaAppId);
+                Process.Start(new ProcessStartInfo(file, "-tm -appid=" + app.ObrotiaAppId) { UseShellExecute = true });
             }
             else
             {
@@ -138,7 +138,7 @@ namespace UpdateYeti.Controls
                             {
                if (e.Error == null)
                {
-                   Process.Start(filename);
+                   Process.Start(new ProcessStartInfo(filename) { UseShellExecute = true });
                }
                else
                {

@@ -80,7 +80,7 @@ namespace UpdateYeti.Forms
             // Any failure to start the purchase page is swallowed so the dialog still closes.
             try
             {
-                Process.Start(((IDictionary<string, object>)Static.Dictionary)["BuyLink_de"] as string);
+                Process.Start(new ProcessStartInfo(((IDictionary<string, object>)Static.Dictionary)["BuyLink_de"] as string) { UseShellExecute = true });
             }
             catch (Exception)
             { }

@@ -1,5 +1,6 @@
 using System;
 using System.Windows;
+using System.Windows.Input;
 
 namespace UpdateYeti.Controls.FromGuiUtils
 {
@@ -29,6 +30,16 @@ namespace UpdateYeti.Controls.FromGuiUtils
         {
             get { return m_text.Text; }
             set { m_text.Text = value; }
+        }
+
+        /// <summary>
+        /// A left click (button released over the link) raises Click.
+        /// </summary>
+        protected override void OnMouseLeftButtonUp(MouseButtonEventArgs e)
+        {
+            base.OnMouseLeftButtonUp(e);
+            var click = Click;
+            if (click != null) click(this, EventArgs.Empty);
         }
     }
 }
