@@ -232,9 +232,10 @@ namespace UpdateYeti
 
         /// <summary>
         /// This returns the nearest ancestor of type T, never the child itself, and returns null
-        /// after the root.
+        /// after the root. T is constrained to class, not DependencyObject: a constraint on a WPF
+        /// type keeps C from loading at all where WPF is absent (the tests on Linux).
         /// </summary>
-        public static T TryFindParent<T>(DependencyObject child) where T : DependencyObject
+        public static T TryFindParent<T>(DependencyObject child) where T : class
         {
             //get parent item
             DependencyObject parentObject = GetParentObject(child);
