@@ -18,6 +18,9 @@ using Xunit;
 
 namespace UpdateYeti.Tests
 {
+    // UpdateYeti has an enum of the same name.
+    using NewMajorVersionDefinedBy = GarmeTo.Tools.NewMajorVersionDefinedBy;
+
     [Collection("AlbeLix settings")]
     public class PelbeLioTests
     {
