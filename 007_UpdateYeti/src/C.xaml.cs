@@ -678,6 +678,7 @@ namespace UpdateYeti
                             // elevation, so the task can be removed with admin rights.
                             var admpath = Path.Combine(ApplicationTools.GetAppDirectory(), "RemoveService.exe");
                             var psi = new System.Diagnostics.ProcessStartInfo(admpath);
+                            psi.UseShellExecute = true;
                             psi.Verb = "runas";
                             System.Diagnostics.Process.Start(psi);
                         }
@@ -740,8 +741,8 @@ namespace UpdateYeti
 
                 if (StaticTaskService.TasksScheduledStartingWith(taskname).Count == 0)
                 {
-                    // The scheduled task starts the entry executable with "-m".
-                    var task = new Task(taskname, Assembly.GetEntryAssembly().Location, "-m", "Updater scans if there are new updates available");
+                    // The scheduled task starts the program's executable with "-m".
+                    var task = new Task(taskname, Environment.ProcessPath, "-m", "Updater scans if there are new updates available");
                     var hour = ScanTime;
                     var minute = ScanMinutes;
                     var tmp = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, hour, minute, 0);
@@ -939,7 +940,7 @@ namespace UpdateYeti
                     {
                         if (ManualPath != null)
                         {
-                            System.Diagnostics.Process.Start(ManualPath);
+                            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(ManualPath) { UseShellExecute = true });
                         }
                     }
                     catch (System.ComponentModel.Win32Exception)

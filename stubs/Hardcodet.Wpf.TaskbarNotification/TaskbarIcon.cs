@@ -1,6 +1,9 @@
 // Stand-in for Hardcodet.Wpf.TaskbarNotification (not served by the package registry): a thin
 // TaskbarIcon under the Hardcodet name that hands on to H.NotifyIcon.Wpf's TaskbarIcon.
+using System;
 using System.Windows;
+using System.Windows.Controls.Primitives;
+using System.Windows.Threading;
 
 namespace Hardcodet.Wpf.TaskbarNotification
 {
@@ -28,6 +31,25 @@ namespace Hardcodet.Wpf.TaskbarNotification
         public new virtual void CloseBalloon()
         {
             base.CloseBalloon();
+        }
+
+        /// <summary>
+        /// A timed balloon is closed by a timer of this class through the virtual CloseBalloon,
+        /// which H.NotifyIcon's own timer would skip.
+        /// </summary>
+        public new void ShowCustomBalloon(UIElement balloon, PopupAnimation animation, int? timeout)
+        {
+            base.ShowCustomBalloon(balloon, animation, null);
+            if (timeout == null) return;
+            var shown = CustomBalloon;
+            var timer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(timeout.Value) };
+            timer.Tick += (sender, e) =>
+            {
+                timer.Stop();
+                // A balloon shown since then stays.
+                if (shown != null && CustomBalloon == shown) CloseBalloon();
+            };
+            timer.Start();
         }
 
         public static new TaskbarIcon GetParentTaskbarIcon(DependencyObject element)

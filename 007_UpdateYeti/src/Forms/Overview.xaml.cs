@@ -174,7 +174,7 @@ namespace UpdateYeti.Forms {
 
         /// <summary>
         /// LAST_UPDATE_NAMES is cleared, then a hidden cmd.exe pings localhost twice, which waits
-        /// about one second, and starts the entry assembly again with "-m". The helper is launched
+        /// about one second, and starts the program's executable again with "-m". The helper is launched
         /// before Shutdown so it outlives this process.
         /// </summary>
         private void buttonPromo_Click(object sender, RoutedEventArgs e) {
@@ -183,7 +183,7 @@ namespace UpdateYeti.Forms {
             AlbeLix.Tools.Application.Static.PersistentStore.Set<string>("LAST_UPDATE_NAMES","");
             System.Diagnostics.ProcessStartInfo Info = new System.Diagnostics.ProcessStartInfo();
             // The executable path is quoted so paths containing spaces survive cmd parsing.
-            Info.Arguments = "/C ping 127.0.0.1 -n 2 && \"" + System.Reflection.Assembly.GetEntryAssembly().Location + "\" -m";
+            Info.Arguments = "/C ping 127.0.0.1 -n 2 && \"" + Environment.ProcessPath + "\" -m";
             Info.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
             Info.CreateNoWindow = true;
             Info.FileName = "cmd.exe";

@@ -105,8 +105,14 @@ namespace UpdateYeti.Model
 
         public event EventHandler FullyInitialized;
 
+        /// <summary>
+        /// True once FullyInitialized was raised, so a screen that loads later need not wait for it.
+        /// </summary>
+        public bool IsFullyInitialized { get; private set; }
+
         public void InvokeFullyInitialized(EventArgs e)
         {
+            IsFullyInitialized = true;
             EventHandler handler = FullyInitialized;
             if (handler != null) handler(this, e);
         }

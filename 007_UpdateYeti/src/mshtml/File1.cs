@@ -5,7 +5,7 @@ namespace mshtml
     using System.Runtime.InteropServices;
 
     // IHTMLDocument
-    [TypeIdentifier, Guid("626FC520-A41E-11CF-A731-00A0C9082637"), ComImport]
+    [TypeIdentifier, Guid("626FC520-A41E-11CF-A731-00A0C9082637"), ComImport, InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface IHTMLDocument
     {
         object Script {
@@ -16,12 +16,12 @@ namespace mshtml
     }
 
     // IHTMLDocument2
-    [TypeIdentifier, Guid("332C4425-26CB-11D0-B483-00C04FD90119"), ComImport]
+    [TypeIdentifier, Guid("332C4425-26CB-11D0-B483-00C04FD90119"), ComImport, InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface IHTMLDocument2 : IHTMLDocument
     {
         /// <summary>
-        /// Embedded mshtml interfaces: the DispIds and the declaration order must match the COM
-        /// vtable, so members cannot be reordered or removed.
+        /// Embedded mshtml interfaces, declared as dispatch interfaces: the calls go by the DispIds,
+        /// which must match mshtml's, so only the members used need to be declared.
         /// </summary>
         IHTMLElement body {
             [return: MarshalAs(UnmanagedType.Interface)]
@@ -37,7 +37,7 @@ namespace mshtml
     }
     
     // IHTMLElement
-    [Guid("3050F1FF-98B5-11CF-BB82-00AA00BDCE0B"), TypeIdentifier, ComImport]
+    [Guid("3050F1FF-98B5-11CF-BB82-00AA00BDCE0B"), TypeIdentifier, ComImport, InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface IHTMLElement
     {
         /// <summary>
@@ -60,7 +60,7 @@ namespace mshtml
     }
 
     // IHTMLStyle
-    [TypeIdentifier, Guid("3050F25E-98B5-11CF-BB82-00AA00BDCE0B"), ComImport]
+    [TypeIdentifier, Guid("3050F25E-98B5-11CF-BB82-00AA00BDCE0B"), ComImport, InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface IHTMLStyle
     {
         /// <summary>

@@ -7,7 +7,8 @@ namespace AlbeLix.Tools.Collections
 {
     /// <summary>
     /// A list that any thread may change. CollectionChanged is raised on the dispatcher given, so
-    /// views bound to it are told on their own thread; without one, on the thread that changed it.
+    /// views bound to it are told on their own thread; without one, on the application's
+    /// dispatcher, and where there is no application, on the thread that changed it.
     /// </summary>
     public class ConcurrentObservableList<T> : IEnumerable<T>, INotifyCollectionChanged
     {
@@ -69,19 +70,20 @@ namespace AlbeLix.Tools.Collections
         private void Raise(NotifyCollectionChangedEventArgs e)
         {
             if (CollectionChanged == null) return;
-            if (_dispatcher == null)
+            var dispatcher = _dispatcher ?? (System.Windows.Application.Current == null ? null : System.Windows.Application.Current.Dispatcher);
+            if (dispatcher == null)
             {
                 CollectionChanged(this, e);
             }
             else
             {
-                RaiseOnDispatcher(e);
+                RaiseOnDispatcher(dispatcher, e);
             }
         }
 
-        private void RaiseOnDispatcher(NotifyCollectionChangedEventArgs e)
+        private void RaiseOnDispatcher(Dispatcher dispatcher, NotifyCollectionChangedEventArgs e)
         {
-            _dispatcher.Invoke(() =>
+            dispatcher.Invoke(() =>
             {
                 var handler = CollectionChanged;
                 if (handler != null) handler(this, e);

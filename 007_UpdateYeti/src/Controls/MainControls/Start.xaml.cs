@@ -35,6 +35,8 @@ namespace UpdateYeti.Controls.MainControls
             _initialized = true;
             var model = (MainModel)FindResource("static_model");
             model.FullyInitialized += (s, args) => model.Loading = false;
+            // A background run's model was initialised before its window first showed this screen.
+            if (model.IsFullyInitialized) model.Loading = false;
             if (MainWindow.Instance.FlagRefreshFromBackground)
             {
                 model.FlagRefreshFromBackground = true;

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Microsoft.Win32;
 using UpdateYeti.Model;
 
@@ -41,7 +42,9 @@ namespace UpdateYeti.Controller.Software.Finder
         {
             var publisher = key.GetValue("Publisher") as string;
             var version = key.GetValue("DisplayVersion") as string;
+            // Windows stores the icon as "C:\path\app.exe",0 or C:\path\app.exe,0: the path alone is handed on.
             var icon = key.GetValue("DisplayIcon") as string;
+            if (icon != null) icon = Regex.Replace(icon, @",\s*-?\d+\s*$", string.Empty).Trim().Trim('"');
             var uninstallString = key.GetValue("UninstallString") as string;
             var updateInfoUrl = key.GetValue("URLUpdateInfo") as string;
             var aboutInfoUrl = key.GetValue("URLInfoAbout") as string;
