@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Windows;
 using System.Windows.Media.Imaging;
 using AlbeLix.Models.Enums;
@@ -9,7 +10,9 @@ using PelbeLio.ApiDefaults.Model;
 using PritaNix;
 using PritaNix.Controls.NotifyIcon;
 using UpdateYeti.Controls.MainControls;
+using UpdateYeti.Controls.Recommender;
 using UpdateYeti.Forms;
+using UpdateYeti.Model.Recommender;
 using UpdateYeti.Utils;
 
 namespace UpdateYeti
@@ -18,6 +21,7 @@ namespace UpdateYeti
     /// The start: one instance, the services, the command line, the trial, the tray and the main
     /// window with its first screen. With -m it runs in the background: the window stays hidden
     /// until the main model's balloon or a second start shows it, or the model quits.
+    /// Started by SoftwareRecommender, its window is the recommender's editor instead.
     /// </summary>
     public partial class App : Application
     {
@@ -27,6 +31,8 @@ namespace UpdateYeti
         private const LicenseTypeEnum LicenseType = LicenseTypeEnum.TEST;
 
         public static DateTime startupTime = DateTime.Now;
+
+        private static readonly bool IsRecommender = Assembly.GetEntryAssembly().GetName().Name == "SoftwareRecommender";
 
         public App()
         {
@@ -50,7 +56,7 @@ namespace UpdateYeti
         protected override void OnStartup(StartupEventArgs e)
         {
             base.OnStartup(e);
-            if (!WpfSingleInstance.Make("UpdateYeti", WakeUp))
+            if (!WpfSingleInstance.Make(IsRecommender ? "SoftwareRecommender" : "UpdateYeti", WakeUp))
             {
                 Shutdown();
                 return;
@@ -77,6 +83,14 @@ namespace UpdateYeti
             NotifyIcon.IconSource = new BitmapImage(new Uri("pack://application:,,,/Images/UpdateYeti.ico"));
             NotifyIcon.ToolTipText = C.S.Title;
             NotifyIcon.ForceCreate(false);
+
+            if (IsRecommender)
+            {
+                var editor = new MainWindow { Title = "SoftwareRecommender", DataContext = new SoftwareRecommendationViewModel() };
+                editor.FormSwitcher.ShowForm(new SoftwareRecommendationView(editor.FormSwitcher));
+                editor.Show();
+                return;
+            }
 
             // The full version schedules the daily scan by itself, unless the user turned it off.
             if (LicenseType >= LicenseTypeEnum.FULL && !Static.PersistentStore.Get(C.SETTINGKEY_MANUALLYTURNEDOFFSERVICE, false) && !C.AutostartEnabled)

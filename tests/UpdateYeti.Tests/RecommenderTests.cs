@@ -48,5 +48,19 @@ namespace UpdateYeti.Tests
                 yeti.Server.Requests.Where(r => r.Path == appEndpoint).Select(r => r.Fields["command"]));
             Assert.Equal(2, yeti.Server.Requests.Count(r => r.Path == "/api/updateyeti/api.php" && r.Fields["command"] == "GetAllRecommendation"));
         }
+
+        [Fact]
+        public void TheRecommendersStartListsAllProgramsOfTheServerBeforeAnyViewFollowsTheList()
+        {
+            Static.PersistentStore.RemoveEntry("list");
+
+            // What SoftwareRecommendationViewModel starts on a pool thread.
+            ServerHelper.DownloadAllPrograms();
+            ApplicationBaseInfoList.Create();
+
+            Assert.Equal(new[] { "Bar Browser", "Baz Office Suite", "Foo Editor", "Foo Viewer", "Note Pad Plus", "Quill Mail", "Qux Photo Studio", "Zip Packer" },
+                ApplicationBaseInfoList.List.Select(a => a.ApplicationName).OrderBy(n => n, StringComparer.Ordinal));
+            Assert.Contains(ApplicationBaseInfoList.List, a => a.ApplicationName == "Foo Editor" && a.ApplicationUninstallKey == "Foo_is1");
+        }
     }
 }

@@ -18,7 +18,8 @@ namespace UpdateYeti.Controls.Recommender
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
-            if (DataContext == null)
+            // Under the main window it inherits the window's data, which is not its model.
+            if (!(DataContext is RecommendationListViewViewModel))
             {
                 DataContext = new RecommendationListViewViewModel(ListType);
             }

@@ -144,9 +144,8 @@ namespace UpdateYeti.Model.Recommender
 
             mList = uniqueKeyDictionary.Values.ToList();
 
-            // Throws NullReferenceException if no handler is subscribed, because the event is
-            // invoked without a null check.
-            ListChanged();
+            // The start builds the list before any view model follows it.
+            if (ListChanged != null) ListChanged();
         }
     }
 }

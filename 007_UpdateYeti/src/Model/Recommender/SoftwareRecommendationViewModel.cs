@@ -27,9 +27,9 @@ namespace UpdateYeti.Model.Recommender
 
             // Both builds run on pool threads so the constructor returns at once. MainModel is
             // therefore null until that work finishes, and its change notification fires off the
-            // UI thread.
+            // UI thread. The program list is built from all programs the server knows.
             ThreadPool.QueueUserWorkItem(param => { MainModel = new MainModel(); });
-            ThreadPool.QueueUserWorkItem(param => { ApplicationBaseInfoList.Create(); });
+            ThreadPool.QueueUserWorkItem(param => { ServerHelper.DownloadAllPrograms(); ApplicationBaseInfoList.Create(); });
         }
 
         #region Internal fields
