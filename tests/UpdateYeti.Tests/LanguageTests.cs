@@ -5,7 +5,11 @@ using System.Linq;
 using AlbeLix.Interfaces;
 using AlbeLix.Tools.Application;
 using AlbeLix.Tools.Language;
+using ApiServer;
+using GarmeTo;
+using PelbeLio.ApiDefaults;
 using PritaNix;
+using PritaNix.Controls.NotifyIcon;
 using Xunit;
 
 namespace UpdateYeti.Tests
@@ -64,6 +68,32 @@ namespace UpdateYeti.Tests
             // The texts are rebuilt when the language changes.
             manager.CurrentLanguage = manager.GetLanguage("English");
             Assert.Equal(new[] { "Yep", "No" }, new[] { LanguageStrings.Instance.Yes, LanguageStrings.Instance.No });
+        }
+
+        [Fact]
+        public void LanguageDownloadedFromTheServerGivesTheTextsOnceChosen()
+        {
+            using (var server = new StandIn())
+            {
+                // A German Windows without language files asks for German.
+                Static.LanguageManager = new AbFlexTrans(TestEnvironment.NewFolder()) { CurrentLanguage = new LanguageInfo { LanguageCultureName = "de-DE" } };
+                server.Start(GarmeToTests.FreePort());
+                AlbeLix.Properties.Settings.Default.GarmeToUrl = server.BaseUrl + "/api/";
+                var settings = ApiDefaults.DefaultSettings();
+                settings.UiNotifications = false;
+                var call = new GarmeToCall(settings);
+                call.ResponseExecution = ApiDefaults.DefaultResponseExecution(settings);
+                call.Call();
+
+                // As the settings window chooses it. The texts are built anew, as on the next start;
+                // Language needs WPF, so its texts are read as C's manual balloon reads them.
+                Static.LanguageManager.CurrentLanguage = Static.LanguageManager.GetLanguage("Deutsch");
+                LanguageStrings.Instance = null;
+                var balloon = new BalloonModel();
+                balloon.LocalizeVMFields(typeof(Language), new Dictionary<string, string> { { "ButtonText", "GoToAdobeWebsite" } });
+
+                Assert.Equal(new[] { "Der Server ist nicht erreichbar.", "Herunterladen" }, new[] { LanguageStrings.Instance.NetworkIssueText, balloon.ButtonText });
+            }
         }
     }
 }
