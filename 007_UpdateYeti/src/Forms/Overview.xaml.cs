@@ -174,8 +174,8 @@ namespace UpdateYeti.Forms {
 
         /// <summary>
         /// LAST_UPDATE_NAMES is cleared, then a hidden cmd.exe pings localhost twice, which waits
-        /// about one second, and starts the program's executable again with "-m". The helper is launched
-        /// before Shutdown so it outlives this process.
+        /// about one second, and starts the program's executable again with "-m". The helper is
+        /// launched before Shutdown so it outlives this process.
         /// </summary>
         private void buttonPromo_Click(object sender, RoutedEventArgs e) {
             bool blas = C.AutostartEnabled;
