@@ -1,19 +1,17 @@
 using System;
-using System.Windows;
 using UpdateYeti;
 
 namespace SoftwareRecommender
 {
     /// <summary>
-    /// Starts UpdateYeti's App, whose addresses without an assembly name point at UpdateYeti's
-    /// resources.
+    /// Starts UpdateYeti's App. The application's resources are this assembly's: the project links
+    /// UpdateYeti's images, so the addresses without an assembly name resolve here.
     /// </summary>
     public static class Program
     {
         [STAThread]
         public static void Main()
         {
-            Application.ResourceAssembly = typeof(App).Assembly;
             App.Main();
         }
     }
