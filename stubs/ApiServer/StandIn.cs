@@ -157,7 +157,7 @@ namespace ApiServer
             int infoVersion;
             if (!int.TryParse(fields["infoversion"], out infoVersion) || infoVersion < InfoVersion())
                 commands.Add(Order(new XElement("downloadinfofilefrom", BaseUrl + "/files/info.plist.zip"), 1));
-            commands.AddRange(LangUrls(fields["langs"], fields["lang"]).Select((url, i) => Order(new XElement("langdownloadfrom", url), 10 + i)));
+            commands.AddRange(LangUrls(fields["langs"]).Select((url, i) => Order(new XElement("langdownloadfrom", url), 10 + i)));
             var promotions = DataElements("promotions.xml").ToList();
             if (promotions.Any())
                 commands.Add(Order(new XElement("promotions", promotions), 30));
@@ -188,10 +188,9 @@ namespace ApiServer
         }
 
         /// <summary>
-        /// Held languages the client has in a lower version ("Name,Version;..."), or lacks while
-        /// its language is theirs.
+        /// The languages the client lacks or holds in a lower version ("Name,Version;...").
         /// </summary>
-        private IEnumerable<string> LangUrls(string langs, string lang)
+        private IEnumerable<string> LangUrls(string langs)
         {
             var installed = new Dictionary<string, int>();
             foreach (var pair in (langs ?? string.Empty).Split(';').Select(p => p.Split(',')).Where(p => p.Length == 2))
@@ -205,9 +204,8 @@ namespace ApiServer
             {
                 var held = JsonDocument.Parse(File.ReadAllText(file)).RootElement;
                 int version;
-                if (installed.TryGetValue(held.GetProperty("Name").GetString(), out version)
-                    ? version < held.GetProperty("Version").GetInt32()
-                    : held.GetProperty("LanguageCultureName").GetString() == lang)
+                if (!installed.TryGetValue(held.GetProperty("Name").GetString(), out version)
+                    || version < held.GetProperty("Version").GetInt32())
                     yield return BaseUrl + "/files/lang/" + Path.GetFileName(file);
             }
         }

@@ -75,8 +75,10 @@ namespace UpdateYeti.Tests
         {
             using (var server = new StandIn())
             {
-                // A German Windows without language files asks for German.
+                // A German Windows without language files asks for German; the start's texts are
+                // built on that manager.
                 Static.LanguageManager = new AbFlexTrans(TestEnvironment.NewFolder()) { CurrentLanguage = new LanguageInfo { LanguageCultureName = "de-DE" } };
+                Assert.NotNull(LanguageStrings.Instance);
                 server.Start(GarmeToTests.FreePort());
                 AlbeLix.Properties.Settings.Default.GarmeToUrl = server.BaseUrl + "/api/";
                 var settings = ApiDefaults.DefaultSettings();
@@ -85,10 +87,14 @@ namespace UpdateYeti.Tests
                 call.ResponseExecution = ApiDefaults.DefaultResponseExecution(settings);
                 call.Call();
 
-                // As the settings window chooses it. The texts are built anew, as on the next start;
-                // Language needs WPF, so its texts are read as C's manual balloon reads them.
-                Static.LanguageManager.CurrentLanguage = Static.LanguageManager.GetLanguage("Deutsch");
-                LanguageStrings.Instance = null;
+                // Every language of the server arrives; the settings window chooses on the manager
+                // that the download left, and the texts follow it. Language needs WPF, so its texts
+                // are read as C's manual balloon reads them.
+                var manager = Static.LanguageManager;
+                Assert.Equal(new[] { "Deutsch", "English" }, manager.AllLanguages.Select(l => l.Name));
+                manager.CurrentLanguage = manager.GetLanguage("English");
+                Assert.Equal("The server cannot be reached.", LanguageStrings.Instance.NetworkIssueText);
+                manager.CurrentLanguage = manager.GetLanguage("Deutsch");
                 var balloon = new BalloonModel();
                 balloon.LocalizeVMFields(typeof(Language), new Dictionary<string, string> { { "ButtonText", "GoToAdobeWebsite" } });
 

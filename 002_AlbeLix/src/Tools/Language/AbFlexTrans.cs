@@ -69,11 +69,21 @@ namespace AlbeLix.Tools.Language
             }
         }
 
-        public event EventHandler CurrentLanguageChanged;
+        /// <summary>
+        /// One list for every manager: a downloaded file replaces the manager, and the texts that
+        /// subscribed to the one before follow the language chosen on the new one.
+        /// </summary>
+        private static EventHandler _currentLanguageChanged;
+
+        public event EventHandler CurrentLanguageChanged
+        {
+            add { _currentLanguageChanged += value; }
+            remove { _currentLanguageChanged -= value; }
+        }
 
         public void InvokeCurrentLanguageChanged(ILanguageInfo lang, EventArgs e)
         {
-            var handler = CurrentLanguageChanged;
+            var handler = _currentLanguageChanged;
             if (handler != null) handler(lang, e);
         }
 
