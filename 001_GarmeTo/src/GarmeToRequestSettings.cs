@@ -75,9 +75,8 @@ namespace GarmeTo
                     string encrypvalue = AlbeLix.Tools.Encryption.SimpleCrypter.EncryptIt(value, GarmeToConstants.Pass, GarmeToConstants.IV);
                     if (!String.IsNullOrEmpty(encrypvalue))
                     {
-                        // Add, unlike Set, keeps any earlier value under "more". Get then returns
-                        // all of them joined by commas.
-                        data.Add("more", encrypvalue);
+                        // Set replaces an earlier value, so Get decrypts just this one.
+                        data.Set("more", encrypvalue);
                     }
                 }
             }
@@ -91,9 +90,8 @@ namespace GarmeTo
             {
                 if (!String.IsNullOrEmpty(value))
                 {
-                    // Only the hash is stored under "bcem", never the plain address. Add appends
-                    // just as it does for "more".
-                    data.Add("bcem", AlbeLix.Tools.Encryption.SimpleCrypter.SimpleBcryptHash(value, 4, "YOUR_BCRYPT_SALT_HERE_"));
+                    // Only the hash is stored under "bcem", never the plain address.
+                    data.Set("bcem", AlbeLix.Tools.Encryption.SimpleCrypter.SimpleBcryptHash(value, 4, "YOUR_BCRYPT_SALT_HERE_"));
                 }
             }
         }
@@ -104,10 +102,10 @@ namespace GarmeTo
 
             set
             {
-                // Empty values are skipped. A repeated Add joins values with commas on Get.
+                // Empty values are skipped.
                 if (!string.IsNullOrEmpty(value))
                 {
-                    data.Add("guid", value);
+                    data.Set("guid", value);
                 }
             }
         }

@@ -75,9 +75,10 @@ namespace PelbeLio
 
                     else
                     {
-                        var disp = new FrameworkElement();
-                        disp.Dispatcher.InvokeIfRequired(() =>
+                        // The element is built on the UI thread: this may be called from any thread.
+                        System.Windows.Application.Current.Dispatcher.InvokeIfRequired(() =>
                         {
+                            var disp = new FrameworkElement();
                             // No balloon in the designer.
                             if (DesignerProperties.GetIsInDesignMode(disp)) return;
 
@@ -239,11 +240,14 @@ namespace PelbeLio
 
             if (report.ExceptionInfo.ExceptionType == typeof(WebException).FullName)
             {
-                var balloon = new NetworkIssuePopup();
-                var model = new BalloonModel();
-                model.IsMainButtonVisible = false;
-                balloon.DataContext = model;
-                NotificationScheduler.Instance.Balloon(balloon, 4000, PopupAnimation.Slide, false);
+                System.Windows.Application.Current.Dispatcher.InvokeIfRequired(() =>
+                {
+                    var balloon = new NetworkIssuePopup();
+                    var model = new BalloonModel();
+                    model.IsMainButtonVisible = false;
+                    balloon.DataContext = model;
+                    NotificationScheduler.Instance.Balloon(balloon, 4000, PopupAnimation.Slide, false);
+                });
 
                 return true;
             }

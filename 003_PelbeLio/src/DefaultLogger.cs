@@ -111,7 +111,7 @@ namespace PelbeLio
             {
                 string method = callingStackFrame.GetMethod().Name;
                 int code = callingStackFrame.GetFileLineNumber();
-                Type type = callingStackFrame.GetType();
+                Type type = callingStackFrame.GetMethod().DeclaringType;
                 // GetFileLineNumber returns 0 without debug symbols, so the shorter format is
                 // used.
                 if (code == 0)

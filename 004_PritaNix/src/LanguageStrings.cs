@@ -67,12 +67,12 @@ namespace PritaNix
         }
 
         /// <summary>
-        /// Runs on each language change. Later reads of Instance then get the texts of the new
-        /// language.
+        /// Runs on each language change. The shared instance, which the views are bound to, is
+        /// refilled with the texts of the new language; it is only built when there is none.
         /// </summary>
         private static void ResetInstance()
         {
-            _instance = new LanguageStrings();
+            if (_instance == null) _instance = new LanguageStrings();
             LanguageFactory.FillInstance(typeof(LanguageStrings), _instance, Prefix);
             _instance.NotifyAllPropertyChanged();
         }

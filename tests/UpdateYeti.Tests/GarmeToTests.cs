@@ -74,6 +74,9 @@ namespace UpdateYeti.Tests
                 Assert.Equal(call.Settings.Session, request.Fields["session"]);
                 var lastCall = DateTime.Parse(Static.PersistentStore.Get(GarmeToConstants.KEY_LASTAPICALL, ""), CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
                 Assert.InRange(lastCall, before, DateTime.Now);
+                // Commands without an order count as 0, whichever side of the comparison they are on.
+                execution.Response = "<xml><late order=\"5\"/><plain/><early order=\"-1\"/></xml>";
+                Assert.Equal(new[] { "early", "plain", "late" }, execution.Commands.Select(c => c.Name.LocalName));
             }
         }
 

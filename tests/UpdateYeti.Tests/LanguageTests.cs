@@ -65,8 +65,13 @@ namespace UpdateYeti.Tests
 
             Assert.Equal(new[] { "Jawohl", "Nein" }, new[] { LanguageStrings.Instance.Yes, LanguageStrings.Instance.No });
 
-            // The texts are rebuilt when the language changes.
+            // The texts are refilled when the language changes, in the instance the views are bound to.
+            var bound = LanguageStrings.Instance;
+            var changed = new List<string>();
+            bound.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
             manager.CurrentLanguage = manager.GetLanguage("English");
+            Assert.Equal("Yep", bound.Yes);
+            Assert.Contains("Yes", changed);
             Assert.Equal(new[] { "Yep", "No" }, new[] { LanguageStrings.Instance.Yes, LanguageStrings.Instance.No });
         }
 

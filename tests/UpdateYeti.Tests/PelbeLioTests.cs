@@ -60,6 +60,12 @@ namespace UpdateYeti.Tests
                 // Within the send interval new counters wait for a later call.
                 Analytics.Increment("PelbeLioTests.Click");
                 Assert.Null(ApiDefaults.DefaultSettings().data["LogInfos"]);
+
+                // Without a language manager the call goes out without languages.
+                var languages = Static.LanguageManager;
+                Static.LanguageManager = null;
+                try { Assert.Null(ApiDefaults.DefaultSettings().data["langs"]); }
+                finally { Static.LanguageManager = languages; }
             }
         }
 
@@ -86,6 +92,10 @@ namespace UpdateYeti.Tests
             Assert.Equal(new[] { "A 0 0 0", "B 1 1 1" }, stored.Scenarios.Select(s => s.Key + " " + s.TimesEntered + " " + s.TimesExited + " " + s.Signals.Single().Value));
             Assert.Equal(0, stored.GetScenario("B").CompareTo(test.Scenarios[1]));
             Assert.NotEqual(0, stored.GetScenario("B").CompareTo(test.Scenarios[0]));
+            // Different keys order the same way from either side, for scenarios and for tests.
+            Assert.True(test.Scenarios[1].CompareTo(test.Scenarios[0]) > 0 && test.Scenarios[0].CompareTo(test.Scenarios[1]) < 0);
+            var later = new AbTest(key + "2", test.Scenarios);
+            Assert.True(later.CompareTo(test) > 0 && test.CompareTo(later) < 0);
 
             // The constant choice holds on the next start; adding again only replaces when asked to.
             Assert.True(manager.InitAbTest(test, actions));

@@ -7,8 +7,7 @@ namespace GarmeTo.Tools
     public class CommandComparator<T> : IComparer<XElement>
     {
         /// <summary>
-        /// Elements without a usable "order" count as 0. y's order is read only when x's order
-        /// parses, otherwise both are 0.
+        /// Elements without a usable "order" count as 0.
         /// </summary>
         public int Compare(XElement x, XElement y)
         {
@@ -16,13 +15,12 @@ namespace GarmeTo.Tools
 
             if (x.HasAttributes && x.Attribute("order") != null && !string.IsNullOrWhiteSpace(x.Attribute("order").Value)) // could be a case if you use <my-command...>yaxa</my-command> and order it by the saved command
             {
-                if (int.TryParse(x.Attribute("order").Value, out xx))
-                {
-                    if (y.HasAttributes && y.Attribute("order") != null && !string.IsNullOrWhiteSpace(y.Attribute("order").Value)) // could be a case if you use <my-command...>yaxa</my-command> and order it by the saved command
-                    {
-                        int.TryParse(y.Attribute("order").Value, out yy);
-                    }
-                }
+                int.TryParse(x.Attribute("order").Value, out xx);
+            }
+
+            if (y.HasAttributes && y.Attribute("order") != null && !string.IsNullOrWhiteSpace(y.Attribute("order").Value)) // could be a case if you use <my-command...>yaxa</my-command> and order it by the saved command
+            {
+                int.TryParse(y.Attribute("order").Value, out yy);
             }
 
             // Negative when x sorts first. For example, order 3 against order 1 gives 2, so x goes

@@ -101,7 +101,7 @@ namespace PelbeLio.ApiDefaults
              var langs = string.Empty;
              var first = true;
 
-             foreach (var info in Static.LanguageManager.AllLanguages)
+             foreach (var info in Static.LanguageManager?.AllLanguages ?? new System.Collections.Generic.List<AlbeLix.Interfaces.ILanguageInfo>())
              {
                  if (!first)
                  {

@@ -203,7 +203,7 @@ namespace PelbeLio.AbTest.Model
 
             if (Key == otherAbTest.Key)
                 return 0;
-            if (!Key.Equals(otherAbTest.Key))
+            if (string.CompareOrdinal(Key, otherAbTest.Key) < 0)
                 return -1;
             return 1;
         }

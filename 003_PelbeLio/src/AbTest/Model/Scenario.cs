@@ -108,7 +108,7 @@ namespace PelbeLio.AbTest.Model
                 return 0;
             }
 
-            if (!Key.Equals(other.Key))
+            if (string.CompareOrdinal(Key, other.Key) < 0)
             {
                 return -1;
             }

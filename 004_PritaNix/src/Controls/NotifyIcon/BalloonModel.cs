@@ -238,7 +238,9 @@ namespace PritaNix.Controls.NotifyIcon
             {
                 _imageSourcePath = value;
                 InvokePropertyChanged("ImageSourcePath");
-                // Image is derived from the path, so its bindings are told to re-read as well.
+                // Image is derived from the path: it is dropped, so its bindings re-read it from
+                // the new path.
+                _image = null;
                 InvokePropertyChanged("Image");
             }
         }

@@ -92,7 +92,8 @@ namespace PritaNix.Controls.NotifyIcon
 				var ret = Report.ExceptionInfo.Message +
 							   Environment.NewLine +
 							   Report.ExceptionInfo.StackTrace;
-				if(!string.IsNullOrWhiteSpace(CommentText))
+				// The untouched placeholder is no comment.
+				if(!string.IsNullOrWhiteSpace(CommentText) && CommentText != LanguageStrings.Instance.Comment)
 				{
 					// The comment goes first, then a blank line. Comment "c", message "m" and
 					// trace "t" give "c", "", "m", "t" on four lines.

@@ -1,6 +1,7 @@
 using AlbeLix.Tools.Application;
 using Hardcodet.Wpf.TaskbarNotification;
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
@@ -33,9 +34,9 @@ namespace PritaNix.Controls.NotifyIcon
 
         /// <summary>
         /// Maps each request token to the Denied answer received for it. The value stays an empty
-        /// string until an answer arrives.
+        /// string until an answer arrives. Pool threads and the UI thread both use it.
         /// </summary>
-        private Dictionary<string, string> AwaitingMessages = new Dictionary<string, string>();    
+        private ConcurrentDictionary<string, string> AwaitingMessages = new ConcurrentDictionary<string, string>();    
         #endregion
 
 
@@ -147,11 +148,10 @@ namespace PritaNix.Controls.NotifyIcon
                     var onTheQueueTuple = PopupTupleS[i];
                     if (onTheQueueTuple != null) {
                         if (newModel != null && onTheQueueTuple.Item1.DataContext != null) {                            
-                            // Queued balloons with a DataContext must carry a BalloonModel,
-                            // because any other type makes this cast throw.
-                            var onTheQueueModel = (BalloonModel)onTheQueueTuple.Item1.DataContext;
+                            // Queued balloons whose DataContext is no BalloonModel are not compared.
+                            var onTheQueueModel = onTheQueueTuple.Item1.DataContext as BalloonModel;
 
-                            if (onTheQueueModel.UniqueIgnoreKey == newModel.UniqueIgnoreKey) { 
+                            if (onTheQueueModel != null && onTheQueueModel.UniqueIgnoreKey == newModel.UniqueIgnoreKey) { 
                                 return false;
                             }
                         }
@@ -198,7 +198,7 @@ namespace PritaNix.Controls.NotifyIcon
                                 // The token is registered before broadcasting so that
                                 // OnMessageReceived can store an answer that arrives during the
                                 // wait.
-                                AwaitingMessages.Add(token, string.Empty);
+                                AwaitingMessages.TryAdd(token, string.Empty);
 
                                 // Sends "AppName : Requesting **token". Receivers take everything
                                 // after "**" as the token.
@@ -235,7 +235,7 @@ namespace PritaNix.Controls.NotifyIcon
                                     //need to remove token     
                                     if (AwaitingMessages.ContainsKey(token))
                                     {
-                                        AwaitingMessages.Remove(token);
+                                        AwaitingMessages.TryRemove(token, out _);
                                     }
                                     return;                            
                                 }
@@ -263,7 +263,7 @@ namespace PritaNix.Controls.NotifyIcon
                                         showBalloonTuple(tupleShow);
                                         if (AwaitingMessages.ContainsKey(token))
                                         {
-                                            AwaitingMessages.Remove(token);
+                                            AwaitingMessages.TryRemove(token, out _);
                                         }                                        
                                     }
                                 }));

@@ -59,10 +59,11 @@ namespace ZenviRio.Managers.Impl {
         }
 
         /// <summary>
-        /// Without overwrite nothing is touched and the call succeeds; with overwrite it succeeds
-        /// only if the old file is gone.
+        /// Without overwrite nothing is touched and the call succeeds; with overwrite the entries
+        /// held in memory are dropped too, and it succeeds only if the old file is gone.
         /// </summary>
         public bool CreateNewSettingsFile(string appName, bool overwriteExistingFile) {
+            if (overwriteExistingFile) entries.Clear();
             return !overwriteExistingFile || RemoveSettingsFile(appName);
         }
 

@@ -79,7 +79,12 @@ namespace ZenviRio.Managers.Impl
         
         public bool CreateNewSettingsFile(String appName, bool overwriteExistingFile)
         {
-            // Nothing is written here; the file is only created by the next save.
+            // Nothing is written here; the file is only created by the next save, from the
+            // entries held in memory, which an overwrite drops.
+            if (overwriteExistingFile)
+            {
+                entries.Clear();
+            }
             if (overwriteExistingFile && !RemoveSettingsFile(appName))
             {
                 return false;
