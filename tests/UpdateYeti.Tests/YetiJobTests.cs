@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using ApiServer;
@@ -6,6 +7,7 @@ using Newtonsoft.Json.Linq;
 using UpdateYeti.Api;
 using UpdateYeti.Model;
 using UpdateYeti.Model.Commands;
+using UpdateYeti.Model.Comparing;
 using UpdateYeti.Model.Software;
 using UpdateYeti.Utils.Helpers;
 using Xunit;
@@ -166,6 +168,36 @@ namespace UpdateYeti.Tests
             Assert.Equal(3, StringHelper.CalculateDistance("Kitten", "SITTING"));
             Assert.Equal(("19.00", ""), (StringHelper.ExtractVersionNumber("7-Zip 19.00 (x64)"), StringHelper.ExtractVersionNumber("Office 2016")));
             Assert.Equal("2016", StringHelper.regexRemoveYears.Match("Office 2016").Groups[1].Value);
+        }
+
+        [Fact]
+        public void AServerEntryWithoutUrlCanBeHashed()
+        {
+            Assert.Single(new HashSet<ServersideSoftwareInfoViewModel> { new ServersideSoftwareInfoViewModel { Name = "Foo Editor" } });
+        }
+
+        [Fact]
+        public void ServerVersionsKeepTheirNumberBeforeASuffixWithAV()
+        {
+            string Version(string version) => new ServersideSoftwareInfoViewModel { Version = version }.Version;
+            Assert.Equal(new[] { "2.1 preview", "3.0-dev", "1.4 rev 2", "5.0 portable version", "2.5", "2.5" },
+                new[] { "2.1 preview", "3.0-dev", "1.4 rev 2", "5.0 portable version", "v2.5", "Release v2.5" }.Select(Version));
+        }
+
+        [Fact]
+        public void DetailFilterPassesOverAuthorsWithoutNameOrUrl()
+        {
+            var app = App("Foo Editor", "Foo_is1", "2.4.1");
+            app.Publisher = "Foo Inc";
+            app.AboutInfoUrl = "https://foo.example";
+            var entries = new List<ServersideSoftwareInfoViewModel>
+            {
+                new ServersideSoftwareInfoViewModel { Name = "Bar Browser", Url = "https://bar.example/dl", Author = new Author { Url = "https://bar.example" } },
+                new ServersideSoftwareInfoViewModel { Name = "Quill Mail", Url = "https://quill.example/dl", Author = new Author { Name = "Quill" } },
+                new ServersideSoftwareInfoViewModel { Name = "Foo Editor", Url = "https://foo.example/dl" },
+            };
+
+            Assert.Equal(new[] { "Foo Editor" }, new BigServerSideListFilter(app, entries).FilterServerSideList().Select(e => e.Name));
         }
     }
 }

@@ -53,8 +53,8 @@ namespace UpdateYeti.Model.Comparing
             // camel-case split, the publisher, the about URL and the update URL.
             resultList.AddRange(FullServerList.Where(item =>
                 (AppInfoViewModel.ApplicationName != null && item.Name != null && (item.Name.Contains(AppInfoViewModel.ApplicationName) || item.Name.Contains(camelCaseTokenizable)))
-                                                       || (AppInfoViewModel.Publisher != null && ((item.Name != null && item.Name.Contains(AppInfoViewModel.Publisher)) || (item.Author != null && item.Author.Name.Contains(AppInfoViewModel.Publisher))))
-                                                       || (AppInfoViewModel.AboutInfoUrl != null && ((item.Author != null && item.Author.Url.Contains(AppInfoViewModel.AboutInfoUrl)) || (item.Url != null && item.Url.Contains(AppInfoViewModel.AboutInfoUrl)))) 
+                                                       || (AppInfoViewModel.Publisher != null && ((item.Name != null && item.Name.Contains(AppInfoViewModel.Publisher)) || (item.Author != null && item.Author.Name != null && item.Author.Name.Contains(AppInfoViewModel.Publisher))))
+                                                       || (AppInfoViewModel.AboutInfoUrl != null && ((item.Author != null && item.Author.Url != null && item.Author.Url.Contains(AppInfoViewModel.AboutInfoUrl)) || (item.Url != null && item.Url.Contains(AppInfoViewModel.AboutInfoUrl)))) 
                                                        || (AppInfoViewModel.UpdateInfoUrl != null && item.Url != null && item.Url.Contains(AppInfoViewModel.UpdateInfoUrl))
 
             ));

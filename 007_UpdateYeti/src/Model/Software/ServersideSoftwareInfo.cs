@@ -78,7 +78,8 @@ namespace UpdateYeti.Model.Software
                     var separatorChar = ".";
 
                     // The prefix checks ignore case. The later Contains checks are case-sensitive
-                    // and cut everything up to the first match, even inside the number part.
+                    // and cut everything up to the first match, but only when no digit comes
+                    // before it, so a suffix such as "dev", "preview" or "version" keeps the number.
                     if (newValue.StartsWith(version, true, CultureInfo.InvariantCulture))
                         newValue = newValue.Remove(0, version.Length);
                     if (newValue.StartsWith(v, true, CultureInfo.InvariantCulture))
@@ -88,12 +89,14 @@ namespace UpdateYeti.Model.Software
                     if (newValue.Contains(version))
                     {
                         var index = newValue.IndexOf(version);
-                        newValue = newValue.Remove(0, index + version.Length);
+                        if (newValue.IndexOfAny("0123456789".ToCharArray(), 0, index) < 0)
+                            newValue = newValue.Remove(0, index + version.Length);
                     }
                     if (newValue.Contains(v))
                     {
                         var index = newValue.IndexOf(v);
-                        newValue = newValue.Remove(0, index + v.Length);
+                        if (newValue.IndexOfAny("0123456789".ToCharArray(), 0, index) < 0)
+                            newValue = newValue.Remove(0, index + v.Length);
                     }
                     newValue = newValue.Trim(',', '.');
                     newValue = newValue.Trim();

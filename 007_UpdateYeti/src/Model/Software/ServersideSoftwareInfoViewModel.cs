@@ -51,7 +51,7 @@ namespace UpdateYeti.Model.Software
         public override int GetHashCode()
         {
             // Hashes the same stripped Url that Equals compares, so the two stay consistent.
-            return Url.GetHashCode();
+            return Url == null ? 0 : Url.GetHashCode();
         }
 
         /// <summary>
