@@ -1158,7 +1158,7 @@ namespace UpdateYeti.Model
                         {
                             if (element.Value.StartsWith(reg.ApplicationName))
                             {
-                                if (element.Value.EndsWith(reg.Publisher))
+                                if (reg.Publisher != null && element.Value.EndsWith(reg.Publisher))
                                 {
                                     found = true;
                                 }

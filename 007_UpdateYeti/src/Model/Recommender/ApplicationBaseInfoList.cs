@@ -108,6 +108,7 @@ namespace UpdateYeti.Model.Recommender
             }
             catch (JsonSerializationException exception)
             {
+                C.ReportBug(exception, C.SilentLoggingActivated);
                 try
                 {
                     var removeIdObject = "\"_id\":{\"\\$id\":\"[0-9a-zA-Z]*\"},";

@@ -85,10 +85,9 @@ namespace UpdateYeti.Model.Recommender
                     }
                 }
 
-                // Throws if a result has a null UninstallKey, since Equals is called on the
-                // result's key.
+                // A result without an UninstallKey matches no recommendation.
                 var appInfo =
-                    MainModel.Instance.SimpleResults.FirstOrDefault(result => result.UninstallKey.Equals(
+                    MainModel.Instance.SimpleResults.FirstOrDefault(result => result.UninstallKey != null && result.UninstallKey.Equals(
                         recommendation
                             .AppUninstallKey));
 

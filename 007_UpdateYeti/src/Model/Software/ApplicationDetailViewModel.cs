@@ -21,10 +21,10 @@ namespace UpdateYeti.Model.Software
     {
         private bool _voted;
         /// <summary>
-        /// Static, so every instance shares one full server list. A value set through one instance
-        /// is seen by all, but only that instance raises change notifications.
+        /// This program's server list: the results of its own search, or the whole catalogue when
+        /// that search found nothing.
         /// </summary>
-        private static List<ServersideSoftwareInfoViewModel> _fullList;
+        private List<ServersideSoftwareInfoViewModel> _fullList;
         private bool _firstUpdateFinished;
         private ServerSideSoftwareSorter _sorter;
         private List<ServersideSoftwareInfoViewModel> _filteredDownloadedList;
@@ -60,16 +60,16 @@ namespace UpdateYeti.Model.Software
             }
         }
 
-        public static List<ServersideSoftwareInfoViewModel> FullList
+        public List<ServersideSoftwareInfoViewModel> FullList
         {
             get { return _fullList; }
             set { _fullList = value; }
         }
 
         /// <summary>
-        /// Instance view of the shared static list. Setting it ends the pending update and
-        /// re-raises FilteredDownloadedList. While that backing field is still null, the next read
-        /// of it starts another search.
+        /// The same list as FullList. Setting it ends the pending update and re-raises
+        /// FilteredDownloadedList. While that backing field is still null, the next read of it
+        /// starts another search.
         /// </summary>
         public List<ServersideSoftwareInfoViewModel> FullServerList
         {
@@ -276,7 +276,7 @@ namespace UpdateYeti.Model.Software
                                                     {
                                                         var dict = new Dictionary<string, ServersideSoftwareInfoViewModel>();
                                                         var se3 = api.UyResponseExecution.GetServerSideSoftwareInfoList(null);
-                                                        foreach (var cc in se3)
+                                                        foreach (var cc in se3 ?? new List<ServersideSoftwareInfoViewModel>())
                                                         {
                                                             if (!dict.ContainsKey(cc.Url)) dict.Add(cc.Url, cc);
                                                         }
@@ -488,9 +488,9 @@ namespace UpdateYeti.Model.Software
                         api.Call();
                         Application.Current.Dispatcher.BeginInvoke(new ThreadStart(() =>
                         {
-                            FilteredDownloadedList = api.UyResponseExecution.GetServerSideSoftwareInfoList(null);
+                            var list = api.UyResponseExecution.GetServerSideSoftwareInfoList(null);
                             var found = new List<ServersideSoftwareInfoViewModel>();
-                            foreach (var info in FilteredDownloadedList)
+                            foreach (var info in list ?? new List<ServersideSoftwareInfoViewModel>())
                             {
                                 if (info.Id != null && info.ServersideID != null) found.Add(info);
                             }
