@@ -74,10 +74,10 @@ namespace UpdateYeti.Api
             get { return _userSearchCommand; }
             set
             {
-                // Assigning this switches the call to the user search command and adds the search
-                // text.
+                // Assigning this switches the call to the user search command and sets the search
+                // text, replacing any earlier one.
                 Settings.Command = commandUserSearch;
-                Settings.data.Add("usersearch", value);
+                Settings.data["usersearch"] = value;
                 _userSearchCommand = value;
             }
         }

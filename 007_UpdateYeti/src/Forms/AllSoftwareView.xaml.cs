@@ -138,9 +138,9 @@ namespace UpdateYeti.Forms
                 // shown in a message box.
                 ThreadPool.QueueUserWorkItem(o =>
                 {
-                    // Assigns the shared field from a pool thread, so a later click can replace it
-                    // while an earlier finished handler still reads it.
-                    api = new UpdateYetiApiCall();
+                    // Each send has its own call, so a later click cannot replace it while an
+                    // earlier finished handler still reads it.
+                    var api = new UpdateYetiApiCall();
                     api.Settings.ApiUrl = url;
                     api.Settings.Command = comm;
                     api.AttachSoftwareDataToCall(list);

@@ -149,14 +149,14 @@ namespace UpdateYeti.Model
                         {
                             continue;
                         }
-                        if (fileNameOnly.ToLowerInvariant() == Foldername.ToLowerInvariant() || fileNameOnly == Foldername.ToLowerInvariant().Replace(" ", ""))
+                        if (fileNameOnly.ToLowerInvariant() == Foldername.ToLowerInvariant() || fileNameOnly.ToLowerInvariant() == Foldername.ToLowerInvariant().Replace(" ", ""))
                         {
                             Exe = item;
                             foundInPath = true;
                             continue;
                         }
                         if (Exe == null || fileName.ToLowerInvariant().Contains(Foldername.ToLowerInvariant()) ||
-                            item.Contains(Foldername.ToLowerInvariant().Replace(" ", "")))
+                            item.ToLowerInvariant().Contains(Foldername.ToLowerInvariant().Replace(" ", "")))
                         {
                             Exe = item;
                             continue;

@@ -98,7 +98,7 @@ namespace UpdateYeti.Model {
                     }
                     // Get the most fitting exe
                     if (fileName.ToLowerInvariant() == Foldername.ToLowerInvariant() ||
-                        fileName == Foldername.ToLowerInvariant().Replace(" ", String.Empty)) {
+                        fileName.ToLowerInvariant() == Foldername.ToLowerInvariant().Replace(" ", String.Empty)) {
                         Exe = executable;
                         foundRightFolderName = true;
                         continue;
@@ -107,7 +107,7 @@ namespace UpdateYeti.Model {
                     // if its name or path contains the folder name; otherwise it is kept as a
                     // fallback.
                     if (Exe == null || fileNameWithExtension.ToLowerInvariant().Contains(Foldername.ToLowerInvariant())
-                        || executable.Contains(Foldername.ToLowerInvariant().Replace(" ", String.Empty))
+                        || executable.ToLowerInvariant().Contains(Foldername.ToLowerInvariant().Replace(" ", String.Empty))
                         ) Exe = executable;
                     else {
                         exeTemp = executable;

@@ -74,7 +74,7 @@ namespace UpdateYeti.Utils {
             typeof(byte),typeof(char)
             });
             dict.Add(typeof(short), new List<Type> {
-            typeof(byte)
+            typeof(sbyte),typeof(byte)
             });
         }
     }

@@ -45,7 +45,7 @@ namespace UpdateYeti.Model.Software
             InvokePropertyChanged("LinkedLocallyWith");
             InvokePropertyChanged("LinkedLocallyWith");
             InvokePropertyChanged("OverrideIsPaidUpdate");
-            InvokePropertyChanged("OverrideIsSelfautoupdating");
+            InvokePropertyChanged("OverrideIsSelfUpdating");
             InvokePropertyChanged("IsPaidUpdate");
             InvokePropertyChanged("IsSelfAutoupdating");
             InvokePropertyChanged("IsNotSelfAutoupdating");
