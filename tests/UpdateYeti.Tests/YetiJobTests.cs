@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using ApiServer;
@@ -166,6 +167,48 @@ namespace UpdateYeti.Tests
             Assert.Equal(3, StringHelper.CalculateDistance("Kitten", "SITTING"));
             Assert.Equal(("19.00", ""), (StringHelper.ExtractVersionNumber("7-Zip 19.00 (x64)"), StringHelper.ExtractVersionNumber("Office 2016")));
             Assert.Equal("2016", StringHelper.regexRemoveYears.Match("Office 2016").Groups[1].Value);
+        }
+
+        [Fact]
+        public void LinkCommandKeepsItsProgramWhenAskedWithAMarker()
+        {
+            var app = App("Foo Viewer", "FooViewer", "1.7");
+            app.LinkedServerInfo = new ServersideSoftwareInfoViewModel { Name = "Foo Viewer", Url = "http://foo.example/viewer" };
+            var detail = new ApplicationDetailViewModel { AppInfoViewModel = app };
+            var command = new LinkLocallyCommand(detail);
+
+            Assert.True(command.CanExecute("__auto__"));
+            Assert.Same(detail, command.detailVM);
+        }
+
+        [Fact]
+        public void AFinishedSearchWithoutResultsEndsTheSpinnerAndSaysNothingFound()
+        {
+            var detail = new ApplicationDetailViewModel { AppInfoViewModel = App("Local Tool", "LocalTool", "1.0"), FirstUpdateFinished = true };
+            var shown = new Dictionary<string, bool>();
+            detail.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == "NothingFound") shown[e.PropertyName] = detail.NothingFound;
+                if (e.PropertyName == "IsProgressAnimationVisible") shown[e.PropertyName] = detail.IsProgressAnimationVisible;
+            };
+
+            // As the automatic search ends on the UI dispatcher.
+            detail.Updating = true;
+            detail.FilteredDownloadedList = new List<ServersideSoftwareInfoViewModel>();
+            detail.Updating = false;
+
+            Assert.Equal((true, false), (shown["NothingFound"], shown["IsProgressAnimationVisible"]));
+        }
+
+        [Fact]
+        public void ServerEntriesWithoutUrlAreComparedAndFound()
+        {
+            var withoutUrl = new ServersideSoftwareInfoViewModel { Name = "Foo Editor" };
+            var bar = new ServersideSoftwareInfoViewModel { Name = "Bar Browser", Url = "http://bar.example/releases" };
+            var list = new List<ServersideSoftwareInfoViewModel> { withoutUrl, bar };
+
+            Assert.Equal(1, list.IndexOf(bar));
+            Assert.Equal(1, list.Distinct().Count(e => e.Url == null));
         }
     }
 }

@@ -92,7 +92,7 @@ namespace UpdateYeti.Controls
                 od.InvokePropertyChanged("IsSearchBoxVisible");
             }
 
-            if (od.AppInfoViewModel.LinkedServerInfo == null)
+            if (od == null || od.AppInfoViewModel.LinkedServerInfo == null)
             {
                 MessageBox.Show("Please link a ServerSideSoftwareEntry first!");
                 return;

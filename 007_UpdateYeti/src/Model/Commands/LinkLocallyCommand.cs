@@ -177,10 +177,10 @@ namespace UpdateYeti.Model.Commands
             if (parameter != null && parameter is string && (string)parameter == "UNLINKED")
                 return true;
 
-            // Any other non-null parameter replaces detailVM. A parameter that is not a detail
-            // view model sets it to null, and the method returns false.
-            if (parameter != null)
-                detailVM = parameter as Software.ApplicationDetailViewModel;
+            // A detail view model passed as the parameter replaces detailVM. A marker string, or
+            // any other parameter, keeps the one the command was built with.
+            if (parameter is Software.ApplicationDetailViewModel)
+                detailVM = (Software.ApplicationDetailViewModel)parameter;
 
             if (didExecute || detailVM == null || detailVM.AppInfoViewModel == null || detailVM.AppInfoViewModel.LinkedServerInfo == null)
                 return false;

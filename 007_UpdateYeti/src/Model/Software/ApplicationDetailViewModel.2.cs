@@ -75,7 +75,11 @@ namespace UpdateYeti.Model.Software
 		private void Filter()
 		{
 			// The list is cleared even when the filter text is blank. Blank or whitespace-only
-			// text then starts no search.
+			// text then starts no search. A user search sets Updating first: clearing the list
+			// makes the view read it again, which queues the automatic search, and that search
+			// gives way while Updating is set.
+			if (!string.IsNullOrWhiteSpace(FilterText))
+				Updating = true;
 			FilteredDownloadedList = null;
             Static.Logger.Log("Filter: "+FilterText);
             if (!string.IsNullOrWhiteSpace(FilterText))
@@ -95,7 +99,6 @@ namespace UpdateYeti.Model.Software
                     api.Settings.Command = "UserSearch";
                     api.UserSearchCommand = FilterText;
                 }
-                Updating = true;
                 // Results of a user search are limited to 50 entries.
                 api.Limit(50);
                 ThreadPool.QueueUserWorkItem(delegate

@@ -372,6 +372,8 @@ namespace UpdateYeti.Model.Software
             {
                 _updating = value; InvokePropertyChanged("Updating");
                 InvokePropertyChanged("IsSearchBoxVisible");
+                InvokePropertyChanged("NothingFound");
+                InvokePropertyChanged("IsProgressAnimationVisible");
             }
         }
 

@@ -45,13 +45,13 @@ namespace UpdateYeti.Model.Software
             if (other == null)
                 return false;
 
-            return Url.Equals(other.Url);
+            return string.Equals(Url, other.Url);
         }
 
         public override int GetHashCode()
         {
             // Hashes the same stripped Url that Equals compares, so the two stay consistent.
-            return Url.GetHashCode();
+            return Url == null ? 0 : Url.GetHashCode();
         }
 
         /// <summary>
