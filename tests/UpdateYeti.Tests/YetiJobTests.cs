@@ -210,5 +210,20 @@ namespace UpdateYeti.Tests
             Assert.Equal(1, list.IndexOf(bar));
             Assert.Equal(1, list.Distinct().Count(e => e.Url == null));
         }
+
+        [Fact]
+        public void JavaVersionIsReadFromTheExePathOfA32BitJava()
+        {
+            var java = App("Java 8 Update 401", "Java8", "8.0.4010.10");
+            java.FileSystemInfos = new FileSystemApplication(new DirectoryInfo(TestEnvironment.NewFolder()))
+            {
+                ExePaths = { Path.Combine("Program Files (x86)", "Java", "jre1.8.0_401", "bin", "jp2launcher.exe") }
+            };
+
+            SpecialRules.AdaptFileSystemEntry(java);
+
+            // The "2" of the file name and "x86" are both left out of the path's numbers.
+            Assert.Equal("8.0.401", java.ApplicationVersionString);
+        }
     }
 }

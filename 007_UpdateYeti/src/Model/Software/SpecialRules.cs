@@ -308,7 +308,7 @@ namespace UpdateYeti.Model.Software
                     {
                         removedPath = removedPath.Replace(numb.ToString(), string.Empty);
                     }
-                    if (path.Contains("x86")) removedPath = path.Replace("x86", string.Empty);
+                    if (path.Contains("x86")) removedPath = removedPath.Replace("x86", string.Empty);
                     var foo = StrangeStringUtilsRalrania.extractNumbersFromString(removedPath);
                     var version = string.Join(".", foo);
                     // A single number n is treated as "1.n.0.0" before filtering.
