@@ -521,6 +521,8 @@ namespace UpdateYeti
                 var bitmapImage = new BitmapImage();
                 bitmapImage.BeginInit();
                 bitmapImage.StreamSource = memory;
+                // Decoded at once, because the stream is disposed when this method returns.
+                bitmapImage.CacheOption = BitmapCacheOption.OnLoad;
                 bitmapImage.EndInit();
 
                 return bitmapImage;

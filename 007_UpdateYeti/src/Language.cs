@@ -1044,7 +1044,7 @@ namespace UpdateYeti
             {
                 // A null, empty or whitespace entry counts as missing and falls through to the
                 // built-in text.
-                string value = LanguageManager.CurrentLanguage.GetEntry(Key);
+                string value = LanguageManager.CurrentLanguage?.GetEntry(Key);
                 if (!String.IsNullOrWhiteSpace(value))
                     return value;
             }
@@ -1064,7 +1064,7 @@ namespace UpdateYeti
             // first use.
             object value2 = type.GetProperty(Key).GetValue(Instance, null);
             // An empty or whitespace value falls back to the attribute text below.
-            if (!String.IsNullOrWhiteSpace(value2.ToString()))
+            if (!String.IsNullOrWhiteSpace((string)value2))
                 return value2;
 
             // fallback

@@ -41,7 +41,7 @@ namespace UpdateYeti.Controls
             DependencyObject d,
             DependencyPropertyChangedEventArgs e)
         {
-            ((ButtonInfo)d).m_title.Text = e.NewValue.ToString();
+            ((ButtonInfo)d).m_title.Text = (string)e.NewValue;
         }
 
         public String Title
@@ -62,7 +62,7 @@ namespace UpdateYeti.Controls
             DependencyObject d,
             DependencyPropertyChangedEventArgs e)
         {
-            ((ButtonInfo)d).m_info.Text = e.NewValue.ToString();
+            ((ButtonInfo)d).m_info.Text = (string)e.NewValue;
         }
 
         public String Information
