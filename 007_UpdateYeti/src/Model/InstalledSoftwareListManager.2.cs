@@ -376,6 +376,7 @@ namespace UpdateYeti.Model
         // ReSharper disable once UnusedParameter.Global
         public static void CheckModelForSameApplicationsOfDifferentVersion(int numberOfUpdates)
         {
+            var setFlag = false;
             try
             {
                 lock (SyncLock)
@@ -385,6 +386,7 @@ namespace UpdateYeti.Model
                     // flag. The scan below runs without it.
                     if (_recalculatingNumberOfUpdates) return;
                     _recalculatingNumberOfUpdates = true;
+                    setFlag = true;
                 }
 
                 // Entries are grouped by ServerSoftwareId. Entries without one are skipped, and
@@ -430,8 +432,9 @@ namespace UpdateYeti.Model
                 lock (SyncLock)
                 {
                     // The flag is reset in finally, so a thrown exception cannot leave the check
-                    // switched off for good.
-                    _recalculatingNumberOfUpdates = false;
+                    // switched off for good. Only the call that set it resets it, so a call that
+                    // returned at once leaves the running check guarded.
+                    if (setFlag) _recalculatingNumberOfUpdates = false;
                 }
             }
         }

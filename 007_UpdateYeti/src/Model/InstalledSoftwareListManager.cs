@@ -425,6 +425,7 @@ namespace UpdateYeti.Model
         public static void CheckModelForSameApplicationsOfDifferentVersion(int numberOfUpdates)
         {
             //SETTING FLAG
+            bool setFlag = false;
             try
             {
                 try
@@ -437,6 +438,7 @@ namespace UpdateYeti.Model
                             return;
 
                         _recalculatingNumberOfUpdates = true;
+                        setFlag = true;
                     }
 
                     Dictionary<String, List<ApplicationModel>> applicationsGroupedByServerSoftware =
@@ -494,7 +496,10 @@ namespace UpdateYeti.Model
             {
                 lock (SyncLock)
                 {
-                    _recalculatingNumberOfUpdates = false;
+                    // Only the call that set the flag clears it; a nested call that returned at
+                    // once leaves it set for the pass still running.
+                    if (setFlag)
+                        _recalculatingNumberOfUpdates = false;
                 }
             }
         }

@@ -905,10 +905,6 @@ namespace UpdateYeti.Model
                 // Raised in finally, so the server call wired to this event starts even when
                 // combining failed part way.
                 InvokeFindSoftwareFinished(EventArgs.Empty);
-
-
-                this.CurrentSoftwareListViewModels.Add(new AppInfoViewModel());
-
             }
         }
 

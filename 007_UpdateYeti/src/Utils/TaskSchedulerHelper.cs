@@ -29,7 +29,8 @@ namespace UpdateYeti.Utils {
                 timetrigger.StartBoundary = DateTime.Now + TimeSpan.FromHours(2);
                 // Trigger ids need Task Scheduler 1.2 or higher, so the 1.1 scheduler gets no id.
                 if (isSupportedVersion) timetrigger.Id = TaskName;
-                timetrigger.Repetition.Duration = TimeSpan.FromHours(3);
+                // A zero duration repeats the pattern indefinitely.
+                timetrigger.Repetition.Duration = TimeSpan.Zero;
                 timetrigger.Repetition.Interval = TimeSpan.FromHours(2);
                 timetrigger.Repetition.StopAtDurationEnd = false;
 

@@ -40,11 +40,11 @@ namespace UpdateYeti.Controls.Recommender
 
         private void OnTextChanged(object sender, TextChangedEventArgs textChangedEventArgs)
         {
-            // Reordering happens only when OrderFunction is set. It orders the search collection,
-            // not the typed text.
+            // Reordering happens only when OrderFunction is set. It orders all recommendations, and
+            // the filter then keeps the matches for the typed text in that order.
             if (OrderFunction != null)
             {
-                var newList = RecommendationModel.RecommendationSearchCollection.OrderBy(OrderFunction).ToList();
+                var newList = RecommendationModel.Recommendations.OrderBy(OrderFunction).ToList();
                 SetList(new ObservableCollection<Recommendation>(newList));
             }
         }
@@ -58,7 +58,7 @@ namespace UpdateYeti.Controls.Recommender
 
         public void SetList(ObservableCollection<Recommendation> newList)
         {
-            Filter.Invoke(RecommendationModel.Recommendations);
+            Filter.Invoke(newList);
         }
 
         private void OnLostFocus(object sender, EventArgs eventArgs)

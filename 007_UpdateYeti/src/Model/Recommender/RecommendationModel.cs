@@ -238,7 +238,9 @@ namespace UpdateYeti.Model.Recommender
         {
             SoftwareRecommendationView.Instance.ToggleProgressOverlay(true);
 
-            Recommendations.Remove(recommendation);
+            // Removed by reference: entries not yet uploaded all hold Uid -1, and Equals compares
+            // only the Uid.
+            Recommendations.Remove(Recommendations.FirstOrDefault(x => ReferenceEquals(x, recommendation)));
 
             string json = JsonConvert.SerializeObject(Recommendations);
             PersistentStore.Set("recommendations", json);

@@ -143,12 +143,18 @@ namespace UpdateYeti.Model.Software
 
            
 
-            // The handler captures this, so the language manager keeps every instance built by
-            // this constructor reachable. The parameterless constructor does not subscribe.
-            Application.Static.LanguageManager.CurrentLanguageChanged += (a,c) =>
+            // The handler holds this instance only weakly, so the models of earlier scans can be
+            // collected; the handler of a collected one removes itself at the next language
+            // change. The parameterless constructor does not subscribe.
+            var weakThis = new WeakReference<AppInfoViewModel>(this);
+            EventHandler languageChanged = null;
+            languageChanged = (a,c) =>
             {
-                 InvokePropertyChanged("DetailTooltipText");
-            }; 
+                 AppInfoViewModel self;
+                 if (weakThis.TryGetTarget(out self)) self.InvokePropertyChanged("DetailTooltipText");
+                 else Application.Static.LanguageManager.CurrentLanguageChanged -= languageChanged;
+            };
+            Application.Static.LanguageManager.CurrentLanguageChanged += languageChanged;
         }
 
         /// <summary>
