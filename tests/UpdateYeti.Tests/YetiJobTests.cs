@@ -171,9 +171,60 @@ namespace UpdateYeti.Tests
         }
 
         [Fact]
-        public void AServerEntryWithoutUrlCanBeHashed()
+        public void LinkCommandKeepsItsProgramWhenAskedWithAMarker()
         {
-            Assert.Single(new HashSet<ServersideSoftwareInfoViewModel> { new ServersideSoftwareInfoViewModel { Name = "Foo Editor" } });
+            var app = App("Foo Viewer", "FooViewer", "1.7");
+            app.LinkedServerInfo = new ServersideSoftwareInfoViewModel { Name = "Foo Viewer", Url = "http://foo.example/viewer" };
+            var detail = new ApplicationDetailViewModel { AppInfoViewModel = app };
+            var command = new LinkLocallyCommand(detail);
+
+            Assert.True(command.CanExecute("__auto__"));
+            Assert.Same(detail, command.detailVM);
+        }
+
+        [Fact]
+        public void AFinishedSearchWithoutResultsEndsTheSpinnerAndSaysNothingFound()
+        {
+            var detail = new ApplicationDetailViewModel { AppInfoViewModel = App("Local Tool", "LocalTool", "1.0"), FirstUpdateFinished = true };
+            var shown = new Dictionary<string, bool>();
+            detail.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == "NothingFound") shown[e.PropertyName] = detail.NothingFound;
+                if (e.PropertyName == "IsProgressAnimationVisible") shown[e.PropertyName] = detail.IsProgressAnimationVisible;
+            };
+
+            // As the automatic search ends on the UI dispatcher.
+            detail.Updating = true;
+            detail.FilteredDownloadedList = new List<ServersideSoftwareInfoViewModel>();
+            detail.Updating = false;
+
+            Assert.Equal((true, false), (shown["NothingFound"], shown["IsProgressAnimationVisible"]));
+        }
+
+        [Fact]
+        public void ServerEntriesWithoutUrlAreComparedAndFound()
+        {
+            var withoutUrl = new ServersideSoftwareInfoViewModel { Name = "Foo Editor" };
+            var bar = new ServersideSoftwareInfoViewModel { Name = "Bar Browser", Url = "http://bar.example/releases" };
+            var list = new List<ServersideSoftwareInfoViewModel> { withoutUrl, bar };
+
+            Assert.Equal(1, list.IndexOf(bar));
+            Assert.Equal(1, list.Distinct().Count(e => e.Url == null));
+        }
+
+        [Fact]
+        public void JavaVersionIsReadFromTheExePathOfA32BitJava()
+        {
+            var java = App("Java 8 Update 401", "Java8", "8.0.4010.10");
+            java.FileSystemInfos = new FileSystemApplication(new DirectoryInfo(TestEnvironment.NewFolder()))
+            {
+                ExePaths = { Path.Combine("Program Files (x86)", "Java", "jre1.8.0_401", "bin", "jp2launcher.exe") }
+            };
+
+            SpecialRules.AdaptFileSystemEntry(java);
+
+            // The "2" of the file name and "x86" are both left out of the path's numbers.
+            Assert.Equal("8.0.401", java.ApplicationVersionString);
         }
 
         [Fact]

@@ -45,7 +45,7 @@ namespace UpdateYeti.Model.Software
             if (other == null)
                 return false;
 
-            return Url.Equals(other.Url);
+            return string.Equals(Url, other.Url);
         }
 
         public override int GetHashCode()
