@@ -84,10 +84,10 @@ namespace ZenviRio.Managers.Impl
             if (overwriteExistingFile)
             {
                 entries.Clear();
-            }
-            if (overwriteExistingFile && !RemoveSettingsFile(appName))
-            {
-                return false;
+                if (!RemoveSettingsFile(appName))
+                {
+                    return false;
+                }
             }
             return true;
         }
