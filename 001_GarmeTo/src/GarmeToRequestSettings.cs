@@ -72,11 +72,11 @@ namespace GarmeTo
                 // Null or empty input is ignored, so an earlier value stays in place.
                 if (!String.IsNullOrEmpty(value))
                 {
-                    string encrypvalue = AlbeLix.Tools.Encryption.SimpleCrypter.EncryptIt(value, GarmeToConstants.Pass, GarmeToConstants.IV);
-                    if (!String.IsNullOrEmpty(encrypvalue))
+                    string encryptedValue = AlbeLix.Tools.Encryption.SimpleCrypter.EncryptIt(value, GarmeToConstants.Pass, GarmeToConstants.IV);
+                    if (!String.IsNullOrEmpty(encryptedValue))
                     {
                         // Set replaces an earlier value, so Get decrypts just this one.
-                        data.Set("more", encrypvalue);
+                        data.Set("more", encryptedValue);
                     }
                 }
             }

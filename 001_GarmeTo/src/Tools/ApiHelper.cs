@@ -26,11 +26,11 @@ namespace GarmeTo.Tools
             {
                 // Values are put in unencoded and escaped as a whole. If escaping fails, the URL
                 // is returned without any parameters.
-                return Uri.EscapeUriString((settings.ApiUrl + sb));
+                return Uri.EscapeUriString(settings.ApiUrl + sb);
             }
             catch (UriFormatException)
             {
-                return Uri.EscapeUriString((settings.ApiUrl));
+                return Uri.EscapeUriString(settings.ApiUrl);
             }
         }
 

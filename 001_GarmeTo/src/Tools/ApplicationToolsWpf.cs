@@ -6,7 +6,7 @@ using AlbeLix.Tools.Application;
 
 namespace GarmeTo.Tools
 {
-    public class ApplicationToolsWpf : AlbeLix.Tools.Application.ApplicationTools
+    public class ApplicationToolsWpf : ApplicationTools
     {
 
         public static string[] GetResourceNames(string differentProject = null)
@@ -14,9 +14,9 @@ namespace GarmeTo.Tools
             Assembly asm = Assembly.GetEntryAssembly();
             // WPF compiles XAML and resources into "<AssemblyName>.g.resources" inside the entry
             // assembly.
-            string resouceName = asm.GetName().Name + ".g.resources";
+            string resourceName = asm.GetName().Name + ".g.resources";
             // A missing resource gives a null stream, and ResourceReader then throws.
-            using (var stream = asm.GetManifestResourceStream(resouceName))
+            using (var stream = asm.GetManifestResourceStream(resourceName))
             using (var reader = new ResourceReader(stream))
             {
                 // Only the keys are returned, materialized before the reader is disposed.

@@ -11,21 +11,21 @@ namespace GarmeTo.Tools
         /// </summary>
         public int Compare(XElement x, XElement y)
         {
-            int xx = 0, yy = 0;
+            int xOrder = 0, yOrder = 0;
 
             if (x.HasAttributes && x.Attribute("order") != null && !string.IsNullOrWhiteSpace(x.Attribute("order").Value)) // could be a case if you use <my-command...>yaxa</my-command> and order it by the saved command
             {
-                int.TryParse(x.Attribute("order").Value, out xx);
+                int.TryParse(x.Attribute("order").Value, out xOrder);
             }
 
             if (y.HasAttributes && y.Attribute("order") != null && !string.IsNullOrWhiteSpace(y.Attribute("order").Value)) // could be a case if you use <my-command...>yaxa</my-command> and order it by the saved command
             {
-                int.TryParse(y.Attribute("order").Value, out yy);
+                int.TryParse(y.Attribute("order").Value, out yOrder);
             }
 
             // Negative when x sorts first. For example, order 3 against order 1 gives 2, so x goes
             // after y.
-            return (xx - yy);
+            return xOrder - yOrder;
         }
     }
 }
