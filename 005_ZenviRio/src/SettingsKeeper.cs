@@ -70,7 +70,7 @@ namespace ZenviRio {
         }
 
         public bool SetEntry(string key, string value) {
-            return SetEntry(key, (string)null, value);
+            return SetEntry(key, null, value);
         }
 
         /// <summary>
@@ -226,7 +226,7 @@ namespace ZenviRio {
         }
 
         public bool SetEntry(string key, DateTime value) {
-            return SetEntry(key, (string)null, value);
+            return SetEntry(key, null, value);
         }
 
         public bool SetEntry(string key, string category, int value) {

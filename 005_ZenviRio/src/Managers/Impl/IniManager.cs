@@ -174,8 +174,7 @@ namespace ZenviRio.Managers.Impl {
             // caller about four seconds before returning false.
             while (attempt < 4) {
                 try {
-                    var res = SerializationHelper.Serialize(entries, GetFileName());
-                    return res;
+                    return SerializationHelper.Serialize(entries, GetFileName());
                 } catch (Exception e) {
                     ex = e;
                     //Sometimes there are still access errors -> wait for errors to settle

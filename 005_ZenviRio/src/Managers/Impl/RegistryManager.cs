@@ -20,7 +20,7 @@ namespace ZenviRio.Managers.Impl {
         private string applicationName;
         private string keyname;
 
-        public bool Init(string appName, SettingsKeeper instance, bool userLocalAppdata = true) {
+        public bool Init(string appName, SettingsKeeper instance, bool useLocalAppdata = true) {
             applicationName = appName;
 
             // For an application named "App" the key is Software\Obrotia\App under
@@ -161,11 +161,11 @@ namespace ZenviRio.Managers.Impl {
             // A null or empty category means no filtering, so entries from every category are
             // returned.
             if (category != null && category.Length > 0) {
-                var tmp = new List<SettingEntry>();
-                foreach (var res in result) {
-                    if (res.Category != null && res.Category.Equals(category)) tmp.Add(res);
+                var filtered = new List<SettingEntry>();
+                foreach (var entry in result) {
+                    if (entry.Category != null && entry.Category.Equals(category)) filtered.Add(entry);
                 }
-                result = tmp;
+                result = filtered;
             }
             return result;
         }
@@ -177,12 +177,11 @@ namespace ZenviRio.Managers.Impl {
 
         private static string ExtractKey(string s) {
             if (s == null) return s;
-            var ret = "";
             // Suffix is stripped from the end: "Width.ext.value" yields "Width".
             if (s.EndsWith(TEXT_VALUE_EXTENSION)) return s.Substring(0, s.Length - TEXT_VALUE_EXTENSION.Length);
             if (s.EndsWith(DATE_VALUE_EXTENSION)) return s.Substring(0, s.Length - DATE_VALUE_EXTENSION.Length);
             if (s.EndsWith(CATEGORY_EXTENSION)) return s.Substring(0, s.Length - CATEGORY_EXTENSION.Length);
-            return ret;
+            return "";
         }
     }
 }

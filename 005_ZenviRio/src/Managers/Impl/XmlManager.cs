@@ -265,8 +265,7 @@ namespace ZenviRio.Managers.Impl
             {
                 try
                 {
-                    bool value = SerializationHelper.Serialize(entries, GetFileName());
-                    return value;
+                    return SerializationHelper.Serialize(entries, GetFileName());
                 }
                 catch (Exception e)
                 {
