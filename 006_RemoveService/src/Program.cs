@@ -71,7 +71,7 @@ namespace RemoveService
       }
     }
 
-    static void CurrentDomain_UnhandledException(object sender, System.UnhandledExceptionEventArgs e)
+    static void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
     {
       HandleException((Exception) e.ExceptionObject);
     }
@@ -122,9 +122,8 @@ namespace RemoveService
       Assembly assembly = Assembly.GetEntryAssembly();
       if (assembly == null)
       {
-        String entryPath = AppDomain.CurrentDomain.BaseDirectory;
         // When there is no entry assembly, the domain base directory is used instead.
-        return entryPath; // important for services because the assembly is empty / not found
+        return AppDomain.CurrentDomain.BaseDirectory; // important for services because the assembly is empty / not found
       }
       else
       {
@@ -172,16 +171,16 @@ namespace RemoveService
         try
         {
           // "Schedule" is the service name of the Windows task scheduling service.
-          ServiceController timeService = services.Find(p => p.ServiceName.Equals("Schedule"));
-          if (timeService != null)
+          ServiceController schedulerService = services.Find(p => p.ServiceName.Equals("Schedule"));
+          if (schedulerService != null)
           {
-            if (timeService.serviceDisabled())
+            if (schedulerService.serviceDisabled())
             {
-              ServiceHelper.ChangeStartMode(timeService, ServiceStartMode.Automatic);
+              ServiceHelper.ChangeStartMode(schedulerService, ServiceStartMode.Automatic);
             }
-            if (timeService.Status != ServiceControllerStatus.Running)
+            if (schedulerService.Status != ServiceControllerStatus.Running)
             {
-              timeService.Start();
+              schedulerService.Start();
               serviceStarted = true;
             }
           }
@@ -222,8 +221,7 @@ namespace RemoveService
           Random rnd = new Random();
           // Random.Next's upper bound is exclusive, so the hour is 7, 8 or 9. It is drawn once per
           // process and cached, so every caller in one run sees the same hour.
-          Int32 time = rnd.Next(7, 10);
-          mScanTime = time;
+          mScanTime = rnd.Next(7, 10);
         }
         return mScanTime;
       }
