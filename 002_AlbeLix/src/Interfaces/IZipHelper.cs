@@ -13,6 +13,6 @@ namespace AlbeLix.Interfaces {
 		/// Reads fileName from a password-protected zip and returns its plist contents as a
 		/// dictionary.
 		/// </summary>
-		System.Collections.Generic.Dictionary<string, object> PlistFromZipFile(string zippedPath, string fileName, string password);
+		Dictionary<string, object> PlistFromZipFile(string zippedPath, string fileName, string password);
 	}
 }

@@ -45,7 +45,7 @@ namespace AlbeLix.Tools.Windows
         /// </summary>
         public static bool IsTaskSchedulerServiceDeactivatedInRegistry()
         {
-            RegistryKey system = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SYSTEM");
+            RegistryKey system = Registry.LocalMachine.OpenSubKey("SYSTEM");
 
             RegistryKey controlSet = system.OpenSubKey("CurrentControlSet");
 
@@ -86,7 +86,7 @@ namespace AlbeLix.Tools.Windows
             try
             {
                 // LocalMachine, Registry Editor"
-                RegistryKey system = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SYSTEM");
+                RegistryKey system = Registry.LocalMachine.OpenSubKey("SYSTEM");
 
                 // Computer\HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\services\Schedule
                 RegistryKey controlSet = system.OpenSubKey("CurrentControlSet");
@@ -110,8 +110,8 @@ namespace AlbeLix.Tools.Windows
 
                     // Reading the value back confirms the write took effect before true is
                     // returned.
-                    string val3 = schedule.GetValue("Start").ToString();
-                    if (val3 == "2")
+                    string valAfterWrite = schedule.GetValue("Start").ToString();
+                    if (valAfterWrite == "2")
                         return true;
                     else
                         InvokeDidntWork(new ApplicationException("Scheduler wasn't on 2 (off) after changing the value"));
