@@ -36,10 +36,10 @@ namespace AbStartManager
         /// <summary>
         /// Throws TaskNotRunningException when the Task Scheduler service is not running. Without
         /// shouldThrowSecurityException, missing rights leave the task unregistered silently.
-        /// overwriteExisting replaces a task of the same name; allowClosingOnCreationSharingTimeExceeded
+        /// overwriteExisting replaces a task of the same name; allowHardTerminate
         /// lets Windows end the started program once it runs past the task's time limit.
         /// </summary>
-        public void RegisterTask(bool shouldThrowSecurityException, bool overwriteExisting = true, bool allowClosingOnCreationSharingTimeExceeded = true)
+        public void RegisterTask(bool shouldThrowSecurityException, bool overwriteExisting = true, bool allowHardTerminate = true)
         {
             try
             {
@@ -48,7 +48,7 @@ namespace AbStartManager
                     TaskDefinition td = ts.NewTask();
                     td.RegistrationInfo.Description = description;
                     td.Principal.LogonType = TaskLogonType.InteractiveToken;
-                    td.Settings.AllowHardTerminate = allowClosingOnCreationSharingTimeExceeded;
+                    td.Settings.AllowHardTerminate = allowHardTerminate;
                     if (trigger != null) td.Triggers.Add(trigger);
                     td.Actions.Add(new ExecAction(exePath, args, null));
                     ts.RootFolder.RegisterTaskDefinition(name, td, overwriteExisting ? TaskCreation.CreateOrUpdate : TaskCreation.Create, null, null, TaskLogonType.InteractiveToken);
