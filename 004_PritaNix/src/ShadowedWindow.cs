@@ -22,7 +22,7 @@ namespace PritaNix
         private const int WM_NCACTIVATE = 0x0086;
         private const int WM_DWMCOLORIZATIONCOLORCHANGED = 0x0320;
 
-        [DllImport("User32", CharSet = System.Runtime.InteropServices.CharSet.Ansi, ExactSpelling = true, CallingConvention = CallingConvention.Winapi)]
+        [DllImport("User32", CharSet = CharSet.Ansi, ExactSpelling = true, CallingConvention = CallingConvention.Winapi)]
         internal static extern IntPtr MonitorFromWindow(IntPtr handle, Int32 flags);
 
         /// <summary>

@@ -19,7 +19,7 @@ namespace PritaNix.Controls.NotifyIcon
         /// Returns the shared Settings.Default instance, so bindings against this model can reach
         /// application settings through S.
         /// </summary>
-        public AlbeLix.Properties.Settings S { get { return AlbeLix.Properties.Settings.Default; } }
+        public Settings S { get { return Settings.Default; } }
 
         #endregion
         #region UniqueIgnoreKey Property

@@ -132,7 +132,7 @@ namespace PritaNix.Controls.NotifyIcon
 			// placeholder also marks a comment the user never edited.
 			_commentText = LanguageStrings.Instance.Comment;
 			Report = report;
-			AlbeLix.Tools.Language.LanguageFactory.LocalizeVMFields(
+			LanguageFactory.LocalizeVMFields(
 				this, typeof(LanguageStrings), new System.Collections.Generic.Dictionary<string, string>()
 				{
 					{"Text", "AbCore.PritaNix.ErrorHappened"},
@@ -158,7 +158,7 @@ namespace PritaNix.Controls.NotifyIcon
 					var balloonModel = new BugBalloonModel(report);
 					balloonModel.IsCloseButtonVisible = true;
 					balloonModel.IsShowExceptionButtonVisible = false;
-					AlbeLix.Tools.Language.LanguageFactory.LocalizeVMFields(balloonModel, typeof(LanguageStrings), new System.Collections.Generic.Dictionary<string, string>()
+					LanguageFactory.LocalizeVMFields(balloonModel, typeof(LanguageStrings), new System.Collections.Generic.Dictionary<string, string>()
 				{
 					{"ButtonText", "AbCore.PritaNix.CommonWords.Close"},
 					{"Text", "AbCore.PritaNix.ThanksForReportingBug"},
@@ -184,7 +184,7 @@ namespace PritaNix.Controls.NotifyIcon
 					ButtonText = LanguageStrings.Instance.TryAgain;
 					// The parameterless BugPopup constructor collapses MainButton, so it has to be
 					// shown here.
-					popup.MainButton.Visibility = System.Windows.Visibility.Visible;
+					popup.MainButton.Visibility = Visibility.Visible;
 					popup.DataContext = this;
 					NotificationScheduler.Instance.Balloon(popup);
 				}

@@ -113,7 +113,7 @@ namespace PritaNix.Controls.NotifyIcon
             if (balloon.DataContext != null) {
                 var model = balloon.DataContext as BalloonModel;
                 if (model != null && model.UniqueIgnoreKey!=null &&
-                    AlbeLix.Tools.Application.Static.PersistentStore.Get<bool>(ignorePrefix+model.UniqueIgnoreKey, false)){
+                    Static.PersistentStore.Get<bool>(ignorePrefix+model.UniqueIgnoreKey, false)){
                     return false;
                 }
             }
@@ -162,7 +162,7 @@ namespace PritaNix.Controls.NotifyIcon
             }
             //iniciálně schované, inicálně při prvním výkonu zviditelňováme á NASTAVÍME POKRAČOVÁNÍ 
             var timer = this.TimerNotifications;
-            AlbeLix.Tools.Application.Static.Logger.Log(timer+" is initialized");
+            Static.Logger.Log(timer+" is initialized");
             return true;
         }
 
@@ -194,7 +194,7 @@ namespace PritaNix.Controls.NotifyIcon
                         {
                             ThreadPool.QueueUserWorkItem(new WaitCallback((param0) => {
                                 //send request
-                                string token = System.Guid.NewGuid().ToString();
+                                string token = Guid.NewGuid().ToString();
                                 // The token is registered before broadcasting so that
                                 // OnMessageReceived can store an answer that arrives during the
                                 // wait.
@@ -230,7 +230,7 @@ namespace PritaNix.Controls.NotifyIcon
                                             WaitCounter = parse;
                                         }
                                     } catch (Exception e) {
-                                        AlbeLix.Tools.Application.Static.Logger.Log(e);    
+                                        Static.Logger.Log(e);    
                                     }
                                     //need to remove token     
                                     if (AwaitingMessages.ContainsKey(token))
@@ -399,8 +399,8 @@ namespace PritaNix.Controls.NotifyIcon
                             WaitCounter = parse;
                         }                        
                     }
-                } catch (System.MethodAccessException e1) {
-                    AlbeLix.Tools.Application.Static.Logger.Log(e1);
+                } catch (MethodAccessException e1) {
+                    Static.Logger.Log(e1);
                 }
             }));
         }
