@@ -30,10 +30,10 @@ namespace PritaNix.NotifyIcon
 		/// <summary>
 		/// Unlike the parameterless constructor, this leaves MainButton visible.
 		/// </summary>
-		public BugPopup(BalloonModel ballonModel)
+		public BugPopup(BalloonModel balloonModel)
 		{
 			this.InitializeComponent();
-			DataContext = ballonModel;
+			DataContext = balloonModel;
 		}
 
 		public void InvokePropertyChanged(string propertyName)

@@ -58,12 +58,12 @@ namespace PritaNix.NotifyIcon
             DataContext = new BalloonModel { Text = LanguageStrings.Instance.SocialText, UniqueIgnoreKey = "AllDefaultNotifications" };
         }
 
-        public SocialPopup(BalloonModel ballonModel)
+        public SocialPopup(BalloonModel balloonModel)
         {
             InitializeComponent();
             // Pass a SocialBalloonModel to get working share buttons; the parameter type only
             // requires BalloonModel.
-            DataContext = ballonModel;
+            DataContext = balloonModel;
         }
 
         private void Close_Click(object sender, RoutedEventArgs e)

@@ -117,14 +117,14 @@ namespace PritaNix.Controls.NotifyIcon
                     return false;
                 }
             }
-            var pic = new Tuple<UserControl, PopupAnimation, int>(balloon, animationType, millisecondsOrZeroTime);
+            var newTuple = new Tuple<UserControl, PopupAnimation, int>(balloon, animationType, millisecondsOrZeroTime);
             // A jump rebuilds the queue with the new balloon in front and skips the duplicate
             // checks below.
             if (jumpBeforeQueue) {
                 var newQueue = new Queue<Tuple<UserControl, PopupAnimation, int>>();
-                newQueue.Enqueue(pic);
-                foreach (var pic1 in _queueBalloons) {
-                    newQueue.Enqueue(pic1);
+                newQueue.Enqueue(newTuple);
+                foreach (var queuedTuple in _queueBalloons) {
+                    newQueue.Enqueue(queuedTuple);
                 }
                 _queueBalloons = newQueue;
             } else {
@@ -143,9 +143,9 @@ namespace PritaNix.Controls.NotifyIcon
                 #region Checking Equality in Queue
                 var size = _queueBalloons.Count;
                 // The loop walks a copy of the queue, not the live queue.
-                var PopupTupleS = _queueBalloons.ToArray();
+                var queuedTuples = _queueBalloons.ToArray();
                 for (int i = 0; i < size; i++) {
-                    var onTheQueueTuple = PopupTupleS[i];
+                    var onTheQueueTuple = queuedTuples[i];
                     if (onTheQueueTuple != null) {
                         if (newModel != null && onTheQueueTuple.Item1.DataContext != null) {                            
                             // Queued balloons whose DataContext is no BalloonModel are not compared.
@@ -158,7 +158,7 @@ namespace PritaNix.Controls.NotifyIcon
                     }
                 }
                 #endregion
-                _queueBalloons.Enqueue(pic);
+                _queueBalloons.Enqueue(newTuple);
             }
             //iniciálně schované, inicálně při prvním výkonu zviditelňováme á NASTAVÍME POKRAČOVÁNÍ 
             var timer = this.TimerNotifications;
@@ -215,7 +215,7 @@ namespace PritaNix.Controls.NotifyIcon
                                     //we set the waiting period for constant popups waving first. 
                                     var currentAnswer = AwaitingMessages[token];
                                     try {
-                                        int parse = 0;
+                                        int queueSize = 0;
                                         var i = currentAnswer.IndexOf(queueSizeIndicator);
                                         var j = currentAnswer.IndexOf(") ");
 
@@ -224,10 +224,10 @@ namespace PritaNix.Controls.NotifyIcon
                                         // Substring throws. The exception is logged and
                                         // WaitCounter keeps its value.
                                         string myQueueSizeString = currentAnswer.Substring(i, (j - i));
-                                        int.TryParse(myQueueSizeString, out parse);
-                                        if (parse > 0)
+                                        int.TryParse(myQueueSizeString, out queueSize);
+                                        if (queueSize > 0)
                                         {
-                                            WaitCounter = parse;
+                                            WaitCounter = queueSize;
                                         }
                                     } catch (Exception e) {
                                         Static.Logger.Log(e);    
@@ -387,16 +387,16 @@ namespace PritaNix.Controls.NotifyIcon
                     
                     if (e.DataGram.Channel == PopupWait)
                     {
-                        int parse = -1;
+                        int waitCount = -1;
                         //Please Wait (30)
                         var i = msg.IndexOf("Wait (");
                         var j = msg.IndexOf(")");
 
                         i = i + "Wait (".Length;
                         string pleaseWaitString = msg.Substring(i, (j-i));
-                        int.TryParse(pleaseWaitString, out parse);
-                        if (parse > 0) {
-                            WaitCounter = parse;
+                        int.TryParse(pleaseWaitString, out waitCount);
+                        if (waitCount > 0) {
+                            WaitCounter = waitCount;
                         }                        
                     }
                 } catch (MethodAccessException e1) {
