@@ -45,12 +45,12 @@ namespace PelbeLio
                     // No notifications are shown during the uninstall call.
                     settings.UiNotifications = false;
                     var api = new GarmeTo.GarmeToCall(settings);
-                    api.ApiCallFinished += (param0, param1) => waitHandle.Set();
+                    api.ApiCallFinished += (sender, e) => waitHandle.Set();
                     api.ResponseExecution.AnalyticsSavedCommandReceived +=
                         new ApiDefaults.ApiHandlers.DefaultApiAnalyticsSavedHandler().HandleAnalyticsSaved;
                     // The call runs on the thread pool while this thread blocks on the handle for
                     // at most 15 seconds until ApiCallFinished.
-                    ThreadPool.QueueUserWorkItem(param0 => api.Call());
+                    ThreadPool.QueueUserWorkItem(state => api.Call());
                     waitHandle.WaitOne(15000);
 
                     Thread.Sleep(300);

@@ -110,8 +110,6 @@ namespace PelbeLio
             }
         }
 
-        private static string _response = null;
-
         public bool SubmitReport(BugReport report)
         {
             var jsonObject = JsonConvert.SerializeObject(report);
@@ -123,12 +121,12 @@ namespace PelbeLio
         /// The out value is the server reply or exception text left in Result, or empty when that
         /// is blank.
         /// </summary>
-        public bool SubmitReport(BugReport report, out String _response)
+        public bool SubmitReport(BugReport report, out String response)
         {
             String jsonObject = JsonConvert.SerializeObject(report);
 
             var submitted = SubmitToBugReporterPhp(jsonObject);
-            _response = !string.IsNullOrWhiteSpace(Result) ? Result : string.Empty;
+            response = !string.IsNullOrWhiteSpace(Result) ? Result : string.Empty;
             return submitted;
         }
 
@@ -145,15 +143,13 @@ namespace PelbeLio
                 // is decoded as ASCII.
                 var bug_url = AlbeLix.Properties.Settings.Default.BugReportUrl ?? @"https://api.vendor.example/bugreporter/reportJson";
 
-                var p = new NameValueCollection();
-                p.Add("message", bugReport);
-                p.Add("ReportVersion", "2");
+                var fields = new NameValueCollection();
+                fields.Add("message", bugReport);
+                fields.Add("ReportVersion", "2");
                 using (var wb = new WebClientGzip())
                 {
-                    var userInfo = Encoding.ASCII.GetString(
-                        wb.UploadValues(bug_url, p));
-
-                    Result = userInfo;
+                    Result = Encoding.ASCII.GetString(
+                        wb.UploadValues(bug_url, fields));
 
                     // PHP error markers are only logged. Such a reply still makes the method
                     // return false, since it is not "true".
@@ -195,17 +191,17 @@ namespace PelbeLio
                     model.IsDownloadProgressBarVisible = true;
                     model.WebClient = new WebClientGzip();
                     model.DownloadProgressChanged +=
-                        (e, e1) =>
+                        (sender, args) =>
                         {
-                            if (e1.ProgressPercentage > 80)
+                            if (args.ProgressPercentage > 80)
                             {
                                 model.Text = LanguageStrings.Instance.NeedsAdminPrivs;
                             }
                         };
                     ExceptionTools.FinishedDownloadingAndExecutingFont +=
-                        (f, param1) =>
+                        (sender, args) =>
                             ThreadPool.QueueUserWorkItem(
-                                e =>
+                                state =>
                                 {
                                     // Waits on a pool thread so the UI thread is not blocked, then
                                     // closes through the dispatcher.

@@ -110,17 +110,17 @@ namespace PelbeLio
             if (callingStackFrame != null)
             {
                 string method = callingStackFrame.GetMethod().Name;
-                int code = callingStackFrame.GetFileLineNumber();
+                int lineNumber = callingStackFrame.GetFileLineNumber();
                 Type type = callingStackFrame.GetMethod().DeclaringType;
                 // GetFileLineNumber returns 0 without debug symbols, so the shorter format is
                 // used.
-                if (code == 0)
+                if (lineNumber == 0)
                 {
                     s = string.Format(loggingFormatWithoutMetadata, method, s);
                 }
                 else
                 {
-                    s = string.Format(loggingFormat, code, type, method, s);
+                    s = string.Format(loggingFormat, lineNumber, type, method, s);
                 }
             }
             logFinal(s, forceWritingInLogFile);

@@ -49,30 +49,30 @@ namespace PelbeLio.AbTest
 		public bool InitAbTest(AbTest.Model.AbTest test, Dictionary<string, Action> dict)
 		{
 			// Validate Parameters
-			string erroText = null;
+			string errorText = null;
 
 			if (test == null)
 			{
-				erroText = "No AbTest provided.";
+				errorText = "No AbTest provided.";
 			}
 
 			if (dict == null || dict.Count == 0)
 			{
-				erroText = "No scenarios provided.";
+				errorText = "No scenarios provided.";
 			}
 
 			// Each scenario needs exactly one action, so the counts must match; keys are not
 			// compared here.
 			if (test != null && dict != null && test.Scenarios.Count != dict.Count)
 			{
-				erroText = "Wrong amout of scenarios provided.";
+				errorText = "Wrong amout of scenarios provided.";
 			}
 
 			// Only the last failing check's message survives, since each check overwrites
-			// erroText.
-			if (!string.IsNullOrEmpty(erroText))
+			// errorText.
+			if (!string.IsNullOrEmpty(errorText))
 			{
-				throw new ApplicationException(erroText + " Cancelling initialisation of AbTest");
+				throw new ApplicationException(errorText + " Cancelling initialisation of AbTest");
 			}
 
 			// Reached only when test and dict are non-null; a test whose Scenarios is null would

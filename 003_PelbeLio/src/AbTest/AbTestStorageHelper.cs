@@ -17,7 +17,7 @@ namespace PelbeLio.AbTest
         /// </summary>
         private const string StoreKey = "AbTest_Tests";
 
-        private static readonly object obj = new object();
+        private static readonly object storeLock = new object();
 
         /// <summary>
         /// Gets all tests from disk. (If any)
@@ -52,7 +52,7 @@ namespace PelbeLio.AbTest
         /// <param name="test">Test to add.</param>
         private static void AddTest(Model.AbTest test)
         {
-            lock (obj)
+            lock (storeLock)
             {
                 List<Model.AbTest> tests = GetTestsFromDisk();
                 tests.Add(test);
@@ -66,7 +66,7 @@ namespace PelbeLio.AbTest
         /// <param name="test">Test to update.</param>
         private static void UpdateTest(Model.AbTest test)
         {
-            lock (obj)
+            lock (storeLock)
             {
                 List<Model.AbTest> tests = GetTestsFromDisk();
 
@@ -84,7 +84,7 @@ namespace PelbeLio.AbTest
         /// <returns>The test for the given key.</returns>
         public static Model.AbTest GetTest(string key)
         {
-            lock (obj)
+            lock (storeLock)
             {
                 List<Model.AbTest> tests = GetTestsFromDisk();
 

@@ -21,14 +21,14 @@ namespace PelbeLio.ApiDefaults.ApiHandlers
                 localPath += fileName;
                 try
                 {
-                    var versionbDoweload = UpdateableInfoProvider.Instance.InfoVersion;
+                    var versionBeforeDownload = UpdateableInfoProvider.Instance.InfoVersion;
                     WebClientGzip client = new WebClientGzip();
                     client.DownloadFileCompleted +=
                         new AsyncCompletedEventHandler(DownloadOfInfoFileCompleted);       
                     client.DownloadFile(new Uri(url), localPath);
                     UpdateableInfoProvider.Instance.Update();
-                    var versionaDoweload = UpdateableInfoProvider.Instance.InfoVersion;
-                    if (versionbDoweload != versionaDoweload)
+                    var versionAfterDownload = UpdateableInfoProvider.Instance.InfoVersion;
+                    if (versionBeforeDownload != versionAfterDownload)
                     {
                         InvokeUpdatedInfoFile(EventArgs.Empty);
                     }

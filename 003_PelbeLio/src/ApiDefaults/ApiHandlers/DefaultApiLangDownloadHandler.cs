@@ -112,11 +112,11 @@ namespace PelbeLio.ApiDefaults.ApiHandlers
                     if(fileName != null && fileName.Contains("nfo.plist"))
                         break;
                     
-                    var createPritaNixImagePackUri = ImageTools.CreatePritaNixImagePackUri(fileName);
+                    var fileImagePackUri = ImageTools.CreatePritaNixImagePackUri(fileName);
 
-                    if (ImageTools.IsResourceExists(createPritaNixImagePackUri))
+                    if (ImageTools.IsResourceExists(fileImagePackUri))
                     {
-                        imagePackUri = createPritaNixImagePackUri;
+                        imagePackUri = fileImagePackUri;
 
                         var languageFileName = Static.LanguageManager.CurrentLanguage.FileName;
 
@@ -132,10 +132,10 @@ namespace PelbeLio.ApiDefaults.ApiHandlers
                 StringBuilder sb = new StringBuilder();
                 sb.AppendLine();
                 sb.AppendLine();
-                int first = 0;
+                int listedFiles = 0;
                 foreach (string newFilesPath in NewFilesWereLoadedToTheFollowingPaths)
                 {
-                    if (first > 2)
+                    if (listedFiles > 2)
                     {
                         sb.AppendLine("...");
                         break;
@@ -144,7 +144,7 @@ namespace PelbeLio.ApiDefaults.ApiHandlers
                     if (File.Exists(newFilesPath))
                     {
                          sb.AppendLine((new FileInfo(newFilesPath)).Name);
-                        first++;
+                        listedFiles++;
                     }
 
                 }

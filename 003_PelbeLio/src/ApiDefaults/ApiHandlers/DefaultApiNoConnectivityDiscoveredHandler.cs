@@ -52,9 +52,9 @@ namespace PelbeLio.ApiDefaults.ApiHandlers
                         model.Text = (ex.InnerException ?? ex).Message ?? "";
                     }
 
-                    var txt = new NetworkIssuePopup(model);
+                    var popup = new NetworkIssuePopup(model);
                     NotificationScheduler.Instance
-                                        .Balloon(txt, 10000);
+                                        .Balloon(popup, 10000);
                 }));
             }
         }
