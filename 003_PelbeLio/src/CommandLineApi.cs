@@ -37,7 +37,7 @@ namespace PelbeLio
             {
                 if (commandLineArguments.ContainsKey("-uninstall"))
                 {
-                    ApiDefaults.Model.Analytics.IncrementOnce("UNINSTALLED", 1);
+                    Analytics.IncrementOnce("UNINSTALLED", 1);
 
                     var waitHandle = new ManualResetEvent(false);
                     var settings = ApiDefaults.ApiDefaults.DefaultSettings(true);

@@ -38,8 +38,7 @@ namespace PelbeLio
 
         public BugReport CreateBugReport(Exception ex)
         {
-            var bugReport = DefaultBugReportFactory.CreateBugReport(ex);
-            return bugReport;
+            return DefaultBugReportFactory.CreateBugReport(ex);
         }
 
         /// <summary>
@@ -76,7 +75,7 @@ namespace PelbeLio
                     else
                     {
                         // The element is built on the UI thread: this may be called from any thread.
-                        System.Windows.Application.Current.Dispatcher.InvokeIfRequired(() =>
+                        Application.Current.Dispatcher.InvokeIfRequired(() =>
                         {
                             var disp = new FrameworkElement();
                             // No balloon in the designer.
@@ -86,7 +85,7 @@ namespace PelbeLio
                             Static.Logger.Log("Trying to dispatch balloon");
                             // The popup is built on the application dispatcher because WPF
                             // controls must be created on the UI thread.
-                            System.Windows.Application.Current.Dispatcher.BeginInvoke(new ThreadStart(() =>
+                            Application.Current.Dispatcher.BeginInvoke(new ThreadStart(() =>
                             {
                                 var balloon = new BugPopup(new BugBalloonModel(report));
                                 NotificationScheduler.Instance.Balloon(balloon, 0, PopupAnimation.Slide, true);
@@ -174,7 +173,7 @@ namespace PelbeLio
             // The Yes button starts the download. Above 80% progress the text switches to the
             // admin notice, and the balloon closes 5 seconds after the font has been downloaded
             // and executed.
-            System.Windows.Application.Current.Dispatcher.BeginInvoke(new ThreadStart(() =>
+            Application.Current.Dispatcher.BeginInvoke(new ThreadStart(() =>
             {
                 var balloon = new DefaultNotificationPopup();
                 var model = new BalloonModel();
@@ -206,7 +205,7 @@ namespace PelbeLio
                                     // Waits on a pool thread so the UI thread is not blocked, then
                                     // closes through the dispatcher.
                                     Thread.Sleep(5000);
-                                    System.Windows.Application.Current.Dispatcher.BeginInvoke(new ThreadStart(() =>
+                                    Application.Current.Dispatcher.BeginInvoke(new ThreadStart(() =>
                                     {
                                         NotificationScheduler.Instance.CloseBalloon();
                                     }));
@@ -236,7 +235,7 @@ namespace PelbeLio
 
             if (report.ExceptionInfo.ExceptionType == typeof(WebException).FullName)
             {
-                System.Windows.Application.Current.Dispatcher.InvokeIfRequired(() =>
+                Application.Current.Dispatcher.InvokeIfRequired(() =>
                 {
                     var balloon = new NetworkIssuePopup();
                     var model = new BalloonModel();

@@ -170,7 +170,7 @@ namespace PelbeLio
         {
             StackFrame stackFrame = new StackFrame(stackPeek);
             int length = parameters.Length + 1;
-            System.Array.Resize(ref parameters, length);
+            Array.Resize(ref parameters, length);
             parameters[(length - 1)] = tobeloggedstring;
             String s = string.Format(loggingFormatWithoutMetadata, parameters);
             Log(s, stackFrame);

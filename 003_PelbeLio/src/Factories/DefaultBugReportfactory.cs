@@ -41,8 +41,7 @@ namespace PelbeLio.Factories
 
             var clientOs = OSVersionInfo.GetClientOsData();
             var exceptionInfo = new ExceptionInfo(ex);
-            var report = new BugReport(exceptionInfo, sender, appInfo, clientOs);
-            return report;
+            return new BugReport(exceptionInfo, sender, appInfo, clientOs);
         }
 
 

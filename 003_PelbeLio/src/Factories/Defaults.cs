@@ -67,7 +67,7 @@ namespace PelbeLio.Factories
             }
             if (Static.EventManager == null)
             {
-                Static.EventManager = new AlbeLix.Tools.Application.EventManager();
+                Static.EventManager = new EventManager();
             }
             // Runs only after every service has been set.
             ApplicationTools.CheckIfNewVersion();

@@ -13,21 +13,17 @@ namespace PelbeLio.ApiDefaults.ApiHandlers
             string message = xml.Value;
             try
             {
-                string success  = xml.Attribute("success").Value;
+                bool success = bool.Parse(xml.Attribute("success").Value);
 
-                bool successb = bool.Parse(success);
-
-                if (successb)
+                if (success)
                 {
                     PersistentStore.Set("SettingKey_LAST_A_SENT_DATETIME", DateTime.Now);
 
-                    Analytics.AnalyticsSentSucessfully();
+                    Analytics.AnalyticsSentSuccessfully();
                 }
                 else
                 {
-                    var now = DateTime.Now;
-
-                    GarmeToCall.NextAnalyticsOnCallFineDateTime = now.AddHours(1);
+                    GarmeToCall.NextAnalyticsOnCallFineDateTime = DateTime.Now.AddHours(1);
 
                     if (!string.IsNullOrWhiteSpace(message))
                     {

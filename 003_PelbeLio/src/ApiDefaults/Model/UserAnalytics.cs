@@ -127,7 +127,7 @@ namespace PelbeLio.ApiDefaults.Model
 			return analytics;
 		}
 
-		public static void AnalyticsSentSucessfully()
+		public static void AnalyticsSentSuccessfully()
 		{
 			lock (internalLock)
 			{
@@ -156,9 +156,8 @@ namespace PelbeLio.ApiDefaults.Model
 				var startIndex = "ANTIX_PREF_".Length + "11/28/2014".Length + 1;
 				var length = fullEntryKey.Length - startIndex; 
 				var theRest = fullEntryKey.Substring(startIndex, length);
-				var restLength = theRest.Length;
 
-				if (restLength == 0)
+				if (theRest.Length == 0)
 				{
 					keysToRemove.Add(fullEntryKey);					
 				}
