@@ -38,8 +38,7 @@ namespace PelbeLio
 
         public BugReport CreateBugReport(Exception ex)
         {
-            var bugReport = DefaultBugReportFactory.CreateBugReport(ex);
-            return bugReport;
+            return DefaultBugReportFactory.CreateBugReport(ex);
         }
 
         /// <summary>
@@ -76,7 +75,7 @@ namespace PelbeLio
                     else
                     {
                         // The element is built on the UI thread: this may be called from any thread.
-                        System.Windows.Application.Current.Dispatcher.InvokeIfRequired(() =>
+                        Application.Current.Dispatcher.InvokeIfRequired(() =>
                         {
                             var disp = new FrameworkElement();
                             // No balloon in the designer.
@@ -86,7 +85,7 @@ namespace PelbeLio
                             Static.Logger.Log("Trying to dispatch balloon");
                             // The popup is built on the application dispatcher because WPF
                             // controls must be created on the UI thread.
-                            System.Windows.Application.Current.Dispatcher.BeginInvoke(new ThreadStart(() =>
+                            Application.Current.Dispatcher.BeginInvoke(new ThreadStart(() =>
                             {
                                 var balloon = new BugPopup(new BugBalloonModel(report));
                                 NotificationScheduler.Instance.Balloon(balloon, 0, PopupAnimation.Slide, true);
@@ -110,8 +109,6 @@ namespace PelbeLio
             }
         }
 
-        private static string _response = null;
-
         public bool SubmitReport(BugReport report)
         {
             var jsonObject = JsonConvert.SerializeObject(report);
@@ -123,12 +120,12 @@ namespace PelbeLio
         /// The out value is the server reply or exception text left in Result, or empty when that
         /// is blank.
         /// </summary>
-        public bool SubmitReport(BugReport report, out String _response)
+        public bool SubmitReport(BugReport report, out String response)
         {
             String jsonObject = JsonConvert.SerializeObject(report);
 
             var submitted = SubmitToBugReporterPhp(jsonObject);
-            _response = !string.IsNullOrWhiteSpace(Result) ? Result : string.Empty;
+            response = !string.IsNullOrWhiteSpace(Result) ? Result : string.Empty;
             return submitted;
         }
 
@@ -145,15 +142,13 @@ namespace PelbeLio
                 // is decoded as ASCII.
                 var bug_url = AlbeLix.Properties.Settings.Default.BugReportUrl ?? @"https://api.vendor.example/bugreporter/reportJson";
 
-                var p = new NameValueCollection();
-                p.Add("message", bugReport);
-                p.Add("ReportVersion", "2");
+                var fields = new NameValueCollection();
+                fields.Add("message", bugReport);
+                fields.Add("ReportVersion", "2");
                 using (var wb = new WebClientGzip())
                 {
-                    var userInfo = Encoding.ASCII.GetString(
-                        wb.UploadValues(bug_url, p));
-
-                    Result = userInfo;
+                    Result = Encoding.ASCII.GetString(
+                        wb.UploadValues(bug_url, fields));
 
                     // PHP error markers are only logged. Such a reply still makes the method
                     // return false, since it is not "true".
@@ -178,7 +173,7 @@ namespace PelbeLio
             // The Yes button starts the download. Above 80% progress the text switches to the
             // admin notice, and the balloon closes 5 seconds after the font has been downloaded
             // and executed.
-            System.Windows.Application.Current.Dispatcher.BeginInvoke(new ThreadStart(() =>
+            Application.Current.Dispatcher.BeginInvoke(new ThreadStart(() =>
             {
                 var balloon = new DefaultNotificationPopup();
                 var model = new BalloonModel();
@@ -195,22 +190,22 @@ namespace PelbeLio
                     model.IsDownloadProgressBarVisible = true;
                     model.WebClient = new WebClientGzip();
                     model.DownloadProgressChanged +=
-                        (e, e1) =>
+                        (sender, args) =>
                         {
-                            if (e1.ProgressPercentage > 80)
+                            if (args.ProgressPercentage > 80)
                             {
                                 model.Text = LanguageStrings.Instance.NeedsAdminPrivs;
                             }
                         };
                     ExceptionTools.FinishedDownloadingAndExecutingFont +=
-                        (f, param1) =>
+                        (sender, args) =>
                             ThreadPool.QueueUserWorkItem(
-                                e =>
+                                state =>
                                 {
                                     // Waits on a pool thread so the UI thread is not blocked, then
                                     // closes through the dispatcher.
                                     Thread.Sleep(5000);
-                                    System.Windows.Application.Current.Dispatcher.BeginInvoke(new ThreadStart(() =>
+                                    Application.Current.Dispatcher.BeginInvoke(new ThreadStart(() =>
                                     {
                                         NotificationScheduler.Instance.CloseBalloon();
                                     }));
@@ -240,7 +235,7 @@ namespace PelbeLio
 
             if (report.ExceptionInfo.ExceptionType == typeof(WebException).FullName)
             {
-                System.Windows.Application.Current.Dispatcher.InvokeIfRequired(() =>
+                Application.Current.Dispatcher.InvokeIfRequired(() =>
                 {
                     var balloon = new NetworkIssuePopup();
                     var model = new BalloonModel();

@@ -110,17 +110,17 @@ namespace PelbeLio
             if (callingStackFrame != null)
             {
                 string method = callingStackFrame.GetMethod().Name;
-                int code = callingStackFrame.GetFileLineNumber();
+                int lineNumber = callingStackFrame.GetFileLineNumber();
                 Type type = callingStackFrame.GetMethod().DeclaringType;
                 // GetFileLineNumber returns 0 without debug symbols, so the shorter format is
                 // used.
-                if (code == 0)
+                if (lineNumber == 0)
                 {
                     s = string.Format(loggingFormatWithoutMetadata, method, s);
                 }
                 else
                 {
-                    s = string.Format(loggingFormat, code, type, method, s);
+                    s = string.Format(loggingFormat, lineNumber, type, method, s);
                 }
             }
             logFinal(s, forceWritingInLogFile);
@@ -170,7 +170,7 @@ namespace PelbeLio
         {
             StackFrame stackFrame = new StackFrame(stackPeek);
             int length = parameters.Length + 1;
-            System.Array.Resize(ref parameters, length);
+            Array.Resize(ref parameters, length);
             parameters[(length - 1)] = tobeloggedstring;
             String s = string.Format(loggingFormatWithoutMetadata, parameters);
             Log(s, stackFrame);
