@@ -60,7 +60,7 @@ namespace UpdateYeti.Model
             set { _instance = value; }
         }
 
-        private const string seperator = "___";
+        private const string separator = "___";
 
         private Queue<string> _messageQueue = new Queue<string>();
         private string _latestMessage = C.L.Working;
@@ -141,7 +141,7 @@ namespace UpdateYeti.Model
                     // the user last saw the list. In the background this is skipped here and done
                     // inside the check below, after the comparison; storing first would make every
                     // name look already known.
-                    PersistentStore.Set("LAST_UPDATE_NAMES", updateableNames);
+                    PersistentStore.Set(C.LAST_UPDATE_NAMES, updateableNames);
                 }
                 
                 if (C.backgrounded)
@@ -166,11 +166,11 @@ namespace UpdateYeti.Model
 
         private void DoCheckIfWeReBackGroundedAndNeedToShowSomething(bool foundInternetConnection = true)
         {
-            string lastUpdateNames = PersistentStore.Get("LAST_UPDATE_NAMES", "");
+            string lastUpdateNames = PersistentStore.Get(C.LAST_UPDATE_NAMES, "");
             countDifferentKindsOfUpdates();
 
-            List<string> listLastAppNamesToUpdate = lastUpdateNames.SplitToList<string>(new[] {seperator});
-            List<string> listUpdate = this.updateableNames.SplitToList<string>(new[] {seperator});
+            List<string> listLastAppNamesToUpdate = lastUpdateNames.SplitToList<string>(new[] {separator});
+            List<string> listUpdate = this.updateableNames.SplitToList<string>(new[] {separator});
             // New names are those in the current list that are not in the stored baseline.
             // Example: stored "A___B" and current "B___C" give just "C", and that alone triggers
             // the popup.
@@ -182,7 +182,7 @@ namespace UpdateYeti.Model
             // finds none keeps the previous names for the next comparison.
             if (countUpdates > 0)
             {
-                PersistentStore.Set("LAST_UPDATE_NAMES", updateableNames);
+                PersistentStore.Set(C.LAST_UPDATE_NAMES, updateableNames);
             }
 
             if (newList.Count >= 1)
@@ -244,8 +244,7 @@ namespace UpdateYeti.Model
                                         {
                                             model.Text += ", ";
                                         }
-                                        string element = newList[index];
-                                        model.Text += element;
+                                        model.Text += newList[index];
                                     }
                                 }
 
@@ -564,7 +563,7 @@ namespace UpdateYeti.Model
                             // read back as several names.
                             if (!String.IsNullOrWhiteSpace(updateableNames))
                             {
-                                updateableNames += seperator;
+                                updateableNames += separator;
                             }
 
                             updateableNames += info.ApplicationName;
@@ -608,10 +607,9 @@ namespace UpdateYeti.Model
                     // Built once from store entries prefixed "LINK_LOC__". Example:
                     // "LINK_LOC__Foo" = "42___<url>" gives LocallyLinked["Foo"] = "42___<url>"; a
                     // value of "UNLINKED" goes to LocallyUnLinked instead.
-                    var r = PersistentStore.GetEntriesThatStartWith(C.PrefixLinked);
-                    foreach (ISettingEntry setting in r)
+                    foreach (ISettingEntry setting in PersistentStore.GetEntriesThatStartWith(C.PrefixLinked))
                     {
-                        if (setting.Value != "UNLINKED")
+                        if (setting.Value != C.UNLINKED)
                             _locallyLinked.Add(setting.Key.Replace(C.PrefixLinked, string.Empty), setting.Value);
                     }
                 }
@@ -639,10 +637,9 @@ namespace UpdateYeti.Model
                     // Reads the same store entries as LocallyLinked; a name whose value is
                     // "UNLINKED" can no longer be linked by name to a server ID.
                     _locallyUnLinked = new List<string>();
-                    var r = PersistentStore.GetEntriesThatStartWith(C.PrefixLinked);
-                    foreach (ISettingEntry setting in r)
+                    foreach (ISettingEntry setting in PersistentStore.GetEntriesThatStartWith(C.PrefixLinked))
                     {
-                        if (setting.Value == "UNLINKED")
+                        if (setting.Value == C.UNLINKED)
                             _locallyUnLinked.Add(setting.Key.Replace(C.PrefixLinked, string.Empty));
                     }
                 }
@@ -788,7 +785,7 @@ namespace UpdateYeti.Model
                 manualFileSystemLock.WaitOne(20000);
             }
 
-            FindSoftware2(fs_software, reg_software);
+            CombineFoundSoftware(fs_software, reg_software);
         }
 
         
@@ -798,7 +795,7 @@ namespace UpdateYeti.Model
         /// access violations, which .NET 4 otherwise does not deliver to them.
         /// </summary>
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-        public void FindSoftware2(List<FileSystemApplication> fs_software, List<AppInfoViewModel> reg_software)
+        public void CombineFoundSoftware(List<FileSystemApplication> fs_software, List<AppInfoViewModel> reg_software)
         {
             Logger.Log("Beginning combining registry and filesystem infos " + (DateTime.Now - App.startupTime).TotalMilliseconds + " after starting");
             try
@@ -1001,39 +998,39 @@ namespace UpdateYeti.Model
             var responseExecution = ((UpdateYetiApiCall)call).UyResponseExecution;
             if (responseExecution != null)
             {
-                List<ServersideSoftwareInfoViewModel> list2 = responseExecution.GetServerSideSoftwareInfoList();
+                List<ServersideSoftwareInfoViewModel> serverInfos = responseExecution.GetServerSideSoftwareInfoList();
                 // With no server list the method returns here, before sorting and before
                 // InvokeUserInterfaceFullyLoaded.
-                if (list2 == null)
+                if (serverInfos == null)
                 {
                     this.NumberServerSideInfosFound = 0;
                     return;
                 }
 
                 IsReloadVisible = false;
-                this.NumberServerSideInfosFound = list2.Count;
+                this.NumberServerSideInfosFound = serverInfos.Count;
                 foreach (AppInfoViewModel current in CurrentSoftwareListViewModels)
                 {
                     if (!String.IsNullOrWhiteSpace(current.ApplicationName))
                     {
-                        foreach (ServersideSoftwareInfoViewModel current2 in list2)
+                        foreach (ServersideSoftwareInfoViewModel serverInfo in serverInfos)
                         {
                             // An entry is linked to a server record when the user linked this name
                             // to that server ID and has not unlinked it, when its uninstall key
                             // ends with the server's key, or when the names are equal. Every
-                            // matching server record is assigned in turn, so the last one in list2
+                            // matching server record is assigned in turn, so the last one in serverInfos
                             // wins.
-                            if ((!String.IsNullOrWhiteSpace(current.ApplicationName) && !LocallyUnLinked.Contains(current.ApplicationName) && !String.IsNullOrWhiteSpace(current.ApplicationName) && LocallyLinked.ContainsKey(current.ApplicationName) && LocallyLinked[current.ApplicationName].StartsWith(current2.ServersideID + "___"))
-                                || (current.UninstallKey != null && !string.IsNullOrWhiteSpace(current2.UninstallKey) && current.UninstallKey.EndsWith(current2.UninstallKey))
-                                || (current.ApplicationName == current2.Name))
+                            if ((!String.IsNullOrWhiteSpace(current.ApplicationName) && !LocallyUnLinked.Contains(current.ApplicationName) && !String.IsNullOrWhiteSpace(current.ApplicationName) && LocallyLinked.ContainsKey(current.ApplicationName) && LocallyLinked[current.ApplicationName].StartsWith(serverInfo.ServersideID + separator))
+                                || (current.UninstallKey != null && !string.IsNullOrWhiteSpace(serverInfo.UninstallKey) && current.UninstallKey.EndsWith(serverInfo.UninstallKey))
+                                || (current.ApplicationName == serverInfo.Name))
                             {
-                                current.LinkedServerInfo = SpecialRules.AdaptServerInfos(current2);
+                                current.LinkedServerInfo = SpecialRules.AdaptServerInfos(serverInfo);
                             }
                         }
                         // Per-application flags are kept as a linked entry under name +
                         // "___attribs", e.g. "Foo___attribs", holding markers that are checked by
                         // substring.
-                        var attr = current.ApplicationName + seperator + "attribs";
+                        var attr = current.ApplicationName + C.LocalAttributesSuffix;
                         if (LocallyLinked.ContainsKey(attr))
                         {
                             if (!String.IsNullOrWhiteSpace(LocallyLinked[attr]))
@@ -1041,12 +1038,12 @@ namespace UpdateYeti.Model
                                 // Markers are applied in this order, so when both "__auto__" and
                                 // "__notauto__" are present the later one wins; the same holds for
                                 // "__paid__" and "__notpaid__".
-                                if (LocallyLinked[attr].Contains("__auto__"))
+                                if (LocallyLinked[attr].Contains(C.LocalAttributeAuto))
                                 {
                                     current._overrideIsSelfAutoupdating = true;
                                     current.InvokePropertyChanged("IsSelfAutoupdating");
                                 }
-                                if (LocallyLinked[attr].Contains("__notauto__"))
+                                if (LocallyLinked[attr].Contains(C.LocalAttributeNotAuto))
                                 {
                                     current._overrideIsSelfAutoupdating = false;
                                     current.InvokePropertyChanged("IsSelfAutoupdating");
@@ -1054,35 +1051,35 @@ namespace UpdateYeti.Model
 
                                 // These markers clear the update and hide the entry from the
                                 // counts; "__ignore__" below only hides it.
-                                if (LocallyLinked[attr].Contains("__beta__"))
+                                if (LocallyLinked[attr].Contains(C.LocalAttributeBeta))
                                 {
                                     current._overrideHasUpdate = false;
                                     current.IsLocallyIgnored = true;
                                 }
-                                if (LocallyLinked[attr].Contains("__fullbutfreeupdate__"))
+                                if (LocallyLinked[attr].Contains(C.LocalAttributeGotFull))
                                 {
                                     current._overrideHasUpdate = false;
                                     current.IsLocallyIgnored = true;
                                 }
 
-                                if (LocallyLinked[attr].Contains("__paid__"))
+                                if (LocallyLinked[attr].Contains(C.LocalAttributePaid))
                                 {
                                     current._overrideIsPaidUpdate = true;
                                     current.InvokePropertyChanged("IsPaidUpdate");
                                 }
-                                if (LocallyLinked[attr].Contains("__notpaid__"))
+                                if (LocallyLinked[attr].Contains(C.LocalAttributeNotPaid))
                                 {
                                     current._overrideIsPaidUpdate = false;
                                     current.InvokePropertyChanged("IsPaidUpdate");
                                 }
 
-                                if (LocallyLinked[attr].Contains("__wronglocalversion__"))
+                                if (LocallyLinked[attr].Contains(C.LocalAttributeWrong))
                                 {
                                     current._overrideHasUpdate = false;
                                     current.IsLocallyIgnored = true;
                                 }
 
-                                if (LocallyLinked[attr].Contains("__ignore__"))
+                                if (LocallyLinked[attr].Contains(C.LocalAttributeIgnore))
                                 {
                                     current.IsLocallyIgnored = true;
                                 }
@@ -1295,8 +1292,7 @@ namespace UpdateYeti.Model
 
         private readonly ICommand _settingsCommand = new DelegateCommand(param =>
         {
-            var cnt = new SettingsView();
-            cnt.Show();
+            new SettingsView().Show();
         });
 
         public ICommand SettingsCommand
@@ -1442,11 +1438,11 @@ namespace UpdateYeti.Model
             {
                 // A link that parses as an absolute URI gets the tracking query appended;
                 // otherwise the stored value is returned unchanged.
-                var hype = _adLink + "?utm_medium=partner-updater&utm_source=as";
+                var trackedLink = _adLink + "?utm_medium=partner-updater&utm_source=as";
                 try
                 {
-                    new Uri(hype);
-                    return hype;
+                    new Uri(trackedLink);
+                    return trackedLink;
                 }
                 catch (Exception)
                 {
@@ -1468,14 +1464,14 @@ namespace UpdateYeti.Model
         /// <summary>
         /// Static, so every MainModel instance shares the GIF image.
         /// </summary>
-        private static ImageSource _gifImageUri = null;
+        private static ImageSource _gifImageSource = null;
         public ImageSource GifImageSource
         {
             get
             {
-                return _gifImageUri;
+                return _gifImageSource;
             }
-            set { if (value != _gifImageUri) { _gifImageUri = value; InvokePropertyChanged("GifImageSource"); } }
+            set { if (value != _gifImageSource) { _gifImageSource = value; InvokePropertyChanged("GifImageSource"); } }
         }
 
         private ImageSource _adImageSource;
@@ -1537,13 +1533,13 @@ namespace UpdateYeti.Model
             {
                 var doc = (mshtml.IHTMLDocument2)Browser.Document;
                 doc.body.style.overflow = "hidden";
-                var outerHtml = doc.activeElement.innerHTML;
-                if (outerHtml != null)
+                var innerHtml = doc.activeElement.innerHTML;
+                if (innerHtml != null)
                 {
 
 
                     var tag =
-                        HTMLTools.GetTagAndContentsFromHtml("a", outerHtml, false);
+                        HTMLTools.GetTagAndContentsFromHtml("a", innerHtml, false);
 
                     var href = HTMLTools.GetAttributeValueFromTag(tag, "href");
                     Instance.AdHyperLink = href;
@@ -1551,7 +1547,7 @@ namespace UpdateYeti.Model
 
 
                     var tagImage =
-                        HTMLTools.GetTagAndContentsFromHtml("IMG", outerHtml, true);
+                        HTMLTools.GetTagAndContentsFromHtml("IMG", innerHtml, true);
 
                     var srcImage = HTMLTools.GetAttributeValueFromTag(tagImage, "src");
 
