@@ -43,23 +43,23 @@ namespace UpdateYeti.Model {
                 // Same forwarding rule as in FindEntries, but here the chosen subfolder's children
                 // are scanned instead of this folder's own children; the last existing listed
                 // subfolder wins.
-                foreach (var folderForwarde in FolderForwarding) {
-                    if (folder.FullName.EndsWith(folderForwarde.Key)) {
-                        string[] folders2 = folderForwarde.Value.Split(',');
-                        foreach (string subfolder in folders2) {
-                            string ss = folder.FullName + "\\" + subfolder;
-                            if (Directory.Exists(ss)) {
+                foreach (var forwarding in FolderForwarding) {
+                    if (folder.FullName.EndsWith(forwarding.Key)) {
+                        string[] subfolders = forwarding.Value.Split(',');
+                        foreach (string subfolder in subfolders) {
+                            string subfolderPath = folder.FullName + "\\" + subfolder;
+                            if (Directory.Exists(subfolderPath)) {
                                 recognized = true;
-                                folders = new DirectoryInfo(ss).GetDirectories();
+                                folders = new DirectoryInfo(subfolderPath).GetDirectories();
                             }
                         }
                     }
                 }
                 if (!recognized) folders = folder.GetDirectories();
 
-                foreach (DirectoryInfo folder01 in folders) {
+                foreach (DirectoryInfo childFolder in folders) {
                     try {
-                        exes = ExePath(folder01.FullName);
+                        exes = ExePath(childFolder.FullName);
                     } catch (Exception) {
                     }
                     // If ExePath throws, exes still holds the previous result; the Contains check
@@ -73,7 +73,7 @@ namespace UpdateYeti.Model {
 
                 // With no executables, Exe and UnInstallerPath stay null.
                 if (ExePaths.Count() == 0) {
-                    AlbeLix.Tools.Application.Static.Logger.Log("No .exe files found" + Foldername);
+                    Static.Logger.Log("No .exe files found" + Foldername);
                     return;
                 }
 
@@ -153,16 +153,16 @@ namespace UpdateYeti.Model {
         public static List<FileSystemApplication> FindStuffInProgramsDirectory() {
             List<FileSystemApplication> list = new List<FileSystemApplication>();
             try {
-                string path1 = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
-                list = FindEntries(path1);
+                string programFiles = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
+                list = FindEntries(programFiles);
             } catch (Exception e) {
                 Static.Logger.Log("ERROR01 in FindStuffInProgramsDirectory: " + e.ToString());
             }
 
             try {
-                string path2 = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86);
+                string programFilesX86 = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86);
                 // ProgramFilesX86 is empty on 32-bit Windows, and that case is skipped.
-                if (!String.IsNullOrWhiteSpace(path2)) list.AddRange(FindEntries(path2));
+                if (!String.IsNullOrWhiteSpace(programFilesX86)) list.AddRange(FindEntries(programFilesX86));
             } catch (Exception e) {
                 Static.Logger.Log("ERROR02 in FindStuffInProgramsDirectory: " + e.ToString());
             }
@@ -170,16 +170,16 @@ namespace UpdateYeti.Model {
             var localappdata = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
             var settingEntries = Static.PersistentStore.GetEntriesThatStartWith("AdditionalFolder_");
             try {
-                foreach (string pp in KnownSoftwareLocations) {
+                foreach (string location in KnownSoftwareLocations) {
 
                     // "%localappdata%" is replaced by the local application data folder. Other
                     // entries are appended to the system drive root. Example: "C:\" plus "Tools"
                     // gives "C:\Tools".
-                    if (pp.StartsWith("%localappdata%")) {
-                        if (Directory.Exists(localappdata + pp.Replace("%localappdata%", String.Empty)))
-                            list.AddRange(FindEntries(localappdata + pp.Replace("%localappdata%", String.Empty)));
-                    } else if (Directory.Exists(systemDriveRoot + pp))
-                        list.AddRange(FindEntries(systemDriveRoot + pp));
+                    if (location.StartsWith("%localappdata%")) {
+                        if (Directory.Exists(localappdata + location.Replace("%localappdata%", String.Empty)))
+                            list.AddRange(FindEntries(localappdata + location.Replace("%localappdata%", String.Empty)));
+                    } else if (Directory.Exists(systemDriveRoot + location))
+                        list.AddRange(FindEntries(systemDriveRoot + location));
                 }
                 foreach (var settingsEntry in settingEntries) {
                     // The folder path is stored in the key after the prefix; the entry's value is
@@ -220,9 +220,9 @@ namespace UpdateYeti.Model {
                             if (folder.FullName.EndsWith(folderInfo.Key)) {
                                 string[] folders = folderInfo.Value.Split(',');
                                 foreach (string subfolder in folders) {
-                                    string ss = folder.FullName + "\\" + subfolder;
-                                    if (Directory.Exists(ss)) {
-                                        folder = new DirectoryInfo(ss);
+                                    string subfolderPath = folder.FullName + "\\" + subfolder;
+                                    if (Directory.Exists(subfolderPath)) {
+                                        folder = new DirectoryInfo(subfolderPath);
                                     }
                                 }
                             }
@@ -253,10 +253,10 @@ namespace UpdateYeti.Model {
                             }
                             if (!shouldIgnore) {
                                 //Collection Folder and Duplicate Folder checks
-                                foreach (string pp in KnownCollectionFolders) {
-                                    if (folder.Name == pp) {
-                                        foreach (FileSystemApplication resursiveFolder in FindEntries(folder.FullName)) {
-                                            list.Enqueue(resursiveFolder);
+                                foreach (string collectionFolder in KnownCollectionFolders) {
+                                    if (folder.Name == collectionFolder) {
+                                        foreach (FileSystemApplication nestedEntry in FindEntries(folder.FullName)) {
+                                            list.Enqueue(nestedEntry);
                                         }
                                     }
                                 }
@@ -265,18 +265,18 @@ namespace UpdateYeti.Model {
 
                                 //We need to return folders that have no files but a subfolder such as OptionalFeatures
                                 if (fileSystemApplication.ExePaths.Count == 0 && Directory.Exists(fileSystemApplication.Folderpath) && (new DirectoryInfo(fileSystemApplication.Folderpath)).EnumerateFileSystemInfos().Count() < 1) {
-                                    AlbeLix.Tools.Application.Static.Logger.Log("Ignored " + folder + " for having no files!");
+                                    Static.Logger.Log("Ignored " + folder + " for having no files!");
 
                                     return;
                                 }
                                 bool isDuplicate = false;
                                 // Only entries already queued at this moment are compared, and an
                                 // entry with an empty Exe never counts as a duplicate.
-                                foreach (FileSystemApplication fileSystemApplication2 in list) {
+                                foreach (FileSystemApplication queuedEntry in list) {
                                     if (!String.IsNullOrWhiteSpace(fileSystemApplication.Exe)
-                                        && fileSystemApplication.Exe == fileSystemApplication2.Exe) {
+                                        && fileSystemApplication.Exe == queuedEntry.Exe) {
                                         isDuplicate = true;
-                                        AlbeLix.Tools.Application.Static.Logger.Log("Double Entry: " +
+                                        Static.Logger.Log("Double Entry: " +
                                                                                       fileSystemApplication.Foldername);
                                     }
                                 }
@@ -287,7 +287,7 @@ namespace UpdateYeti.Model {
                                     list.Enqueue(fileSystemApplication);
                                 }
                             } else {
-                                AlbeLix.Tools.Application.Static.Logger.Log("IGNORED: " + folder.FullName);
+                                Static.Logger.Log("IGNORED: " + folder.FullName);
                             }
                         }
                         return;
@@ -346,8 +346,8 @@ namespace UpdateYeti.Model {
             IEnumerable<Win32FolderScanner.Win32FindData> files = null;
 
             try {
-                Win32FolderScanner fld = new Win32FolderScanner();
-                files = fld.FindAllFilesIn(folder);
+                Win32FolderScanner scanner = new Win32FolderScanner();
+                files = scanner.FindAllFilesIn(folder);
 
                 ConcurrentQueue<long> sizes = new ConcurrentQueue<long>();
                 // Each file's size arrives as two 32-bit halves; the high half is cast to long
@@ -359,13 +359,13 @@ namespace UpdateYeti.Model {
             }
             catch (Exception e) {
                 if (files != null && C.SilentLoggingActivated) {
-                    AlbeLix.Tools.Application.Static.Logger.Log("[ERROR] files that we went through: ");
+                    Static.Logger.Log("[ERROR] files that we went through: ");
 
                     var sb = new StringBuilder();
                     foreach (var file in files) {
                         sb.AppendLine(file.cFileName);
                     }
-                    AlbeLix.Tools.Application.Static.Logger.Log(sb.ToString());
+                    Static.Logger.Log(sb.ToString());
                 }
                 if (C.SilentLoggingActivated) C.ReportBug(e, true);
                 else {

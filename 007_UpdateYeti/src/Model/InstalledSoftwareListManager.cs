@@ -23,24 +23,24 @@ namespace UpdateYeti.Model
         }
 
         internal static event ApplicationModelEntryDeleted ModelEntryDeleted;
-        private static void InvokeModelEntryDeleted(ApplicationModel deletedApplicationModelEnry)
+        private static void InvokeModelEntryDeleted(ApplicationModel deletedApplicationModelEntry)
         {
             ApplicationModelEntryDeleted handler = ModelEntryDeleted;
-            if (handler != null) handler(deletedApplicationModelEnry);
+            if (handler != null) handler(deletedApplicationModelEntry);
         }
 
         internal static event ApplicationModelEntrySecurityStateChanged SecurityLevelChanged;
-        private static void InvokeSecurityLevelChanged(ApplicationModel applicationModelEnry)
+        private static void InvokeSecurityLevelChanged(ApplicationModel changedApplicationModelEntry)
         {
             ApplicationModelEntrySecurityStateChanged handler = SecurityLevelChanged;
-            if (handler != null) handler(applicationModelEnry);
+            if (handler != null) handler(changedApplicationModelEntry);
         }
 
         internal static event ApplicationModelEntryChanged ModelEntryChanged;
-        private static void InvokeModelEntryChanged(ApplicationModel changedApplicationModelEnry)
+        private static void InvokeModelEntryChanged(ApplicationModel changedApplicationModelEntry)
         {
             ApplicationModelEntryChanged handler = ModelEntryChanged;
-            if (handler != null) handler(changedApplicationModelEnry);
+            if (handler != null) handler(changedApplicationModelEntry);
             // Every entry change triggers a full recount, which in turn runs the same-server-id
             // check.
             RecalculateNumberOfUpdates(Applications);
@@ -97,8 +97,7 @@ namespace UpdateYeti.Model
                 {
                     if (Applications != null)
                     {
-                        ApplicationModel[] models = Applications.ToArray();
-                        return models;
+                        return Applications.ToArray();
                     }
 
                     return new ApplicationModel[0];
@@ -157,7 +156,7 @@ namespace UpdateYeti.Model
         }
 
 
-        public static void Refresh(string displayName, string publisher, string majorMinorVersion, RegistryKey key, String displayIconFileString, String unintallStringPath, string updateInfoUrl, string aboutInfoUrl)
+        public static void Refresh(string displayName, string publisher, string majorMinorVersion, RegistryKey key, String displayIconFileString, String uninstallStringPath, string updateInfoUrl, string aboutInfoUrl)
         {
             if (String.IsNullOrEmpty(majorMinorVersion))
                 return;
@@ -191,7 +190,7 @@ namespace UpdateYeti.Model
                 Remove(am);
                 // Add runs once per removed entry. Each call first drops any entry with the same
                 // name and version, so only one new entry remains.
-                Add(displayName, publisher, majorMinorVersion, key, displayIconFileString, unintallStringPath, updateInfoUrl, aboutInfoUrl);
+                Add(displayName, publisher, majorMinorVersion, key, displayIconFileString, uninstallStringPath, updateInfoUrl, aboutInfoUrl);
             }
         }
 
@@ -580,20 +579,20 @@ namespace UpdateYeti.Model
 
             for (int i = 0; i < minLength; i++)
             {
-                String str1 = firstSplitted[i];
-                String str2 = secondSplitted[i];
+                String firstPart = firstSplitted[i];
+                String secondPart = secondSplitted[i];
 
-                int parseToInt1;
-                int parseToInt2;
+                int firstNumber;
+                int secondNumber;
                 // A part that fails to parse counts as 0. This covers the empty first part of
                 // "v2", which splits into ["", "2"], and digit runs too large for Int32.
-                Int32.TryParse(str1, out parseToInt1);
-                Int32.TryParse(str2, out parseToInt2);
+                Int32.TryParse(firstPart, out firstNumber);
+                Int32.TryParse(secondPart, out secondNumber);
 
-                if(parseToInt1 > parseToInt2)
+                if(firstNumber > secondNumber)
                     return true;
 
-                if(parseToInt2 > parseToInt1)
+                if(secondNumber > firstNumber)
                     return false;
             }
 

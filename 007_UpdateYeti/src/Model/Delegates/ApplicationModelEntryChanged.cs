@@ -5,5 +5,5 @@ namespace UpdateYeti.Model.Delegates
     /// <summary>
     /// Receives the entry whose data changed.
     /// </summary>
-    public delegate void ApplicationModelEntryChanged( ApplicationModel changedApplicationModelEnry );
+    public delegate void ApplicationModelEntryChanged( ApplicationModel changedApplicationModelEntry );
 }

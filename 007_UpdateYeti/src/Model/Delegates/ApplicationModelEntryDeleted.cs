@@ -5,5 +5,5 @@ namespace UpdateYeti.Model.Delegates
     /// <summary>
     /// Receives the entry that was removed.
     /// </summary>
-    internal delegate void ApplicationModelEntryDeleted( ApplicationModel deletedApplicationModelEnry );
+    internal delegate void ApplicationModelEntryDeleted( ApplicationModel deletedApplicationModelEntry );
 }

@@ -5,5 +5,5 @@ namespace UpdateYeti.Model.Delegates
     /// <summary>
     /// Receives the entry whose security state changed.
     /// </summary>
-    internal delegate void ApplicationModelEntrySecurityStateChanged( ApplicationModel deletedApplicationModelEnry );
+    internal delegate void ApplicationModelEntrySecurityStateChanged( ApplicationModel changedApplicationModelEntry );
 }
