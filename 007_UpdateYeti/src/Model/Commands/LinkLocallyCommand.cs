@@ -26,15 +26,15 @@ namespace UpdateYeti.Model.Commands
 
             if (parameter != null && parameter is string)
             {
-                if (param.Contains("__auto__") || param.Contains("__notauto__"))
+                if (param.Contains(C.LocalAttributeAuto) || param.Contains(C.LocalAttributeNotAuto))
                 {
                     // "__notauto__" does not contain "__auto__", so this test alone separates the
                     // two votes. The same holds for "__paid__" and "__notpaid__".
-                    bool IsAuto = param.Contains("__auto__");
+                    bool isAuto = param.Contains(C.LocalAttributeAuto);
 
                     // The override is set before the service call, so the detail view shows the
                     // vote at once. The call is not awaited.
-                    detailVM.AppInfoViewModel.OverrideIsSelfUpdating = IsAuto;
+                    detailVM.AppInfoViewModel.OverrideIsSelfUpdating = isAuto;
                     detailVM.InvokePropertyChanged("AppInfoViewModel");
 
                     // This is a fire-and-forget call on a pool thread with UI notifications off.
@@ -42,7 +42,7 @@ namespace UpdateYeti.Model.Commands
                     System.Threading.ThreadPool.QueueUserWorkItem((a) =>
                     {
                         UpdateYeti.Api.UpdateYetiApiCall upc = new UpdateYeti.Api.UpdateYetiApiCall();
-                        if (IsAuto)
+                        if (isAuto)
                         {
                             upc.Settings.Command = "Vote-SelfUpdate";
                         }
@@ -60,9 +60,9 @@ namespace UpdateYeti.Model.Commands
                     MainModel.Instance.CurrentSoftwareListViewModels.Clear();
                     MainModel.Instance.RefreshCommand.Execute(null);
                 }
-                else if (param.Contains("__paid__") || param.Contains("__notpaid__"))
+                else if (param.Contains(C.LocalAttributePaid) || param.Contains(C.LocalAttributeNotPaid))
                 {
-                    bool isPaid = param.Contains("__paid__");
+                    bool isPaid = param.Contains(C.LocalAttributePaid);
 
                     detailVM.AppInfoViewModel.OverrideIsPaidUpdate = isPaid;
                     detailVM.InvokePropertyChanged("AppInfoViewModel");
@@ -93,19 +93,19 @@ namespace UpdateYeti.Model.Commands
                 }
                 else
                 {
-                    if (param.Contains("UNLINKED"))
+                    if (param.Contains(C.UNLINKED))
                     {
-                        bool reinitModel = param.Contains("REINITDETAILVIEW");
+                        bool reinitModel = param.Contains(C.REINITDETAILVIEW);
 
                         // This entry holds either "UNLINKED" or "{Id}___{Url}", for example Id 7
                         // and Url u give "7___u". Unlinking toggles it: an existing local link is
                         // removed, and anything else becomes "UNLINKED".
-                        string cont = AlbeLix.Tools.Application.Static.PersistentStore.Get<string>("LINK_LOC__" + detailVM.AppInfoViewModel.ApplicationName, string.Empty);
+                        string storedLink = AlbeLix.Tools.Application.Static.PersistentStore.Get<string>(C.PrefixLinked + detailVM.AppInfoViewModel.ApplicationName, string.Empty);
 
-                        if (!string.IsNullOrWhiteSpace(cont) && cont.Contains("___"))
-                            AlbeLix.Tools.Application.Static.PersistentStore.RemoveEntry("LINK_LOC__" + detailVM.AppInfoViewModel.ApplicationName);
+                        if (!string.IsNullOrWhiteSpace(storedLink) && storedLink.Contains("___"))
+                            AlbeLix.Tools.Application.Static.PersistentStore.RemoveEntry(C.PrefixLinked + detailVM.AppInfoViewModel.ApplicationName);
                         else
-                            AlbeLix.Tools.Application.Static.PersistentStore.Set<string>("LINK_LOC__" + detailVM.AppInfoViewModel.ApplicationName, "UNLINKED");
+                            AlbeLix.Tools.Application.Static.PersistentStore.Set<string>(C.PrefixLinked + detailVM.AppInfoViewModel.ApplicationName, C.UNLINKED);
 
                         // With REINITDETAILVIEW the link is cleared at once and the detail view
                         // stays. Otherwise the Start form is shown.
@@ -146,8 +146,8 @@ namespace UpdateYeti.Model.Commands
                     // the notifications below.
                     if (param.Contains("Vote-Connection"))
                     {
-                        if (!detailVM.IsLocallyLinked && detailVM != null && (string.IsNullOrWhiteSpace(param) || !param.Contains("__affirmedlinking__")))
-                            AlbeLix.Tools.Application.Static.PersistentStore.Set<string>("LINK_LOC__" + detailVM.AppInfoViewModel.ApplicationName, String.Format("{0}___{1}", detailVM.LinkedApplicationServerInfo.Id, detailVM.LinkedApplicationServerInfo.Url));
+                        if (!detailVM.IsLocallyLinked && detailVM != null && (string.IsNullOrWhiteSpace(param) || !param.Contains(C.LocalAttributeAffirmedLinking)))
+                            AlbeLix.Tools.Application.Static.PersistentStore.Set<string>(C.PrefixLinked + detailVM.AppInfoViewModel.ApplicationName, String.Format("{0}___{1}", detailVM.LinkedApplicationServerInfo.Id, detailVM.LinkedApplicationServerInfo.Url));
                     }
 
 
@@ -174,7 +174,7 @@ namespace UpdateYeti.Model.Commands
         public bool CanExecute(object parameter)
         {
             // "UNLINKED" is always allowed, even after an earlier Execute.
-            if (parameter != null && parameter is string && (string)parameter == "UNLINKED")
+            if (parameter != null && parameter is string && (string)parameter == C.UNLINKED)
                 return true;
 
             // A detail view model passed as the parameter replaces detailVM. A marker string, or

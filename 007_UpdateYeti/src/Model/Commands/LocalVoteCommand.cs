@@ -24,7 +24,7 @@ namespace UpdateYeti.Model.Commands
 
         public void Execute(object parameter)
         {
-            string cont = AlbeLix.Tools.Application.Static.PersistentStore.Get<string>("VOTED_" + Model.AppInfoViewModel.ApplicationName, string.Empty);
+            string cont = AlbeLix.Tools.Application.Static.PersistentStore.Get<string>(C.PrefixLinkVoting + Model.AppInfoViewModel.ApplicationName, string.Empty);
 
             // Both overrides are cleared on every call, even when Reason matches no branch.
             Model.AppInfoViewModel._overrideIsSelfAutoupdating = null;
@@ -65,7 +65,7 @@ namespace UpdateYeti.Model.Commands
 
             // This is written back even when unchanged. An unknown Reason rewrites the stored
             // value as it was.
-            AlbeLix.Tools.Application.Static.PersistentStore.Set<string>("VOTED_" + Model.AppInfoViewModel.ApplicationName, cont);
+            AlbeLix.Tools.Application.Static.PersistentStore.Set<string>(C.PrefixLinkVoting + Model.AppInfoViewModel.ApplicationName, cont);
 
             Model.AppInfoViewModel.InvokeUpdateAllProperties();
             Model.InvokeUpdateAllProperties();

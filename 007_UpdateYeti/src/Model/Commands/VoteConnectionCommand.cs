@@ -46,10 +46,10 @@ namespace UpdateYeti.Model.Commands
                                 {
                                     // "__affirmedlinking__" matches no LinkLocallyCommand marker,
                                     // so this only raises its link notifications.
-                                    new LinkLocallyCommand(Model).Execute("__affirmedlinking__");
+                                    new LinkLocallyCommand(Model).Execute(C.LocalAttributeAffirmedLinking);
                                     // LinkedServerInfo is read when the handler runs, not when
                                     // queued, so it must still be non-null then.
-                                    new LocalVoteCommand(Model,api.Settings.Command,Model.AppInfoViewModel.LinkedServerInfo.ServersideID).Execute("__affirmedlinking__");
+                                    new LocalVoteCommand(Model,api.Settings.Command,Model.AppInfoViewModel.LinkedServerInfo.ServersideID).Execute(C.LocalAttributeAffirmedLinking);
 
                                 }));
                             };

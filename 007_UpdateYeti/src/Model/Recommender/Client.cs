@@ -31,7 +31,7 @@ namespace UpdateYeti.Model.Recommender
         public Client(GarmeToCall call)
         {
             // A null or empty result leaves nothing to show, and ShowPopups then returns 0.
-            mRecommendations = ServerHelper.SerializeCallToObjects<Recommendation[]>(call);
+            mRecommendations = ServerHelper.DeserializeCallToObjects<Recommendation[]>(call);
 
             FilterRecommendations();
         }
@@ -176,8 +176,8 @@ namespace UpdateYeti.Model.Recommender
             }
             else
             {
-                var x = new Random().Next(0, mRecommendationsToShow.Count);
-                rec = mRecommendationsToShow[x];
+                var index = new Random().Next(0, mRecommendationsToShow.Count);
+                rec = mRecommendationsToShow[index];
             }
 
             if (rec == null)
@@ -201,7 +201,7 @@ namespace UpdateYeti.Model.Recommender
                                                           // Closing the balloon ends the whole application;
                                                           // this client run exists only to show one popup.
                                                           popup.Unloaded +=
-                                                              (param0, param1) => Application.Current.Shutdown();
+                                                              (sender, args) => Application.Current.Shutdown();
 
                                                           var timeToShow = 2;
 

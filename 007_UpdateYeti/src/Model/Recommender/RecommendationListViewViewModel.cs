@@ -42,7 +42,7 @@ namespace UpdateYeti.Model.Recommender
             RecommendationViewModels = new ObservableCollection<RecommendationViewModel>();
 
             RecommendationViewModels.CollectionChanged +=
-                (param0, param1) => InvokePropertyChanged("RecommendationViewModels");
+                (sender, args) => InvokePropertyChanged("RecommendationViewModels");
 
             // Any other non-blank type leaves the list empty and subscribes to nothing.
             if (string.IsNullOrWhiteSpace(mType))

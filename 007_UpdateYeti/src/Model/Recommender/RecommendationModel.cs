@@ -232,9 +232,9 @@ namespace UpdateYeti.Model.Recommender
 
         /// <summary>
         /// Removes the entry and saves locally first. The server delete is queued on a pool thread
-        /// only when local is true.
+        /// only when deleteOnServer is true.
         /// </summary>
-        public static void DeleteRecommendation(Recommendation recommendation, bool local = false)
+        public static void DeleteRecommendation(Recommendation recommendation, bool deleteOnServer = false)
         {
             SoftwareRecommendationView.Instance.ToggleProgressOverlay(true);
 
@@ -245,7 +245,7 @@ namespace UpdateYeti.Model.Recommender
             string json = JsonConvert.SerializeObject(Recommendations);
             PersistentStore.Set("recommendations", json);
 
-            if (local)
+            if (deleteOnServer)
             {
                 ThreadPool.QueueUserWorkItem(param => { ServerHelper.DeleteRecommendation(recommendation); });
             }

@@ -42,7 +42,7 @@ namespace UpdateYeti.Model.Recommender
             call.Settings.Command = "CreateRecommendation";
             call.Call();
 
-            return SerializeCallToObjects<UidObject[]>(call);
+            return DeserializeCallToObjects<UidObject[]>(call);
         }
 
         /// <summary>
@@ -64,7 +64,7 @@ namespace UpdateYeti.Model.Recommender
             call.Settings.Command = "UpdateRecommenation";
             call.Call();
 
-            bool[] result = SerializeCallToObjects<bool[]>(call);
+            bool[] result = DeserializeCallToObjects<bool[]>(call);
 
             UploadResult[] uploadResult = new UploadResult[recommendations.Length];
             if (result != null)
@@ -129,7 +129,7 @@ namespace UpdateYeti.Model.Recommender
 
             try
             {
-                TopProgram topProgram = SerializeCallToObjects<TopProgram>(call);
+                TopProgram topProgram = DeserializeCallToObjects<TopProgram>(call);
 
                 if (topProgram == null) { return; }
 
@@ -157,13 +157,13 @@ namespace UpdateYeti.Model.Recommender
 
             try
             {
-                Recommendation[] remoteRecommendations = SerializeCallToObjects<Recommendation[]>(call);
+                Recommendation[] remoteRecommendations = DeserializeCallToObjects<Recommendation[]>(call);
 
                 if (remoteRecommendations == null) { return; }
 
-                foreach (Recommendation remoteRecommendation in RecommendationModel.Recommendations)
+                foreach (Recommendation localRecommendation in RecommendationModel.Recommendations)
                 {
-                    remoteRecommendation.Uploaded = UploadedType.NotUploaded;
+                    localRecommendation.Uploaded = UploadedType.NotUploaded;
                 }
 
                 foreach (Recommendation recommendation in remoteRecommendations)
@@ -210,7 +210,7 @@ namespace UpdateYeti.Model.Recommender
         /// Returns null for a missing response, an empty body or "Command not found". XML or JSON
         /// that cannot be parsed throws, and the callers catch it.
         /// </summary>
-        public static T SerializeCallToObjects<T>(GarmeToCall call) where T : class
+        public static T DeserializeCallToObjects<T>(GarmeToCall call) where T : class
         {
             if (call == null || call.Response == null) { return null; }
 
