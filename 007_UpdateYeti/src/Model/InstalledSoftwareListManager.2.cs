@@ -263,7 +263,7 @@ namespace UpdateYeti.Model
             }
         }
 
-        public static void RefreshModelInformationFromWebResponse(Message2SoftwareClass softwareClass)
+        public static void RefreshModelInformationFromWebResponse(SoftwareMessage softwareClass)
         {
             // Replies for entries that are no longer listed are ignored.
             var applicationModel = GetApplicationEntry(softwareClass.ClientApplicationId);

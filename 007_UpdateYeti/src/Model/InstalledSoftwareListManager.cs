@@ -282,7 +282,7 @@ namespace UpdateYeti.Model
             }
         }
 
-        public static void RefreshModelInformationFromWebResponse(Message2SoftwareClass softwareClass)
+        public static void RefreshModelInformationFromWebResponse(SoftwareMessage softwareClass)
         {
             ApplicationModel applicationModel = GetApplicationEntry(softwareClass.ClientApplicationId);
             // Answers for entries no longer in the list are dropped.

@@ -4,7 +4,7 @@ using System.Xml;
 
 namespace UpdateYeti.Controller.Net.Transfer
 {
-    public class Message2SoftwareClass
+    public class SoftwareMessage
     {
         public string ServerSoftwareId { get { return _serverSoftwareId; } set { _serverSoftwareId = value; } }
 

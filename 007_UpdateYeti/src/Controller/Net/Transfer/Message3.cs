@@ -1,7 +1,0 @@
-namespace UpdateYeti.Controller.Net.Transfer
-{
-    class Message3
-    {
-        public Message2SoftwareClass[] Applications { get; set; }
-    }
-}

@@ -1,0 +1,7 @@
+namespace UpdateYeti.Controller.Net.Transfer
+{
+    class SoftwareListMessage
+    {
+        public SoftwareMessage[] Applications { get; set; }
+    }
+}
