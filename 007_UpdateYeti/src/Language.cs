@@ -944,8 +944,7 @@ namespace UpdateYeti
             try
             {
                 string propertyName = "ManualName_" + GetLanguageShortLettersLowercase();
-                string result = (string) (typeof (Settings).GetProperty(propertyName).GetValue(C.S, null));
-                return result;
+                return (string) (typeof (Settings).GetProperty(propertyName).GetValue(C.S, null));
             }
             catch (Exception)
             {
@@ -1040,7 +1039,7 @@ namespace UpdateYeti
             // Outside the designer the loaded language file wins. In the designer only the
             // built-in texts are used. Creating a FrameworkElement here means this has to run on
             // an STA thread, like any WPF element.
-            if (!System.ComponentModel.DesignerProperties.GetIsInDesignMode(new FrameworkElement()))
+            if (!DesignerProperties.GetIsInDesignMode(new FrameworkElement()))
             {
                 // A null, empty or whitespace entry counts as missing and falls through to the
                 // built-in text.
@@ -1062,34 +1061,34 @@ namespace UpdateYeti
 
             // This reads the shared Instance, not a fresh object, so it may create Instance on
             // first use.
-            object value2 = type.GetProperty(Key).GetValue(Instance, null);
+            object propertyValue = type.GetProperty(Key).GetValue(Instance, null);
             // An empty or whitespace value falls back to the attribute text below.
-            if (!String.IsNullOrWhiteSpace((string)value2))
-                return value2;
+            if (!String.IsNullOrWhiteSpace((string)propertyValue))
+                return propertyValue;
 
             // fallback
-            object[] array = null;
+            object[] attributes = null;
             // check for existence of Attribute
             string msg = Key + " not found";
 
             // The attribute fallback reads the texts compiled into this class, so something still
             // shows when the property was never filled.
-            array = type.GetProperty(Key).GetCustomAttributes(typeof(GermanAttribute), false);
-            if (array.Length == 0)
+            attributes = type.GetProperty(Key).GetCustomAttributes(typeof(GermanAttribute), false);
+            if (attributes.Length == 0)
             {
                 //Do default
-                array = type.GetProperty(Key).GetCustomAttributes(typeof(DefaultValueAttribute), false);
-                if (array.Length == 0)
+                attributes = type.GetProperty(Key).GetCustomAttributes(typeof(DefaultValueAttribute), false);
+                if (attributes.Length == 0)
                 {
                 }
                 else
                 {
-                    msg = ((DefaultValueAttribute)array[0]).Value.ToString();
+                    msg = ((DefaultValueAttribute)attributes[0]).Value.ToString();
                 }
             }
             else
             {
-                msg = ((GermanAttribute)array[0]).Value;
+                msg = ((GermanAttribute)attributes[0]).Value;
             }
 
             // This is still "<Key> not found" only when the property has neither attribute.

@@ -61,9 +61,7 @@ namespace UpdateYeti.Api
 
         public void AdaptSettings()
         {
-            var apiUrl = string.Empty;
-            apiUrl = Properties.Settings.Default.UpdateYetiApiUrl;
-            Settings.ApiUrl = apiUrl;
+            Settings.ApiUrl = Properties.Settings.Default.UpdateYetiApiUrl;
             Settings.data.Add("CHIP", "no");
         }
 

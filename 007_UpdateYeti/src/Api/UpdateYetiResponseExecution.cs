@@ -59,11 +59,10 @@ namespace UpdateYeti.Api
         /// </summary>
         public virtual void HandleElementFindUpdates(object sender, XElement xml)
         {
-            var xml1 = xml;
-            if (xml1 != null)
+            if (xml != null)
                 do
                 {
-                    var json = xml1.Value;
+                    var json = xml.Value;
                     if (!string.IsNullOrWhiteSpace(json))
                         Logger.Log("JSON got: " + json);
                 } while (false);
@@ -87,8 +86,7 @@ namespace UpdateYeti.Api
                         JsonConvert.DeserializeObject<List<ServersideSoftwareInfoViewModel>>(json);
                 }
                 var jObject = JsonConvert.DeserializeObject<Dictionary<string, ServersideSoftwareInfoViewModel>>(json);
-                var ret = jObject.Values.ToList();
-                return ret;
+                return jObject.Values.ToList();
             }
             catch (JsonSerializationException)
             {
@@ -158,8 +156,7 @@ namespace UpdateYeti.Api
                     JsonConvert.DeserializeObject<List<ServersideSoftwareInfoViewModel>>(json);
             }
             var jObject = JsonConvert.DeserializeObject<Dictionary<string, ServersideSoftwareInfoViewModel>>(json);
-            var ret = jObject.Values.ToList();
-            return ret;
+            return jObject.Values.ToList();
         }
 
         private void UpdaterOnNoConnectivityDiscovered(object sender, GarmeToCall failedcall, Exception ex)

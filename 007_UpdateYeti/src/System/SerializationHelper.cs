@@ -18,8 +18,7 @@ namespace System
             var bytes = new byte[memStream.Length];
             memStream.Read(bytes, 0, bytes.Length);
             memStream.Close();
-            string result = Encoding.Default.GetString(bytes);
-            return result;
+            return Encoding.Default.GetString(bytes);
         }
 
         public static object Deserialize(Type type, string xml)

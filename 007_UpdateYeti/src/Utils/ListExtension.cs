@@ -12,19 +12,19 @@ namespace UpdateYeti.Utils {
         /// [1, 3].
         /// </summary>
         public static List<T> SplitToList<T>(this string s, StringSplitOptions options, params string[] separator) {
-            string[] backbox = s.Split(separator,options);
-            List<T> box = new List<T>();
-            foreach (string oneString in backbox) {
+            string[] parts = s.Split(separator,options);
+            List<T> list = new List<T>();
+            foreach (string oneString in parts) {
                 if (typeof(T) == typeof(int)) {
                     int temp;
                     if (string.IsNullOrWhiteSpace(oneString)) continue;
                     if (int.TryParse(oneString, out temp))
-                        box.Add((T)Convert.ChangeType(oneString, typeof(T)));
+                        list.Add((T)Convert.ChangeType(oneString, typeof(T)));
                     continue;
                 }
-                box.Add((T)Convert.ChangeType(oneString, typeof(T)));
+                list.Add((T)Convert.ChangeType(oneString, typeof(T)));
             }
-            return box;
+            return list;
         }
     }
 }

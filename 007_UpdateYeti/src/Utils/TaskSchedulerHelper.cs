@@ -12,7 +12,6 @@ namespace UpdateYeti.Utils {
         public static void RegisterAllTwoHoursTask(string TaskName, string exePath, string parameters = null, string currentFolderPath = null, string taskDescription = "No description available") {
             using (TaskService ts = new TaskService()) {
                 Version v = ts.HighestSupportedVersion;
-                bool isXP = (System.Environment.OSVersion.Version.Major) < 6;
                 bool isSupportedVersion = (v >= new Version(1, 2));
 
                 // Create a new task definition and assign properties
@@ -102,7 +101,6 @@ namespace UpdateYeti.Utils {
         public static void ConsoleOutAllTheTasks() {
             // Get the service on the local machine
             string user = System.Security.Principal.WindowsIdentity.GetCurrent().Name;
-            bool isRalrania = true;
             using (TaskService ts = new TaskService()) {
                 Version v = ts.HighestSupportedVersion;
                 bool isSupportedVersion = (v >= new Version(1, 2));

@@ -23,14 +23,12 @@ namespace UpdateYeti.Utils {
                 return true;
             }
 
-            bool castable = from.GetMethods(BindingFlags.Static | BindingFlags.Public).
+            return from.GetMethods(BindingFlags.Static | BindingFlags.Public).
                                 Any(
                                     m => m.ReturnType == to &&
                                     (m.Name == "op_Implicit" ||
                                     m.Name == "op_Explicit")
                                 );
-
-            return castable;
         }
 
         /// <summary>

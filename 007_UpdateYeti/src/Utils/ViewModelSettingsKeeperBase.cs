@@ -86,32 +86,27 @@ namespace UpdateYeti.Utils
         {
             var frame = new StackFrame(2);
             var method = frame.GetMethod();
-            var names = method.Name.Remove(0, 4);
-            return names;
+            return method.Name.Remove(0, 4);
         }
 
         public object GetSkValue()
         {
-            var result = Static.PersistentStore.Get<string>(GetPropertyName(), string.Empty);
-            return result;
+            return Static.PersistentStore.Get<string>(GetPropertyName(), string.Empty);
         }
 
         public string GetSkValue(string defaultValue)
         {
-            var result = Static.PersistentStore.Get<string>(GetPropertyName(), defaultValue);
-            return result;
+            return Static.PersistentStore.Get<string>(GetPropertyName(), defaultValue);
         }
 
         public bool GetSkValue(bool defaultValue)
         {
-            var result = Static.PersistentStore.Get(GetPropertyName(), defaultValue);
-            return result;
+            return Static.PersistentStore.Get(GetPropertyName(), defaultValue);
         }
 
         public int GetSkValue(int defaultValue)
         {
-            var result = Static.PersistentStore.Get(GetPropertyName(), defaultValue);
-            return result;
+            return Static.PersistentStore.Get(GetPropertyName(), defaultValue);
         }
     }
 }

@@ -24,25 +24,25 @@ namespace UpdateYeti.Controller.Software.Finder
         /// </summary>
         internal static void ScanStartMenuForApplication()
         {
-            List<LinkInfo> euList = new List<LinkInfo>();
+            List<LinkInfo> linkInfos = new List<LinkInfo>();
             string startMenuDir = Environment.GetFolderPath(Environment.SpecialFolder.StartMenu);
             if (!Directory.Exists(startMenuDir)) { return; }
-            IEnumerable<string> folder = FileSearcher.FindAllLinkFiles(startMenuDir);
-            euList.AddRange(GetLinkInfos(folder));
+            IEnumerable<string> linkFiles = FileSearcher.FindAllLinkFiles(startMenuDir);
+            linkInfos.AddRange(GetLinkInfos(linkFiles));
             string commonApplicationData = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
             string startMenuAllUsers = Path.Combine(commonApplicationData, @"Microsoft\Windows\Start Menu\Programs");
             if (!Directory.Exists(startMenuAllUsers)) { return; }
-            folder = FileSearcher.FindAllLinkFiles(startMenuAllUsers);
-            euList.AddRange(GetLinkInfos(folder));
+            linkFiles = FileSearcher.FindAllLinkFiles(startMenuAllUsers);
+            linkInfos.AddRange(GetLinkInfos(linkFiles));
             // Filtering must come before reading version info, so that system tools and
             // uninstallers never lend their version to a listed application.
-            ExcludeLinks(euList);
-            foreach (var euListEntry in euList)
+            ExcludeLinks(linkInfos);
+            foreach (var linkInfo in linkInfos)
             {
-                CopyExeFileInfoToLinkInfo(euListEntry);
+                CopyExeFileInfoToLinkInfo(linkInfo);
             }
             var applicationsModel = InstalledSoftwareListManager.ApplicationModelList;
-            foreach (var info in euList)
+            foreach (var info in linkInfos)
             {
                 // Executables without a version resource can yield null names or versions. Such
                 // entries are skipped here.
@@ -69,8 +69,8 @@ namespace UpdateYeti.Controller.Software.Finder
                     if (!File.Exists(exePath)) { continue; }
                     FileInfo fileInfo = new FileInfo(exePath);
                     if (!fileInfo.Extension.Equals(".exe", StringComparison.CurrentCultureIgnoreCase)) { continue; }
-                    LinkInfo euModel = new LinkInfo { ExePath = exePath, LinkTitle = GetTitleFromLink(path) };
-                    infoList.Add(euModel);
+                    LinkInfo linkInfo = new LinkInfo { ExePath = exePath, LinkTitle = GetTitleFromLink(path) };
+                    infoList.Add(linkInfo);
                 }
                 catch (Exception ex)
                 {
@@ -162,12 +162,9 @@ namespace UpdateYeti.Controller.Software.Finder
             string exePath = info.ExePath;
             if (!File.Exists(exePath)) { return; }
             FileVersionInfo fileInfo = FileVersionInfo.GetVersionInfo(exePath);
-            string version = fileInfo.ProductVersion;
-            info.ApplicationVersion = version;
-            string productName = fileInfo.ProductName;
-            info.ProductName = productName;
-            string companyName = fileInfo.CompanyName;
-            info.CompanyName = companyName;
+            info.ApplicationVersion = fileInfo.ProductVersion;
+            info.ProductName = fileInfo.ProductName;
+            info.CompanyName = fileInfo.CompanyName;
         }
 
         /// <summary>

@@ -26,7 +26,7 @@ namespace UpdateYeti.Controller.Software.Icons
 
         private static String GetLocalApplicationIconDatabasePath()
         {
-            string dir = @Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+            string dir = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
 
             string iconDatabasePath = Path.Combine(dir, @"Obrotia\UpdateYeti\AppIcons");
 
