@@ -22,7 +22,7 @@ namespace UpdateYeti
         /// A new BitmapImage is built from the application resource on every read, and no change is
         /// ever announced for this property.
         /// </summary>
-        public ImageSource RedImageSource { get { ImageSource source = new BitmapImage(new Uri("pack://application:,,,/Images/red.png")); return source; } }
+        public ImageSource RedImageSource { get { return new BitmapImage(new Uri("pack://application:,,,/Images/red.png")); } }
 
         bool _isObrotia = true;
 		public bool IsObrotia
