@@ -1020,7 +1020,7 @@ namespace UpdateYeti.Model
                             // ends with the server's key, or when the names are equal. Every
                             // matching server record is assigned in turn, so the last one in serverInfos
                             // wins.
-                            if ((!String.IsNullOrWhiteSpace(current.ApplicationName) && !LocallyUnLinked.Contains(current.ApplicationName) && !String.IsNullOrWhiteSpace(current.ApplicationName) && LocallyLinked.ContainsKey(current.ApplicationName) && LocallyLinked[current.ApplicationName].StartsWith(serverInfo.ServersideID + separator))
+                            if ((!String.IsNullOrWhiteSpace(current.ApplicationName) && !LocallyUnLinked.Contains(current.ApplicationName) && !String.IsNullOrWhiteSpace(current.ApplicationName) && LocallyLinked.ContainsKey(current.ApplicationName) && LocallyLinked[current.ApplicationName].StartsWith(serverInfo.ServersideID + "___"))
                                 || (current.UninstallKey != null && !string.IsNullOrWhiteSpace(serverInfo.UninstallKey) && current.UninstallKey.EndsWith(serverInfo.UninstallKey))
                                 || (current.ApplicationName == serverInfo.Name))
                             {
