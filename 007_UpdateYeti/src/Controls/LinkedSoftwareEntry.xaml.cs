@@ -4,7 +4,7 @@ using System.Windows.Controls;
 namespace UpdateYeti.Controls
 {
     /// <summary>
-    /// Interaktionslogik für LinkedSoftwareEntry2.xaml
+    /// Interaktionslogik für LinkedSoftwareEntry.xaml
     /// </summary>
     public partial class LinkedSoftwareEntry2 : UserControl
     {
