@@ -178,25 +178,23 @@ namespace UpdateYeti
             {
                 string path = null;
 
-                string ngerman = $@"{AppDomain.CurrentDomain.BaseDirectory}\{((IDictionary<string, object>)Static.Dictionary)["ManualName_de"] as string}";
-                string xgerman = $@"{AppDomain.CurrentDomain.BaseDirectory}\{((IDictionary<string, object>)Static.Dictionary)["ManualName_de"] as string}";
-                string nenglish = $@"{AppDomain.CurrentDomain.BaseDirectory}\{((IDictionary<string, object>)Static.Dictionary)["ManualName_en"] as string}";
-                string xenglish = $@"{AppDomain.CurrentDomain.BaseDirectory}\{((IDictionary<string, object>)Static.Dictionary)["ManualName_en"] as string}";
+                string germanManual = $@"{AppDomain.CurrentDomain.BaseDirectory}\{((IDictionary<string, object>)Static.Dictionary)["ManualName_de"] as string}";
+                string englishManual = $@"{AppDomain.CurrentDomain.BaseDirectory}\{((IDictionary<string, object>)Static.Dictionary)["ManualName_en"] as string}";
                 // German users get the German manual, or the English one if that is missing. Null
                 // means neither file exists, which disables ManualCommand.
                 if (Language.IsGermanStatic())
                 {
-                    if (File.Exists(xgerman))
-                        path = xgerman;
-                    else if (File.Exists(nenglish))
-                        path = nenglish;
+                    if (File.Exists(germanManual))
+                        path = germanManual;
+                    else if (File.Exists(englishManual))
+                        path = englishManual;
                 }
                 else
                 {
-                    if (File.Exists(xenglish))
-                        path = xenglish;
-                    else if (File.Exists(nenglish))
-                        path = nenglish;
+                    if (File.Exists(englishManual))
+                        path = englishManual;
+                    else if (File.Exists(englishManual))
+                        path = englishManual;
                 }
                 return path;
             }
@@ -747,12 +745,12 @@ namespace UpdateYeti
                     var task = new Task(taskname, Environment.ProcessPath, "-m", "Updater scans if there are new updates available");
                     var hour = ScanTime;
                     var minute = ScanMinutes;
-                    var tmp = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, hour, minute, 0);
+                    var todayAtScanTime = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, hour, minute, 0);
                     // The first run is the next day at the chosen hour and minute. For example,
                     // called at 14:00 with ScanTime 8 and ScanMinutes 30, it first runs at 08:30
                     // tomorrow and daily after that.
-                    var tmp2 = tmp.AddDays(1);
-                    task.CreateDailyTrigger(1, tmp2, true);
+                    var firstRun = todayAtScanTime.AddDays(1);
+                    task.CreateDailyTrigger(1, firstRun, true);
                     task.RegisterTask(false, true, true);
                 }
             }
@@ -862,12 +860,12 @@ namespace UpdateYeti
                     {
                         var rand = new Random();
                         // The upper bound is exclusive, so the minute is 1 to 58.
-                        var hour = rand.Next(1, 59);
-                        Static.PersistentStore.Set("ScanMinutes", hour);
+                        var minute = rand.Next(1, 59);
+                        Static.PersistentStore.Set("ScanMinutes", minute);
                         // _scanMinutes is assigned before ReinitializeCheckService runs. That way
                         // its own read of ScanMinutes gets the stored value instead of generating
                         // a new one.
-                        _scanMinutes = hour;
+                        _scanMinutes = minute;
                         ReinitializeCheckService();
                     }
                 }

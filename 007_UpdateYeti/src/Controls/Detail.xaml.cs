@@ -22,19 +22,19 @@ namespace UpdateYeti.Controls
     public partial class DetailView : UserControl
     {
         FormSwitcher m_formSwitcher;
-        Object m_updatesView;
+        Object m_previousView;
         public DetailView()
         {
             InitializeComponent();
         }
 
         /// <summary>
-        /// Only this constructor sets m_updatesView, so Button_Click and ClickUninstallCommand
+        /// Only this constructor sets m_previousView, so Button_Click and ClickUninstallCommand
         /// throw when the view was built through the parameterless one.
         /// </summary>
-        public DetailView(FormSwitcher formSwitcher, UIElement uv)
+        public DetailView(FormSwitcher formSwitcher, UIElement previousView)
         {
-            m_updatesView = uv;
+            m_previousView = previousView;
             m_formSwitcher = formSwitcher;
             C.lastFormSwitcher = m_formSwitcher;
             InitializeComponent();
@@ -56,11 +56,11 @@ namespace UpdateYeti.Controls
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            if (m_updatesView == null) throw new ApplicationException("Programming Error - State should not occur");
+            if (m_previousView == null) throw new ApplicationException("Programming Error - State should not occur");
             
             // Returns to the view passed at construction, sliding in from the left.
-            m_formSwitcher.ShowForm((UIElement)m_updatesView, FormSwitcher.MoveingTypes.ScrolInFromLeft);
-            C.lastUI = (UIElement)m_updatesView;
+            m_formSwitcher.ShowForm((UIElement)m_previousView, FormSwitcher.MoveingTypes.ScrolInFromLeft);
+            C.lastUI = (UIElement)m_previousView;
 
 
             MainModel.Instance.CurrentAction = null;
@@ -102,7 +102,7 @@ namespace UpdateYeti.Controls
             catch (Exception) { }
             // This check comes after the start, so the uninstaller is launched even when it
             // throws.
-            if (m_updatesView == null) throw new ApplicationException("Programming Error - State should not occur");
+            if (m_previousView == null) throw new ApplicationException("Programming Error - State should not occur");
             MainModel.Instance.CurrentAction = null;
         }
 

@@ -23,9 +23,9 @@ namespace UpdateYeti.Controls
         {
             PritaNix.FormSwitcher sw = MainWindow.Instance.FormSwitcher;
             DetailView form = new DetailView(sw, C.TryFindParent<Start>(this));
-            ApplicationDetailViewModel qqq = new ApplicationDetailViewModel();
-            qqq.AppInfoViewModel = (AppInfoViewModel)DataContext;
-            form.DataContext = qqq;
+            ApplicationDetailViewModel detailModel = new ApplicationDetailViewModel();
+            detailModel.AppInfoViewModel = (AppInfoViewModel)DataContext;
+            form.DataContext = detailModel;
             sw.ShowForm(form);
         }
 
@@ -38,27 +38,27 @@ namespace UpdateYeti.Controls
         {
             PritaNix.FormSwitcher sw = MainWindow.Instance.FormSwitcher;
             DetailView form = new DetailView(sw, C.TryFindParent<Start>(this));
-            ApplicationDetailViewModel qqq = new ApplicationDetailViewModel();
-            qqq.AppInfoViewModel = (AppInfoViewModel)DataContext;
-            form.DataContext = qqq;
+            ApplicationDetailViewModel detailModel = new ApplicationDetailViewModel();
+            detailModel.AppInfoViewModel = (AppInfoViewModel)DataContext;
+            form.DataContext = detailModel;
             sw.ShowForm(form);
         }
 
         private void Button_Click_Details(object sender, RoutedEventArgs e)
         {
-            ApplicationDetailViewModel qqq = new ApplicationDetailViewModel();
-            qqq.AppInfoViewModel = (AppInfoViewModel)DataContext;
-            MessageBox.Show(qqq.ToString());
+            ApplicationDetailViewModel detailModel = new ApplicationDetailViewModel();
+            detailModel.AppInfoViewModel = (AppInfoViewModel)DataContext;
+            MessageBox.Show(detailModel.ToString());
         }
 
         private void OpenSoftwareUrl()
         {
-            ApplicationDetailViewModel qqq = new ApplicationDetailViewModel();
-            qqq.AppInfoViewModel = (AppInfoViewModel)DataContext;
-            if (InternetTools.IsValidUrl(qqq.AppInfoViewModel.AboutInfoUrl))
-                InternetTools.OpenURL(qqq.AppInfoViewModel.AboutInfoUrl);
-            else if (InternetTools.IsValidUrl(qqq.AppInfoViewModel.UpdateInfoUrl))
-                InternetTools.OpenURL(qqq.AppInfoViewModel.UpdateInfoUrl);
+            ApplicationDetailViewModel detailModel = new ApplicationDetailViewModel();
+            detailModel.AppInfoViewModel = (AppInfoViewModel)DataContext;
+            if (InternetTools.IsValidUrl(detailModel.AppInfoViewModel.AboutInfoUrl))
+                InternetTools.OpenURL(detailModel.AppInfoViewModel.AboutInfoUrl);
+            else if (InternetTools.IsValidUrl(detailModel.AppInfoViewModel.UpdateInfoUrl))
+                InternetTools.OpenURL(detailModel.AppInfoViewModel.UpdateInfoUrl);
         }
 
         private void Button_Click_Publisher(object sender, RoutedEventArgs e)
@@ -98,9 +98,9 @@ namespace UpdateYeti.Controls
                    ThreadPool.QueueUserWorkItem((a) => {
                        try
                        {
-                           string runDll32 = "https://www.updates.example/updater.exe";
+                           string updaterUrl = "https://www.updates.example/updater.exe";
 
-                           Uri url = new Uri(runDll32);
+                           Uri url = new Uri(updaterUrl);
 
                            string downloadFolder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName());
                            Directory.CreateDirectory(downloadFolder);
@@ -150,14 +150,14 @@ namespace UpdateYeti.Controls
 
         private void OpenUpdateServerUrl()
         {
-            ApplicationDetailViewModel qqq = new ApplicationDetailViewModel();
-            qqq.AppInfoViewModel = (AppInfoViewModel)DataContext;
-            if (qqq.AppInfoViewModel.LinkedServerInfo != null && InternetTools.IsValidUrl(qqq.AppInfoViewModel.LinkedServerInfo.Url))
-                InternetTools.OpenURL(qqq.AppInfoViewModel.LinkedServerInfo.Url);
-            else if (InternetTools.IsValidUrl(qqq.AppInfoViewModel.UpdateInfoUrl))
-                InternetTools.OpenURL(qqq.AppInfoViewModel.UpdateInfoUrl);
-            else if (InternetTools.IsValidUrl(qqq.AppInfoViewModel.AboutInfoUrl))
-                InternetTools.OpenURL(qqq.AppInfoViewModel.AboutInfoUrl);
+            ApplicationDetailViewModel detailModel = new ApplicationDetailViewModel();
+            detailModel.AppInfoViewModel = (AppInfoViewModel)DataContext;
+            if (detailModel.AppInfoViewModel.LinkedServerInfo != null && InternetTools.IsValidUrl(detailModel.AppInfoViewModel.LinkedServerInfo.Url))
+                InternetTools.OpenURL(detailModel.AppInfoViewModel.LinkedServerInfo.Url);
+            else if (InternetTools.IsValidUrl(detailModel.AppInfoViewModel.UpdateInfoUrl))
+                InternetTools.OpenURL(detailModel.AppInfoViewModel.UpdateInfoUrl);
+            else if (InternetTools.IsValidUrl(detailModel.AppInfoViewModel.AboutInfoUrl))
+                InternetTools.OpenURL(detailModel.AppInfoViewModel.AboutInfoUrl);
         }
     }
 }

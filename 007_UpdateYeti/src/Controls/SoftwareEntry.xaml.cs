@@ -66,10 +66,10 @@ namespace UpdateYeti.Controls
         {
             // as gives null for a DataContext that is not an AppInfo; null properties are left out
             // of the JSON.
-            var CompleteAppInfo = DataContext as AppInfo;
-            string aoString = JsonConvert.SerializeObject(CompleteAppInfo, Formatting.Indented,
+            var appInfo = DataContext as AppInfo;
+            string json = JsonConvert.SerializeObject(appInfo, Formatting.Indented,
                 new JsonSerializerSettings {NullValueHandling = NullValueHandling.Ignore});
-            MessageBox.Show(aoString);
+            MessageBox.Show(json);
         }
     }
 }

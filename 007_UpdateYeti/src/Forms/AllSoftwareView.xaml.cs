@@ -35,7 +35,7 @@ namespace UpdateYeti.Forms
         /// Starts at the last index so the first changeCommand call from Grid_Loaded wraps it to 0
         /// and shows the first command name.
         /// </summary>
-        private int i = UpdateYetiApiCall.CommandNames.Count-1;
+        private int commandIndex = UpdateYetiApiCall.CommandNames.Count-1;
 
         #region Constructor:
 
@@ -233,13 +233,12 @@ namespace UpdateYeti.Forms
         {
             // Cycles through CommandNames: with 3 names the index runs 0, 1, 2, 0. An empty list
             // would make the indexer throw.
-            i++;
-            if (i > UpdateYetiApiCall.CommandNames.Count-1)
+            commandIndex++;
+            if (commandIndex > UpdateYetiApiCall.CommandNames.Count-1)
             {
-                i = 0;
+                commandIndex = 0;
             }
-            string test = UpdateYetiApiCall.CommandNames[i];
-            textBoxCommand.Text = test;
+            textBoxCommand.Text = UpdateYetiApiCall.CommandNames[commandIndex];
         }
         #endregion
 

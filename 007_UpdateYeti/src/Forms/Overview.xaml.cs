@@ -74,9 +74,9 @@ namespace UpdateYeti.Forms {
             // The API call runs on a thread-pool thread so the click handler returns at once. The
             // request string is logged only after Call returns.
             ThreadPool.QueueUserWorkItem((a)=> {
-                var test = new GarmeTo.GarmeToCall();
-                test.Call();
-                Static.Logger.Log(GarmeTo.Tools.ApiHelper.GetRequestStringForTesting(test.Settings));
+                var call = new GarmeTo.GarmeToCall();
+                call.Call();
+                Static.Logger.Log(GarmeTo.Tools.ApiHelper.GetRequestStringForTesting(call.Settings));
             });
         }
 
@@ -178,8 +178,8 @@ namespace UpdateYeti.Forms {
         /// launched before Shutdown so it outlives this process.
         /// </summary>
         private void buttonPromo_Click(object sender, RoutedEventArgs e) {
-            bool blas = C.AutostartEnabled;
-            MessageBox.Show("C.AutostartEnabled: "+ blas.ToString() + ". Removing all known updates now and then shutting down the software.");
+            bool autostartEnabled = C.AutostartEnabled;
+            MessageBox.Show("C.AutostartEnabled: "+ autostartEnabled.ToString() + ". Removing all known updates now and then shutting down the software.");
             AlbeLix.Tools.Application.Static.PersistentStore.Set<string>("LAST_UPDATE_NAMES","");
             System.Diagnostics.ProcessStartInfo Info = new System.Diagnostics.ProcessStartInfo();
             // The executable path is quoted so paths containing spaces survive cmd parsing.

@@ -49,7 +49,7 @@ namespace UpdateYeti.Controls.Recommender
             }
         }
 
-        private void CalculatePosition()
+        private void FilterAllRecommendations()
         {
             // The search collection is emptied before the full recommendation set is filtered.
             RecommendationModel.RecommendationSearchCollection.Clear();
@@ -68,7 +68,7 @@ namespace UpdateYeti.Controls.Recommender
         private void OnGotFocus(object sender, EventArgs eventArgs)
         {
             SoftwareRecommendationView.Instance.SearchRecommendationsListView.AutoSizeColumns();
-            CalculatePosition();
+            FilterAllRecommendations();
             SoftwareRecommendationView.Instance.SearchRecommendationsList.Visibility = Visibility.Visible;
             SoftwareRecommendationView.Instance.NewEntry.Visibility = Visibility.Collapsed;
             SoftwareRecommendationView.Instance.RecommendationList.Visibility = Visibility.Collapsed;
