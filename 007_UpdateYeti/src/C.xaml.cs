@@ -558,11 +558,11 @@ namespace UpdateYeti
                 {
                     _additionalFolders = new ConcurrentObservableList<ChangeableStringModel>((Dispatcher)null);
 
-                    var entries = Static.PersistentStore.GetEntriesThatStartWith("AdditionalFolder_");
+                    var entries = Static.PersistentStore.GetEntriesThatStartWith(Constants.AdditionalFolderKey);
 
                     foreach (var entry in entries)
                     {
-                        var key = entry.Key.Substring("AdditionalFolder_".Length);
+                        var key = entry.Key.Substring(Constants.AdditionalFolderKey.Length);
                         if (!string.IsNullOrWhiteSpace(key))
                             _additionalFolders.Add(new ChangeableStringModel(key));
                     }

@@ -119,7 +119,7 @@ namespace UpdateYeti.Controls
                            Application.Current.Dispatcher.BeginInvoke(
                         new ThreadStart(() =>
                         {
-                            MessageBox.Show(exx.Message.ToString());
+                            MessageBox.Show(exx.Message);
                         }));
                        }
                    });

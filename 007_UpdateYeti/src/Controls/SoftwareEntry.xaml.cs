@@ -40,7 +40,7 @@ namespace UpdateYeti.Controls
                 api.Settings.Command = allSoftwareView.textBoxCommand.Text;
                 ThreadPool.QueueUserWorkItem((param0) =>
                 {
-                    api.AttachSoftwareDataToCall(new List<AppInfo>() { (AppInfo)model });
+                    api.AttachSoftwareDataToCall(new List<AppInfo>() { model });
                     // Subscribe before Call so the finish event is not missed. The handler may run
                     // off the UI thread, so the output box is set through the dispatcher.
                     api.ApiCallFinished += (c, call) =>

@@ -13,8 +13,7 @@ namespace UpdateYeti.Converters
 		public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
 		{
 			var height = (double)value;
-			var fontSize = 0.65*(height);
-			return fontSize;
+			return 0.65*(height);
 		}
 
 		public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)

@@ -22,8 +22,7 @@ namespace UpdateYeti.Converters
             // available there.
             if(DesignerProperties.GetIsInDesignMode(fe))
             {
-                BitmapImage bitmapImage = new BitmapImage(new Uri("../Images/Software-32.1.png", UriKind.Relative));
-                return bitmapImage;
+                return new BitmapImage(new Uri("../Images/Software-32.1.png", UriKind.Relative));
             }
 
             // Picks one of the resources "DefaultSoftwareIconSource0" to "2" at random.

@@ -114,9 +114,7 @@ namespace UpdateYeti.Controls.Recommender
 
                 // Ranks entries by their distance from the search text; the title is passed even
                 // when blank, because ordering is not limited to the filtered entries.
-                int dist = StringHelper.CalculateDistance(recommendation.Title, searchText);
-
-                return dist;
+                return StringHelper.CalculateDistance(recommendation.Title, searchText);
             };
         }
 
