@@ -40,7 +40,7 @@ namespace UpdateYeti.Controls
                 api.Settings.Command = allSoftwareView.textBoxCommand.Text;
                 ThreadPool.QueueUserWorkItem((param0) =>
                 {
-                    api.AttachSoftwareDataToCall(new List<AppInfo>() { (AppInfo)model });
+                    api.AttachSoftwareDataToCall(new List<AppInfo>() { model });
                     // Subscribe before Call so the finish event is not missed. The handler may run
                     // off the UI thread, so the output box is set through the dispatcher.
                     api.ApiCallFinished += (c, call) =>
@@ -66,10 +66,10 @@ namespace UpdateYeti.Controls
         {
             // as gives null for a DataContext that is not an AppInfo; null properties are left out
             // of the JSON.
-            var CompleteAppInfo = DataContext as AppInfo;
-            string aoString = JsonConvert.SerializeObject(CompleteAppInfo, Formatting.Indented,
+            var appInfo = DataContext as AppInfo;
+            string json = JsonConvert.SerializeObject(appInfo, Formatting.Indented,
                 new JsonSerializerSettings {NullValueHandling = NullValueHandling.Ignore});
-            MessageBox.Show(aoString);
+            MessageBox.Show(json);
         }
     }
 }
