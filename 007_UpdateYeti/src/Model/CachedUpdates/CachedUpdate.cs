@@ -102,8 +102,7 @@ namespace UpdateYeti.Model.CachedUpdates
             {
                 // Counts from CreationDate and compares strictly, so an entry exactly six hours
                 // old is not yet outdated.
-                var tmp = DateTime.Now - this.CreationDate;
-                return tmp > MaxInfoExistanceTimeSpan;
+                return DateTime.Now - this.CreationDate > MaxInfoExistanceTimeSpan;
             }
         }
 
@@ -167,8 +166,7 @@ namespace UpdateYeti.Model.CachedUpdates
             var appName = string.IsNullOrEmpty(applicationName) ? "-" : applicationName.Trim().ToLower();
             var clientVersion = string.IsNullOrEmpty(clientSoftwareVersion) ? "-" : clientSoftwareVersion.Trim().ToLower();
             var key = appName + clientVersion; 
-            key = KEY_PREFIX + key.GetHashCode();
-            return key;
+            return KEY_PREFIX + key.GetHashCode();
         }
         
         internal void ResetLastChangedDate()

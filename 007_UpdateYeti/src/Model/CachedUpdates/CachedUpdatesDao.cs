@@ -24,9 +24,9 @@ namespace UpdateYeti.Model.CachedUpdates
 
                 var cachedUpdateKey = settingEntry.Value;// als erstes wird der Schlüssel wiederhergestellt
 
-                var obj = Load(cachedUpdateKey);// dann können alle CachedUpdate-Objekte geholt werden
+                var cachedUpdate = Load(cachedUpdateKey);// dann können alle CachedUpdate-Objekte geholt werden
 
-                updates.Add(obj);// und der Liste zugefügt
+                updates.Add(cachedUpdate);// und der Liste zugefügt
             }
 
             return updates;
@@ -38,9 +38,9 @@ namespace UpdateYeti.Model.CachedUpdates
         /// <param name="objects">Die zu speichernden CachedUpdates</param>
         public static void Save(IEnumerable<CachedUpdate> objects)
         {
-            foreach (var obj in objects)
+            foreach (var cachedUpdate in objects)
             {
-                Save(obj);
+                Save(cachedUpdate);
             }
         }
 
@@ -52,31 +52,31 @@ namespace UpdateYeti.Model.CachedUpdates
 
             var key = CachedUpdate.GetKey(applicationName, clientSoftwareVersion);
 
-            var obj = Load(key);
-            if (obj == null)
+            var cachedUpdate = Load(key);
+            if (cachedUpdate == null)
             {
-                obj = new CachedUpdate(applicationName, clientSoftwareVersion, serverSoftwareVersion, majorUpdateAvailable, minorUpdateAvailable, serverSoftwareId);
-                Save(obj);
+                cachedUpdate = new CachedUpdate(applicationName, clientSoftwareVersion, serverSoftwareVersion, majorUpdateAvailable, minorUpdateAvailable, serverSoftwareId);
+                Save(cachedUpdate);
             }
             else
             {
                 // Measured against the last save, not the creation time. A stale entry is only
                 // removed here; the fresh result is not stored in this call.
-                if (DateTime.Now - obj.LastChangedDate > CachedUpdate.MaxInfoExistanceTimeSpan)
+                if (DateTime.Now - cachedUpdate.LastChangedDate > CachedUpdate.MaxInfoExistanceTimeSpan)
                 {
-                    Delete(obj);
+                    Delete(cachedUpdate);
                 }
                 else
                 {
                     // The replacement keeps the first creation time, so Outdated still counts from
                     // the first fetch and a refresh does not extend the six hours.
-                    var oldDate = obj.CreationDate;
+                    var oldDate = cachedUpdate.CreationDate;
                     
-                    obj = new CachedUpdate(applicationName, clientSoftwareVersion, serverSoftwareVersion, majorUpdateAvailable, minorUpdateAvailable, serverSoftwareId);
+                    cachedUpdate = new CachedUpdate(applicationName, clientSoftwareVersion, serverSoftwareVersion, majorUpdateAvailable, minorUpdateAvailable, serverSoftwareId);
                     
-                    obj.CreationDate = oldDate;
+                    cachedUpdate.CreationDate = oldDate;
                     
-                    Save(obj);
+                    Save(cachedUpdate);
                 }
             }
         }
@@ -137,16 +137,16 @@ namespace UpdateYeti.Model.CachedUpdates
                 
                 
                 
-                var obj = new CachedUpdate(applicationName, clientSoftwareVersion, serverSoftwareVersion,
+                var cachedUpdate = new CachedUpdate(applicationName, clientSoftwareVersion, serverSoftwareVersion,
 						majorUpdateAvailable, minorUpdateAvailable, serverSoftwareId);
                 // Restores the persisted times over the constructor's DateTime.Now values.
-                obj.CreationDate = creationDate;
-                obj.LastChangedDate = lastChangedDate;
-                return obj;
+                cachedUpdate.CreationDate = creationDate;
+                cachedUpdate.LastChangedDate = lastChangedDate;
+                return cachedUpdate;
             }
             catch (Exception exc)
             {
-                AlbeLix.Tools.Application.Static.Logger.Log(exc);
+                Logger.Log(exc);
             }
             return null;
         }

@@ -26,18 +26,18 @@ namespace UpdateYeti.Model.Comparing
         {
             var resultList = new List<ServersideSoftwareInfoViewModel>();
 
-            string appNm = AppInfoViewModel.ApplicationName;
+            string appName = AppInfoViewModel.ApplicationName;
             // Inserts a space before each capital letter, e.g. "UpdateYeti" becomes "Update Yeti",
             // so a catalogue name written with spaces still matches.
-            string camelCaseTokenizable = SplitCamelCase(appNm);
+            string camelCaseTokenizable = SplitCamelCase(appName);
 
 
-            string[] parts1 = appNm.Split(new[] { ' ', ',', '-', '_', '!' });
-            string[] parts2 = (AppInfoViewModel.Publisher ?? string.Empty).Split(new[] { ' ', ',', '-', '_', '!' });
+            string[] nameParts = appName.Split(new[] { ' ', ',', '-', '_', '!' });
+            string[] publisherParts = (AppInfoViewModel.Publisher ?? string.Empty).Split(new[] { ' ', ',', '-', '_', '!' });
 
             var allParts = new List<string>();
-            allParts.AddRange(parts1);
-            allParts.AddRange(parts2);
+            allParts.AddRange(nameParts);
+            allParts.AddRange(publisherParts);
 
             var displayNameToken = new List<string>();
             foreach (string part in allParts)
@@ -94,7 +94,7 @@ namespace UpdateYeti.Model.Comparing
 
         public static string SplitCamelCase(string input)
         {
-            return System.Text.RegularExpressions.Regex.Replace(input, "([A-Z])", " $1", RegexOptions.Compiled).Trim();
+            return Regex.Replace(input, "([A-Z])", " $1", RegexOptions.Compiled).Trim();
         }
     }
 }

@@ -153,7 +153,7 @@ namespace UpdateYeti.Model.NetMessages
 
             // Adding to ProcessedList also raises the new sum; this method does not raise it
             // itself.
-            ResponseProessed(messageStatusObject);
+            ResponseProcessed(messageStatusObject);
         }
 
         /// <summary>
@@ -181,7 +181,7 @@ namespace UpdateYeti.Model.NetMessages
 
             PrintStatistics();
 
-            ResponseProessed(messageStatusObject);
+            ResponseProcessed(messageStatusObject);
         }
 
         /// <summary>
@@ -197,7 +197,7 @@ namespace UpdateYeti.Model.NetMessages
         /// Fügt einer Liste der verarbeiteten Hintergrundjobs einen Eintrag hinzu - wenn ein Hintergrundjob bearbeitet wurde, egal wie
         /// </summary>
         /// <param name="status">der Eintrag</param>
-        public static void ResponseProessed(NetMessageStatus status)
+        public static void ResponseProcessed(NetMessageStatus status)
         {
             if (!ProcessedList.Contains(status))
             {

@@ -90,7 +90,7 @@ namespace UpdateYeti.Model.NetMessages
             }
             if (!FinishedList.Contains(messageStatusObject)) FinishedList.Add(messageStatusObject);
             PrintStatistics();
-            ResponseProessed(messageStatusObject);
+            ResponseProcessed(messageStatusObject);
         }
 
         public static void ResponseFailed(NetMessageStatus messageStatusObject, Exception ex)
@@ -107,7 +107,7 @@ namespace UpdateYeti.Model.NetMessages
             }
             if (!FailedList.Contains(messageStatusObject)) FailedList.Add(messageStatusObject);
             PrintStatistics();
-            ResponseProessed(messageStatusObject);
+            ResponseProcessed(messageStatusObject);
         }
 
         private static void CalculateSumOfRequests()
@@ -116,7 +116,7 @@ namespace UpdateYeti.Model.NetMessages
             InvokeSumOfRequestsChanged(WaitingList.Count + ProcessedList.Count);
         }
 
-        public static void ResponseProessed(NetMessageStatus status)
+        public static void ResponseProcessed(NetMessageStatus status)
         {
             if (!ProcessedList.Contains(status)) ProcessedList.Add(status);
             CalculateSumOfRequests();

@@ -81,10 +81,10 @@ namespace UpdateYeti.Model.Software
                 // Runs only when the source has a version string. If the comparer ranks the number
                 // found in the name above it (say 2.5 against 2.1), the name's number wins and is
                 // stripped from the name.
-                string ev = StringHelper.ExtractVersionNumber(am.ApplicationName);
-                if (_versionNumberComparer.Compare(ev, am.ApplicationVersionString) > 0)
+                string nameVersion = StringHelper.ExtractVersionNumber(am.ApplicationName);
+                if (_versionNumberComparer.Compare(nameVersion, am.ApplicationVersionString) > 0)
                 {
-                    ApplicationVersionString = ev;
+                    ApplicationVersionString = nameVersion;
                     ApplicationName = Regex.Replace(ApplicationName, StringHelper.patternVersionCharacters, string.Empty).Trim().Replace("  ", " ");
                 }
             }
@@ -449,7 +449,7 @@ namespace UpdateYeti.Model.Software
                     {
                         // Built only to validate the URL. A malformed URL throws here and is
                         // logged, so nothing opens.
-                        Uri uri = new Uri(LinkedServerInfo.Url);
+                        new Uri(LinkedServerInfo.Url);
 
                         InternetTools.OpenURL(LinkedServerInfo.Url + Properties.Settings.Default.TrackingLink + C.FirstInstallDateTimeFormatted);
                         PelbeLio.ApiDefaults.Model.Analytics.Increment("DownloadButtonClick", 1);
@@ -490,7 +490,7 @@ namespace UpdateYeti.Model.Software
             {
                 if (!string.IsNullOrWhiteSpace(url))
                 {
-                    Uri uri = new Uri(url);
+                    new Uri(url);
 
                     InternetTools.OpenURL(url);
                     return true;
@@ -631,36 +631,36 @@ namespace UpdateYeti.Model.Software
                     var fsi = FileSystemInfos;
                     string fileName = fsi.Exe;
                     var directory = Path.GetDirectoryName(fileName);
-                    var fullFileName2 = directory + "\\config";
+                    var configFileName = directory + "\\config";
 
                     string cfgcontent = null;
-                    if (File.Exists(fullFileName2))
+                    if (File.Exists(configFileName))
                     {
-                        cfgcontent = File.ReadAllText(fullFileName2);
+                        cfgcontent = File.ReadAllText(configFileName);
                     }
                     else if (fileName.EndsWith("AbLauncher.exe"))
                     {
-                        fullFileName2 = directory + "\\Launcher.cfg";
-                        cfgcontent = File.ReadAllText(fullFileName2);
+                        configFileName = directory + "\\Launcher.cfg";
+                        cfgcontent = File.ReadAllText(configFileName);
                         // Takes the text between the first "SubFolder>" and the next one, minus 2
                         // characters for "</". For "<SubFolder>Abc</SubFolder>" the start is
                         // 1+10=11, the end is 16-2=14, giving "Abc". A missing tag throws, which
                         // ends up as -1.
-                        string sfi = "SubFolder>";
+                        string subFolderTag = "SubFolder>";
 
-                        int sfiindex = cfgcontent.IndexOf(sfi);
-                        sfiindex += sfi.Length;
+                        int subFolderStart = cfgcontent.IndexOf(subFolderTag);
+                        subFolderStart += subFolderTag.Length;
 
-                        int sfie = cfgcontent.IndexOf(sfi, sfiindex) - 2;
-                        string subfolder = cfgcontent.Substring(sfiindex, sfie - sfiindex);
+                        int subFolderEnd = cfgcontent.IndexOf(subFolderTag, subFolderStart) - 2;
+                        string subfolder = cfgcontent.Substring(subFolderStart, subFolderEnd - subFolderStart);
 
 
                         var commonAppData = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
                         directory = Path.Combine(commonAppData, subfolder);
-                        fullFileName2 = directory + "\\" + "Program" + "\\" + "config";
-                        if (File.Exists(fullFileName2))
+                        configFileName = directory + "\\" + "Program" + "\\" + "config";
+                        if (File.Exists(configFileName))
                         {
-                            cfgcontent = File.ReadAllText(fullFileName2);
+                            cfgcontent = File.ReadAllText(configFileName);
                         }
                         else
                         {
@@ -683,7 +683,7 @@ namespace UpdateYeti.Model.Software
                     string head = "AppId\":";
 
                     int index1 = cfgcontent.IndexOf(head);
-                    index1 += 7;
+                    index1 += head.Length;
 
                     int index2 = cfgcontent.IndexOf("\"", index1);
                     var appId = cfgcontent.Substring(index1, index2 - index1);
@@ -695,10 +695,7 @@ namespace UpdateYeti.Model.Software
                         appId = appId.TrimEnd(new char[] { ',' });
                     }
 
-                    int result = int.Parse(appId);
-                    {
-                        return result;
-                    }
+                    return int.Parse(appId);
                 }
                 catch (Exception e)
                 {

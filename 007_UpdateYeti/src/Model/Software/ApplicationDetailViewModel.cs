@@ -153,9 +153,9 @@ namespace UpdateYeti.Model.Software
         {
             get
             {
-                var ignoreKeyword = "UNLINKED";
-                var n = AlbeLix.Tools.Application.Static.PersistentStore.Get<string>("LINK_LOC__" + AppInfoViewModel.ApplicationName, string.Empty);
-                if (!string.IsNullOrWhiteSpace(n) && n.Contains(ignoreKeyword))
+                var unlinkedKeyword = "UNLINKED";
+                var link = AlbeLix.Tools.Application.Static.PersistentStore.Get<string>("LINK_LOC__" + AppInfoViewModel.ApplicationName, string.Empty);
+                if (!string.IsNullOrWhiteSpace(link) && link.Contains(unlinkedKeyword))
                 {
                     return false;
                 }
@@ -176,11 +176,11 @@ namespace UpdateYeti.Model.Software
         {
             get
             {
-                var disabledKeyword = "__affirmedlinking__";
+                var affirmedKeyword = "__affirmedlinking__";
                 string value = 
                     AlbeLix.Tools.Application.Static.PersistentStore.Get<string>("VOTED_" + AppInfoViewModel.ApplicationName, 
                     string.Empty);
-                if (value != null && (value.Contains(disabledKeyword) || value.Contains("Vote-Connection")))
+                if (value != null && (value.Contains(affirmedKeyword) || value.Contains("Vote-Connection")))
                 {
                     return true;
                 }
@@ -196,9 +196,8 @@ namespace UpdateYeti.Model.Software
         {
             get
             {
-                var v = AppInfoViewModel != null && AppInfoViewModel.LinkedServerInfo != null &&
+                return AppInfoViewModel != null && AppInfoViewModel.LinkedServerInfo != null &&
                         AppInfoViewModel.IsPaidUpdate;
-                return v;
             }
         }
 
@@ -211,9 +210,8 @@ namespace UpdateYeti.Model.Software
         {
             get
             {
-                var v = AppInfoViewModel != null && AppInfoViewModel.LinkedServerInfo != null &&
+                return AppInfoViewModel != null && AppInfoViewModel.LinkedServerInfo != null &&
                         AppInfoViewModel.IsSelfAutoupdating;
-                return v;
             }
         }
 
@@ -259,26 +257,26 @@ namespace UpdateYeti.Model.Software
                                     // and this time takes the filtering branch below.
                                     if (FullServerList == null)
                                     {
-                                        ThreadPool.QueueUserWorkItem(eed =>
+                                        ThreadPool.QueueUserWorkItem(state =>
                                         {
-                                            var ese = api.UyResponseExecution.GetServerSideSoftwareInfoList(null);
+                                            var searchResults = api.UyResponseExecution.GetServerSideSoftwareInfoList(null);
                                             // If the program-specific search found nothing, this
                                             // falls back to a search with an empty program list.
                                             // It keeps only the first entry per Url, so three
                                             // entries where two share a Url leave two.
-                                            if (ese == null || ese.Count == 0)
+                                            if (searchResults == null || searchResults.Count == 0)
                                             {
                                                 api = new UpdateYetiApiCall();
                                                 api.Settings.Command = "Search";
                                                 api.AttachSoftwareDataToCall(new List<AppInfo>());
                                                 api.ApiCallFinished +=
-                                                    (ooo, call3) =>
+                                                    (sender, fallbackCall) =>
                                                     {
                                                         var dict = new Dictionary<string, ServersideSoftwareInfoViewModel>();
-                                                        var se3 = api.UyResponseExecution.GetServerSideSoftwareInfoList(null);
-                                                        foreach (var cc in se3 ?? new List<ServersideSoftwareInfoViewModel>())
+                                                        var catalogue = api.UyResponseExecution.GetServerSideSoftwareInfoList(null);
+                                                        foreach (var info in catalogue ?? new List<ServersideSoftwareInfoViewModel>())
                                                         {
-                                                            if (!dict.ContainsKey(cc.Url)) dict.Add(cc.Url, cc);
+                                                            if (!dict.ContainsKey(info.Url)) dict.Add(info.Url, info);
                                                         }
                                                         FullServerList = dict.Values.ToList();
                                                     };
@@ -287,7 +285,7 @@ namespace UpdateYeti.Model.Software
                                             }
                                             else
                                             {
-                                                FullServerList = ese;
+                                                FullServerList = searchResults;
                                             }
                                         });
                                     }
@@ -299,22 +297,22 @@ namespace UpdateYeti.Model.Software
                                         // matches, 10 remain; if two of them share Updated, 9 are
                                         // shown. The values are sorted again because Dictionary
                                         // order is not guaranteed.
-                                        List<ServersideSoftwareInfoViewModel> l;
-                                        l = ServerSideListFilter.FilterServerSideList(false);
-                                        var ll =
-                                            l.OrderBy(id => id, Sorter)
+                                        List<ServersideSoftwareInfoViewModel> candidates;
+                                        candidates = ServerSideListFilter.FilterServerSideList(false);
+                                        var sorted =
+                                            candidates.OrderBy(id => id, Sorter)
                                                 .ToList();
-                                        if (ll.Count > C.MaxNumberOfServerSideSoftwareInfosShown)
+                                        if (sorted.Count > C.MaxNumberOfServerSideSoftwareInfosShown)
                                         {
-                                            ll.RemoveRange(C.MaxNumberOfServerSideSoftwareInfosShown, ll.Count - C.MaxNumberOfServerSideSoftwareInfosShown);
+                                            sorted.RemoveRange(C.MaxNumberOfServerSideSoftwareInfosShown, sorted.Count - C.MaxNumberOfServerSideSoftwareInfosShown);
                                         }
                                         var dict = new Dictionary<int, ServersideSoftwareInfoViewModel>();
-                                        foreach (var vm in ll)
+                                        foreach (var vm in sorted)
                                         {
                                             if (!dict.ContainsKey(vm.Updated)) dict.Add(vm.Updated, vm);
                                         }
-                                        l = dict.Values.ToList();
-                                        FilteredDownloadedList = l.OrderBy(
+                                        candidates = dict.Values.ToList();
+                                        FilteredDownloadedList = candidates.OrderBy(
                                                 id => id, Sorter)
                                                 .ToList();
                                         Updating = false;

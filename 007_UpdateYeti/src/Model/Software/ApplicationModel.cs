@@ -80,18 +80,18 @@ namespace UpdateYeti.Model.Software
         internal event ApplicationModelEntryChanged EntryChanged;
         internal event ApplicationModelEntrySecurityStateChanged SecurityLevelChanged;
 
-        private void InvokeSecurityLevelChanged(ApplicationModel deletedApplicationModelEnry)
+        private void InvokeSecurityLevelChanged(ApplicationModel changedApplicationModelEntry)
         {
             // The delegate is copied first, so an unsubscribe between the null check and the call
             // cannot leave it null.
             ApplicationModelEntrySecurityStateChanged temp = SecurityLevelChanged;
-            if (temp != null) temp(deletedApplicationModelEnry);
+            if (temp != null) temp(changedApplicationModelEntry);
         }
 
-        private void InvokeEntryChanged(ApplicationModel changedApplicationModelEnry)
+        private void InvokeEntryChanged(ApplicationModel changedApplicationModelEntry)
         {
             ApplicationModelEntryChanged temp = EntryChanged;
-            if (temp != null) temp(changedApplicationModelEnry);
+            if (temp != null) temp(changedApplicationModelEntry);
         }
 
         #endregion Notifications
@@ -117,8 +117,7 @@ namespace UpdateYeti.Model.Software
                 // In the designer, a placeholder is returned and nothing is cached.
                 if (ProcessHelper.IsInDesignMode)
                 {
-                    var bi = new BitmapImage(new Uri("../Images/Software-32.1.png", UriKind.Relative));
-                    return bi;
+                    return new BitmapImage(new Uri("../Images/Software-32.1.png", UriKind.Relative));
                 }
                 // The icon is loaded lazily and cached. If extraction gives null, it is tried
                 // again on every get. Once cached, a new DisplayIconPath does not replace it.

@@ -109,10 +109,10 @@ namespace UpdateYeti.Model.Software
                         if (index == 4)
                         {
                             var potYear = newValue.Substring(0, 4);
-                            int numADP = -1;
-                            if (int.TryParse(potYear, out numADP))
+                            int year = -1;
+                            if (int.TryParse(potYear, out year))
                             {
-                                if (numADP > 1969 && numADP < 2040)
+                                if (year > 1969 && year < 2040)
                                 {
                                     newValue = newValue.Remove(0, 5);
                                 }

@@ -309,12 +309,12 @@ namespace UpdateYeti.Model.Software
                         removedPath = removedPath.Replace(numb.ToString(), string.Empty);
                     }
                     if (path.Contains("x86")) removedPath = removedPath.Replace("x86", string.Empty);
-                    var foo = StrangeStringUtilsRalrania.extractNumbersFromString(removedPath);
-                    var version = string.Join(".", foo);
+                    var pathNumbers = StrangeStringUtilsRalrania.extractNumbersFromString(removedPath);
+                    var version = string.Join(".", pathNumbers);
                     // A single number n is treated as "1.n.0.0" before filtering.
-                    if (foo.Count == 1)
+                    if (pathNumbers.Count == 1)
                     {
-                        version = "1." + foo[0].ToString() + ".0.0";
+                        version = "1." + pathNumbers[0].ToString() + ".0.0";
                     }
 
                     version = FilterJavaVersionNumber(version);
@@ -596,18 +596,18 @@ namespace UpdateYeti.Model.Software
             
             if (!string.IsNullOrWhiteSpace(model.Version))
             {
-                foreach (var whilteListEntry in ReplaceTheseServerVersionStrings)
+                foreach (var replacementEntry in ReplaceTheseServerVersionStrings)
                 {
                     // Applies only when the server name equals the part before "__#__" exactly.
                     // The first replacement made returns at once, so the dot replacement below is
                     // skipped.
-                    var SoftwareName = whilteListEntry.Key.Split(splitter, StringSplitOptions.None)[0];
-                    if (model.Name == SoftwareName)
+                    var softwareName = replacementEntry.Key.Split(splitter, StringSplitOptions.None)[0];
+                    if (model.Name == softwareName)
                     {
-                        var SoftwareNameReplacement = whilteListEntry.Key.Split(splitter, StringSplitOptions.None)[1];
-                        if (model.Version.Contains(SoftwareNameReplacement))
+                        var replacedVersionPart = replacementEntry.Key.Split(splitter, StringSplitOptions.None)[1];
+                        if (model.Version.Contains(replacedVersionPart))
                         {
-                            model.Version = model.Version.Replace(SoftwareNameReplacement, whilteListEntry.Value);
+                            model.Version = model.Version.Replace(replacedVersionPart, replacementEntry.Value);
                             return model;
                         }
                     }
