@@ -193,8 +193,6 @@ namespace UpdateYeti
                 {
                     if (File.Exists(englishManual))
                         path = englishManual;
-                    else if (File.Exists(englishManual))
-                        path = englishManual;
                 }
                 return path;
             }
