@@ -300,7 +300,7 @@ namespace PritaNix
         /// Adds eight transparent 5-pixel hit strips to the content Grid. Content must already be a
         /// Grid, and the window must be loaded before a strip is clicked.
         /// </summary>
-        public void InitiResizer() {            
+        public void InitResizer() {            
             var leftResizeRect = createRect();
             leftResizeRect.HorizontalAlignment = HorizontalAlignment.Left;
             // Each edge strip starts 5 pixels in from one end so that the corner square there

@@ -57,12 +57,12 @@ namespace UpdateYeti {
             }
             set {
                 // MainWindow can be assigned only once, and a second assignment throws. A null
-                // value fails at InitiResizer below.
+                // value fails at InitResizer below.
                 if (m_mainWindow != null)
                     throw new Exception();
 
                 m_mainWindow = value;
-                m_mainWindow.InitiResizer();
+                m_mainWindow.InitResizer();
                 m_mainWindow.WindowMoveElement = m_move;
                 m_mainWindow.WindowStyle = System.Windows.WindowStyle.None;
 

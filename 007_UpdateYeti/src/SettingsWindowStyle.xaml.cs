@@ -42,7 +42,7 @@ namespace UpdateYeti
                 if (m_mainWindow!=null) throw new Exception();
                 m_mainWindow = value;
 
-                m_mainWindow.InitiResizer();
+                m_mainWindow.InitResizer();
                 // The transparent rectangle over the title row becomes the area that drags the
                 // window.
                 m_mainWindow.WindowMoveElement = m_move;

@@ -8,7 +8,7 @@ using Xunit;
 namespace UpdateYeti.Tests
 {
     /// <summary>
-    /// The recommender's server side (#13) against the stand-in.
+    /// The recommender's server side against the stand-in.
     /// </summary>
     [Collection("AlbeLix settings")]
     public class RecommenderTests : IDisposable

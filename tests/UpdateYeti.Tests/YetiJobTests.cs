@@ -15,7 +15,7 @@ using Xunit;
 namespace UpdateYeti.Tests
 {
     /// <summary>
-    /// The UpdateYeti jobs (#10, #13) against the stand-in. The apps go out as their AppInfo part
+    /// The UpdateYeti jobs against the stand-in. The apps go out as their AppInfo part
     /// (what DerivedTypeFilterContractResolver sends of an AppInfoViewModel): Json.NET cannot reflect
     /// AppInfoViewModel itself where WPF is absent, its Icon being a WPF type.
     /// </summary>
